@@ -1,0 +1,7 @@
+using UnityEngine;
+using PathFinder2D;
+
+public class Robot_Tactics
+{
+
+}

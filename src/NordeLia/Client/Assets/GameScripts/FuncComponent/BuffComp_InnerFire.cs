@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class BuffComp_InnerFire : MonoBehaviour
+{
+
+	void Start () 
+    {
+	
+	}
+	
+	void Update () 
+    {
+	
+	}
+}

@@ -1,0 +1,226 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+public class TDataTable_ArenaInfo : Singleton<TDataTable_ArenaInfo>
+{
+	public bool IsLoaded;
+
+	private char _separator = ',';
+
+	private char _separator1 = '|';
+
+	private Dictionary<int, TDataTable_ArenaInfo.TDataElem> PropsTable = new Dictionary<int, TDataTable_ArenaInfo.TDataElem>();
+
+	private List<TDataTable_ArenaInfo.TDataElem> ElemLists = new List<TDataTable_ArenaInfo.TDataElem>();
+
+	private List<int> ElemRndIDs = new List<int>();
+
+	private void parsePropTable()
+	{
+		TextAsset textAsset = Resources.Load("TextAssets/DataArena_Tbl", typeof(TextAsset)) as TextAsset;
+		if (null == textAsset)
+		{
+			return;
+		}
+		MemoryStream input = new MemoryStream(textAsset.bytes);
+		string[] array;
+		using (StreamReader streamReader = new StreamReader(input))
+		{
+			streamReader.ReadLine();
+			string s = streamReader.ReadToEnd();
+			array = s.Split(new string[]
+			{
+				Environment.NewLine
+			}, StringSplitOptions.None);
+		}
+		for (int i = 0; i < array.Length; i++)
+		{
+			string text = array[i];
+			if (string.IsNullOrEmpty(text))
+			{
+				continue;
+			}
+			TDataTable_ArenaInfo.TDataElem tDataElem = new TDataTable_ArenaInfo.TDataElem();
+			string[] array2 = text.Split(new char[]
+			{
+				this._separator
+			});
+			int num = 0;
+			tDataElem.ID = Convert.ToInt32(array2[num++]);
+			tDataElem.Name = array2[num++];
+			int num2 = num++;
+			if (0 < array2[num2].Length)
+			{
+				tDataElem.MapSprites = array2[num2].Split(new char[]
+				{
+					this._separator1
+				});
+			}
+			num2 = num++;
+			if (0 < array2[num2].Length)
+			{
+				string[] array3 = array2[num2].Split(new char[]
+				{
+					this._separator1
+				});
+				byte[] array4 = new byte[array3.Length];
+				for (int j = 0; j < array3.Length; j++)
+				{
+					array4[j] = Convert.ToByte(array3[j]);
+				}
+				tDataElem.crBanner = new Color32(array4[0], array4[1], array4[2], 255);
+			}
+			tDataElem.IsLocked = Convert.ToInt32(array2[num++]);
+			tDataElem.RatStars = new int[6];
+			tDataElem.RatStars[0] = Convert.ToInt32(array2[num++]);
+			tDataElem.RatStars[1] = Convert.ToInt32(array2[num++]);
+			tDataElem.RatStars[2] = Convert.ToInt32(array2[num++]);
+			tDataElem.RatStars[3] = Convert.ToInt32(array2[num++]);
+			tDataElem.RatStars[4] = Convert.ToInt32(array2[num++]);
+			tDataElem.RatStars[5] = Convert.ToInt32(array2[num++]);
+			tDataElem.ArenaDescr = array2[num++];
+			tDataElem.UnlockValue = Convert.ToInt32(array2[num++]);
+			this.PropsTable.Add(tDataElem.ID, tDataElem);
+			this.ElemLists.Add(tDataElem);
+			this.ElemRndIDs.Add(0);
+		}
+	}
+
+	public void LoadAllTable()
+	{
+		if (!this.IsLoaded)
+		{
+			this.parsePropTable();
+			this.IsLoaded = true;
+		}
+	}
+
+	public TDataTable_ArenaInfo.TDataElem GetDB(int ID)
+	{
+		TDataTable_ArenaInfo.TDataElem result;
+		if (this.PropsTable.TryGetValue(ID, out result))
+		{
+			return result;
+		}
+		return null;
+	}
+
+	public void RandomMapIDS()
+	{
+		for (int i = 0; i < this.ElemRndIDs.Count; i++)
+		{
+			if (1 < this.ElemLists[i].MapSprites.Length)
+			{
+				int num = UnityEngine.Random.Range(0, this.ElemLists[i].MapSprites.Length);
+				this.ElemRndIDs[i] = num;
+			}
+		}
+	}
+
+	public void ChooseBestMapIDS(int killedCount)
+	{
+		for (int i = 0; i < this.ElemRndIDs.Count; i++)
+		{
+			string name = this.ElemLists[i].Name;
+			int keyVal = Singleton<PlayerPrefsManager>.Instance.GetKeyVal(name + "_Play", 0);
+			if (1 < this.ElemLists[i].MapSprites.Length)
+			{
+				int num = Mathf.Max(1, keyVal / 2 + 1);
+				num = Mathf.Min(num, this.ElemLists[i].MapSprites.Length);
+				int num2 = UnityEngine.Random.Range(0, num);
+				this.ElemRndIDs[i] = num2;
+			}
+		}
+	}
+
+	public int GetElems(int index, out string MapName, out string MapSprite, out Color crBanner, out int IsLocked, out string ArenaDescr, out int UnlockValue)
+	{
+		index %= this.ElemLists.Count;
+		MapName = this.ElemLists[index].Name;
+		int keyVal = Singleton<PlayerPrefsManager>.Instance.GetKeyVal(MapName + "_Play", 0);
+		MapSprite = this.ElemLists[index].MapSprites[0];
+		if (1 <= keyVal && 1 < this.ElemLists[index].MapSprites.Length)
+		{
+			int num = this.ElemRndIDs[index];
+			MapSprite = this.ElemLists[index].MapSprites[num];
+		}
+		crBanner = this.ElemLists[index].crBanner;
+		IsLocked = this.ElemLists[index].IsLocked;
+		ArenaDescr = this.ElemLists[index].ArenaDescr;
+		UnlockValue = this.ElemLists[index].UnlockValue;
+		return this.ElemLists.Count;
+	}
+
+	public int GetGameStar(string MapName, int currScore)
+	{
+		TDataTable_ArenaInfo.TDataElem tDataElem = null;
+		for (int i = 0; i < this.ElemLists.Count; i++)
+		{
+			if (MapName == this.ElemLists[i].Name)
+			{
+				tDataElem = this.ElemLists[i];
+				break;
+			}
+		}
+		int num = 0;
+		if (tDataElem != null)
+		{
+			for (int j = 0; j < 6; j++)
+			{
+				if (currScore >= tDataElem.RatStars[j])
+				{
+					num++;
+				}
+			}
+		}
+		else
+		{
+			if (currScore >= 10000)
+			{
+				num++;
+			}
+			if (currScore >= 40000)
+			{
+				num++;
+			}
+			if (currScore >= 90000)
+			{
+				num++;
+			}
+			if (currScore >= 160000)
+			{
+				num++;
+			}
+			if (currScore >= 250000)
+			{
+				num++;
+			}
+			if (currScore >= 400000)
+			{
+				num++;
+			}
+		}
+		return num;
+	}
+
+	public class TDataElem
+	{
+		public int ID;
+
+		public string Name;
+
+		public string[] MapSprites;
+
+		public Color32 crBanner;
+
+		public int IsLocked;
+
+		public int[] RatStars;
+
+		public string ArenaDescr;
+
+		public int UnlockValue;
+	}
+}

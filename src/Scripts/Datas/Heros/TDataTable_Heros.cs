@@ -1,0 +1,151 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+public class TDataTable_Heros : Singleton<TDataTable_Heros>
+{
+	public bool IsLoaded;
+
+	private char _separator = ',';
+
+	private char _separator1 = '|';
+
+	private static Dictionary<int, TDataTable_Heros.TDataElem> PropsTable = new Dictionary<int, TDataTable_Heros.TDataElem>();
+
+	private void parsePropTable()
+	{
+		TextAsset textAsset = Resources.Load("TextAssets/PawnHeros_Tbl", typeof(TextAsset)) as TextAsset;
+		if (null == textAsset)
+		{
+			return;
+		}
+		MemoryStream input = new MemoryStream(textAsset.bytes);
+		string[] array;
+		using (StreamReader streamReader = new StreamReader(input))
+		{
+			streamReader.ReadLine();
+			string s = streamReader.ReadToEnd();
+			array = s.Split(new string[]
+			{
+				Environment.NewLine
+			}, StringSplitOptions.None);
+		}
+		for (int i = 0; i < array.Length; i++)
+		{
+			string text = array[i];
+			if (string.IsNullOrEmpty(text))
+			{
+				continue;
+			}
+			TDataTable_Heros.TDataElem tDataElem = new TDataTable_Heros.TDataElem();
+			string[] array2 = text.Split(new char[]
+			{
+				this._separator
+			});
+			int num = 0;
+			tDataElem.ID = Convert.ToInt32(array2[num++]);
+			tDataElem.BodyID = Convert.ToInt32(array2[num++]);
+			tDataElem.FacadeID = Convert.ToInt32(array2[num++]);
+			tDataElem.FOV = Convert.ToInt32(array2[num++]);
+			tDataElem.Vision = Convert.ToInt32(array2[num++]);
+			tDataElem.GiveExpers = Convert.ToInt32(array2[num++]);
+			tDataElem.PriorityGoals = Convert.ToInt32(array2[num++]);
+			tDataElem.Health = Convert.ToInt32(array2[num++]);
+			tDataElem.Armor = Convert.ToInt32(array2[num++]);
+			tDataElem.MoveSpeed = Convert.ToSingle(array2[num++]);
+			tDataElem.ArmorMastery = Convert.ToInt32(array2[num++]);
+			tDataElem.WeaponMastery = Convert.ToInt32(array2[num++]);
+			if (0 <= tDataElem.WeaponMastery)
+			{
+				tDataElem.WeaponMastery -= 51;
+			}
+			tDataElem.GeniusModif = Convert.ToInt32(array2[num++]);
+			tDataElem.ReaseachModifs = new int[3];
+			tDataElem.ReaseachModifs[0] = Convert.ToInt32(array2[num++]);
+			tDataElem.ReaseachModifs[1] = Convert.ToInt32(array2[num++]);
+			tDataElem.ReaseachModifs[2] = Convert.ToInt32(array2[num++]);
+			TDataTable_Heros.PropsTable.Add(tDataElem.ID, tDataElem);
+		}
+	}
+
+	public void LoadAllTable()
+	{
+		if (!this.IsLoaded)
+		{
+			this.parsePropTable();
+			this.IsLoaded = true;
+		}
+	}
+
+	public TDataTable_Heros.TDataElem GetDB(int ID)
+	{
+		TDataTable_Heros.TDataElem result;
+		if (TDataTable_Heros.PropsTable.TryGetValue(ID, out result))
+		{
+			return result;
+		}
+		return null;
+	}
+
+	public int GetBaseArmor(int ID)
+	{
+		TDataTable_Heros.TDataElem dB = this.GetDB(ID);
+		if (dB != null)
+		{
+			return dB.Armor;
+		}
+		return 0;
+	}
+
+	public int GetWeaponMasterys(int ID)
+	{
+		TDataTable_Heros.TDataElem dB = this.GetDB(ID);
+		if (dB != null)
+		{
+			return dB.WeaponMastery;
+		}
+		return -1;
+	}
+
+	public int GetMaxHealth(int ID)
+	{
+		TDataTable_Heros.TDataElem dB = this.GetDB(ID);
+		if (dB != null)
+		{
+			return dB.Health;
+		}
+		return 0;
+	}
+
+	public class TDataElem
+	{
+		public int ID;
+
+		public int BodyID;
+
+		public int FacadeID;
+
+		public int FOV;
+
+		public int Vision;
+
+		public int GiveExpers;
+
+		public int PriorityGoals;
+
+		public int Health;
+
+		public int Armor;
+
+		public float MoveSpeed;
+
+		public int ArmorMastery;
+
+		public int WeaponMastery;
+
+		public int GeniusModif;
+
+		public int[] ReaseachModifs;
+	}
+}
