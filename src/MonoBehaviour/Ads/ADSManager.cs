@@ -12,6 +12,7 @@ public enum EADS_POS {
     REWLVL,
     TOLEVEL,
     QUIT,
+    OVERS,
 }
 
 public class ADSManager : Singleton<ADSManager> {

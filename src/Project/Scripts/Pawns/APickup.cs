@@ -111,6 +111,15 @@ public abstract class APickup : AObject
         }
     }
 
+    public void OnTriggerEnter(Collider collider)
+    {
+        AAgent aAgent = collider.GetComponentInParent<AAgent>();
+        if (!bHidden && null != aAgent && collider == aAgent.CollisionComp)
+        {
+            GiveTo(aAgent);
+        }
+    }
+
     protected virtual bool isValidTarget(AActor aActor)
     {
         return (null != aActor && aActor.IsAlive);

@@ -320,7 +320,7 @@ public class ASoldier : AAgent
                 if (0 < fAntiDamage)
                 {
                     Vector3 reflectHit = dmgCauser.Location;
-                    dmgCauser.GetHitPoint(out reflectHit);
+                    dmgCauser.GetHitPoint(ref reflectHit);
                     dmgCauser.TakeDamage(Mathf.CeilToInt(fAntiDamage), this, reflectHit, Vector3.zero);
                 }
             }
@@ -328,7 +328,7 @@ public class ASoldier : AAgent
 
         int nDamageAddit = 0;
         int nDamageType = 0;
-        int nHitType = WeaponHelper.SplitDamageType(dmgType, out nDamageType, out nDamageAddit);
+        int nHitType = WeaponHelper.SplitDamageType(dmgType, ref nDamageType, ref nDamageAddit);
 
         doGiveHitType(dmgCauser, nHitType, nDamageAddit);
         if ((0 < dmgAmount) && (0 <= dmgType))
@@ -607,7 +607,7 @@ public class ASoldier : AAgent
         {
             int nMeleeDamage = 0;
             int nDamageType = 0;
-            int nHitType = WeaponHelper.SplitDamageType(dmgType, out nDamageType, out nMeleeDamage);
+            int nHitType = WeaponHelper.SplitDamageType(dmgType, ref nDamageType, ref nMeleeDamage);
 
             if ((0.0f < ReasearchComp.Reduction_Melees) && (0 == nDamageType))
             {

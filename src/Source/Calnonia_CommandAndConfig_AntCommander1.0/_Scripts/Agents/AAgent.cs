@@ -69,7 +69,8 @@ public abstract class AAgent : AActor
     {
         NONE,
         VISION,
-        FOV_LOCKED
+        FOV_LOCKED,
+        TARGET_LOCKED
     }
 
     public AAgent LockedTarget;

@@ -88,7 +88,7 @@ public class BuffComp_BurnFire : BuffComponent
             if (1 <= DeltaTime)
             {
                 DeltaTime -= 1;
-                Instigator.TakeDamage((int)(DPS * BFactor), instig);
+                Instigator.TakeDamage((int)(DPS * BFactor), instig, Vector3.zero, Vector3.zero);
             }
         }
     }

@@ -1,0 +1,59 @@
+// FactoryObjects' prefabs by ObjectID: the buffs (BuffsComponent 10 slowed, 11 shock, 13 burn, 14 anti-damage,
+// 15 invincible, 16 flying shoes) and the companions of research GET_SHIELD (90) and GET_SHURIKEN (91).
+using UnityEngine;
+using static PrefabKit;
+
+public static class ObjectPrefabs {
+    public static FactoryObjects.TObjectElem[] All() {
+        return new[] {
+            Elem(10, Buff<BuffComp_Slowed>("Buff_Slowed", 10, "psBurn")),
+            Elem(11, Buff<BuffComp_Shock>("Buff_Shock", 11, "psShock")),
+            Elem(13, Buff<BuffComp_BurnFire>("Buff_BurnFire", 13, "psBurn")),
+            Elem(14, AntiDamage()),
+            Elem(15, Buff<BuffComp_Invincible>("Buff_Invincible", 15, "psShield")),
+            Elem(16, Buff<BuffComp_FlyingShoes>("Buff_FlyingShoes", 16, "goTrail")),
+            Elem(90, Shield()),
+            Elem(91, Shuriken()),
+        };
+    }
+
+    static FactoryObjects.TObjectElem Elem(int id, GameObject prefab) {
+        return new FactoryObjects.TObjectElem { ObjectID = id, ObjectClass = prefab };
+    }
+
+    // a buff with its effect child (hidden until the buff attaches)
+    static GameObject Buff<T>(string name, int id, string effectField) where T : BuffComponent {
+        GameObject go = Root(name);
+        T buff = go.AddComponent<T>();
+        Set(buff, "buffID", id);
+        Set(buff, effectField, Inactive(Child(go.transform, "Effect")));
+        return go;
+    }
+
+    static GameObject AntiDamage() {
+        GameObject go = Root("Buff_AntiDamage");
+        var buff = go.AddComponent<BuffComp_AntiDamage>();
+        Set(buff, "buffID", 14);
+        GameObject over = Inactive(Child(go.transform, "Over"));
+        over.AddComponent<TweenScale>().enabled = false;
+        Set(buff, "overBuff", over.AddComponent<SpriteRenderer>());
+        return go;
+    }
+
+    // orbits its owner and flies onto enemy bullets near it, which end on it
+    static GameObject Shield() {
+        GameObject go = Root("Twin_Shield");
+        var twin = go.AddComponent<ATwining_EyeG>();
+        twin.IsProjectileTarget = true;
+        twin.bCanBeDamaged = false;
+        Set(twin, "TRACE_BULLET", (LayerMask)Layers.TraceProjectile);
+        Sphere(go, 0.3f, true);
+        return go;
+    }
+
+    static GameObject Shuriken() {
+        GameObject go = Root("Twin_Shuriken");
+        go.AddComponent<ATwining_EvilEye>();
+        return go;
+    }
+}

@@ -1,0 +1,113 @@
+// The ground of a map: floor, walls and obstacles (AObstacle on the wall layer), the navigation grid over them,
+// spawn points, way points, the pickup tiles between them, and the orthographic camera above.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityStandardAssets.ImageEffects;
+using static SceneKit;
+
+public static class ArenaWorld {
+    public const int FieldSize = 32;                         // NavigationBuilder cells, centred on the origin
+    const float Half = FieldSize / 2f;
+
+    // obstacles inside the walls: centre x, z and size x, z
+    static readonly float[,] Blocks = {
+        { -8f, -8f, 4f, 2f }, { 8f, 8f, 4f, 2f }, { -8f, 8f, 2f, 4f }, { 8f, -8f, 2f, 4f },
+        { 0f, 6f, 6f, 1f }, { 0f, -6f, 6f, 1f },
+    };
+
+    static readonly Vector2[] WayPoints = {
+        new Vector2(-11f, -11f), new Vector2(0f, -10f), new Vector2(11f, -11f), new Vector2(-10f, 0f),
+        new Vector2(10f, 0f), new Vector2(-11f, 11f), new Vector2(0f, 10f), new Vector2(11f, 11f), new Vector2(0f, 0f),
+    };
+
+    public static readonly List<Rect2> Obstacles = new List<Rect2>();
+
+    public struct Rect2 {
+        public float X, Z, SizeX, SizeZ;
+
+        public bool Contains(float x, float z, float margin) {
+            return Mathf.Abs(x - X) <= SizeX / 2f + margin && Mathf.Abs(z - Z) <= SizeZ / 2f + margin;
+        }
+    }
+
+    public static void BuildGround() {
+        Obstacles.Clear();
+        GameObject floor = Make("Floor");
+        floor.layer = Layers.Floor;
+        floor.transform.position = new Vector3(-0.5f, -0.5f, -0.5f);
+        floor.AddComponent<BoxCollider>().size = new Vector3(FieldSize + 2f, 1f, FieldSize + 2f);
+
+        Transform walls = Make("Walls").transform;
+        float edge = Half + 0.5f;
+        Wall(walls, "WallWest", -edge, -0.5f, 1f, FieldSize + 3f);
+        Wall(walls, "WallEast", edge - 1f, -0.5f, 1f, FieldSize + 3f);
+        Wall(walls, "WallSouth", -0.5f, -edge, FieldSize + 3f, 1f);
+        Wall(walls, "WallNorth", -0.5f, edge - 1f, FieldSize + 3f, 1f);
+        for (int i = 0; i < Blocks.GetLength(0); i++) {
+            Wall(walls, "Block" + i, Blocks[i, 0], Blocks[i, 1], Blocks[i, 2], Blocks[i, 3]);
+        }
+
+        var nav = Make<NavigationBuilder>("NavigationBuilder");
+        Set(nav, "fieldWidth", FieldSize);
+        Set(nav, "fieldHeight", FieldSize);
+        Set(nav, "WallLayers", (LayerMask)Layers.TraceWall);
+    }
+
+    static void Wall(Transform parent, string name, float x, float z, float sizeX, float sizeZ) {
+        var wall = Make<AObstacle>(name, parent);
+        wall.gameObject.layer = Layers.Wall;
+        wall.transform.position = new Vector3(x, 0.5f, z);
+        wall.bCanBeDamaged = false;
+        wall.IsWorldGeometry = true;
+        wall.IsProjectileTarget = true;
+        wall.gameObject.AddComponent<BoxCollider>().size = new Vector3(sizeX, 3f, sizeZ);   // y -1 to 2: across the traces at y 0
+        Obstacles.Add(new Rect2 { X = x, Z = z, SizeX = sizeX, SizeZ = sizeZ });
+    }
+
+    public static SpawnPoint Spawn(Transform parent, float x, float z, int teamID = 0, bool primary = true) {
+        var sp = Make<SpawnPoint>("SpawnPoint", parent);
+        sp.transform.position = new Vector3(x, 0f, z);
+        Set(sp, "isPrimary", primary);
+        Set(sp, "teamID", teamID);
+        Set(sp, "Radius", 1f);
+        return sp;
+    }
+
+    public static void BuildWayPoints() {
+        Transform parent = Make("WayPoints").transform;
+        foreach (Vector2 p in WayPoints) {
+            Make<WayPoint>("WayPoint", parent).transform.position = new Vector3(p.x, 0f, p.y);
+        }
+    }
+
+    // Pickup tiles every 4 units, off the obstacles and away from the spawn points.
+    public static List<Vector2> PickupTiles(IList<SpawnPoint> spawns) {
+        var tiles = new List<Vector2>();
+        for (float x = -14f; x <= 14f; x += 4f) {
+            for (float z = -14f; z <= 14f; z += 4f) {
+                bool free = true;
+                foreach (Rect2 r in Obstacles) {
+                    free &= !r.Contains(x, z, 1f);
+                }
+                foreach (SpawnPoint sp in spawns) {
+                    free &= (new Vector3(x, 0f, z) - sp.transform.position).magnitude > 2.5f;
+                }
+                if (free) {
+                    tiles.Add(new Vector2(x, z));
+                }
+            }
+        }
+        return tiles;
+    }
+
+    public static Camera BuildCamera(Vector3 lookAt) {
+        Camera cam = MakeCamera();
+        cam.orthographic = true;
+        cam.orthographicSize = 6f;
+        cam.transform.position = new Vector3(lookAt.x, 20f, lookAt.z);
+        cam.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+        cam.gameObject.AddComponent<SmoothFollow2D>();
+        cam.gameObject.AddComponent<Grayscale>().enabled = false;
+        return cam;
+    }
+}

@@ -1,0 +1,22 @@
+//! Pool of small bookkeeping items (pending shots, explosion lists).
+//! New() always hands out an item in its initial state: the callers adjust fields relative to their initial
+//! values (`RealDmgFactor -= ...`), so a recycled item must not carry old values. The items are tiny, so Store
+//! only lets the item go.
+public class ObjectPool<T> where T : class, new()
+{
+    public enum PoolGrowPolicy
+    {
+        E_CanGrow_DoubleCapacity,
+    }
+
+    public ObjectPool(int initialCapacity) { }
+
+    public ObjectPool(PoolGrowPolicy growPolicy) { }
+
+    public T New()
+    {
+        return new T();
+    }
+
+    public void Store(T item) { }
+}

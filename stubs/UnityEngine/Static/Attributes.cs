@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine (Unity engine core): inspector attributes the scripts use.
+using System;
+
+namespace UnityEngine {
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class SerializeField : Attribute { }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class HideInInspector : Attribute { }
+}

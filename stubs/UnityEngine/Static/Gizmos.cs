@@ -1,0 +1,8 @@
+// Stand-in for UnityEngine (Unity engine core): Gizmos (editor drawing; does nothing here).
+namespace UnityEngine {
+    public static class Gizmos {
+        public static Color color { get; set; }
+
+        public static void DrawWireCube(Vector3 center, Vector3 size) { }
+    }
+}

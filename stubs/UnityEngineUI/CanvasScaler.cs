@@ -1,0 +1,13 @@
+// Stand-in for UnityEngine.UI (Unity UI): CanvasScaler (reference resolution only).
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI {
+    public class CanvasScaler : UIBehaviour {
+        [SerializeField] private Vector2 m_ReferenceResolution = new Vector2(800, 600);
+
+        public Vector2 referenceResolution {
+            get { return m_ReferenceResolution; }
+            set { m_ReferenceResolution = value; }
+        }
+    }
+}

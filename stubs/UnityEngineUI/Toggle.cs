@@ -1,0 +1,28 @@
+// Stand-in for UnityEngine.UI (Unity UI): Toggle. Setting isOn to a new value raises onValueChanged.
+using System;
+using UnityEngine.Events;
+
+namespace UnityEngine.UI {
+    public class Toggle : Selectable {
+        [Serializable]
+        public class ToggleEvent : UnityEvent<bool> {
+        }
+
+        [SerializeField] private bool m_IsOn;
+        [SerializeField] private ToggleEvent m_OnValueChanged = new ToggleEvent();
+
+        public ToggleEvent onValueChanged {
+            get { return m_OnValueChanged; }
+            set { m_OnValueChanged = value; }
+        }
+
+        public bool isOn {
+            get { return m_IsOn; }
+            set {
+                if (m_IsOn == value) return;
+                m_IsOn = value;
+                onValueChanged.Invoke(m_IsOn);
+            }
+        }
+    }
+}
