@@ -2,7 +2,6 @@
 using UnityEngine;
 
 public static class GamePrefabs {
-    static bool built;
     static GameObject soldier, playerController, robotController, expBean, health, gem;
     static GameObject[] weapons;
     static ProjectilePrefabs projectiles;
@@ -20,10 +19,9 @@ public static class GamePrefabs {
     public static FactoryObjects.TObjectElem[] Objects { get { Build(); return objects; } }
 
     static void Build() {
-        if (built) {
+        if (null != soldier) {
             return;
         }
-        built = true;
         projectiles = new ProjectilePrefabs();
         soldier = PawnPrefabs.Soldier(projectiles.DeathEffect);
         playerController = ControllerPrefabs.Player();

@@ -62,12 +62,12 @@ public static class PawnPrefabs {
         go.AddComponent<Slider>();
         HUDHealthBar bar = go.AddComponent<HUDHealthBar>();
         Set(bar, "TeamName", Child<Text>(go.transform, "TeamName", 0f, 0.4f, 0f));
-        Set(bar, "BackwardBG", Child<Image>(go.transform, "BackwardBG"));
-        Set(bar, "ForwardBG", Child<Image>(go.transform, "ForwardBG"));
+        Set(bar, "BackwardBG", SceneKit.Quiet(Child<Image>(go.transform, "BackwardBG")));
+        Set(bar, "ForwardBG", SceneKit.Quiet(Child<Image>(go.transform, "ForwardBG")));
         GameObject fillArea = Child(go.transform, "FillArea");
         Set(bar, "FillAreaBG", fillArea);
         GameObject fill = Child(fillArea.transform, "Fill");
-        fill.AddComponent<Image>();
+        SceneKit.Quiet(fill.AddComponent<Image>());
         fill.AddComponent<TweenAlpha>().style = UITweener.Style.PingPong;
         // one border a 100 health (the index is ceil(MaxHealth / 100)); the art is absent
         Set(bar, "BorderBGS", new Sprite[64]);
@@ -98,7 +98,7 @@ public static class PawnPrefabs {
     static void AmmoSlots(HUDMagClip_Base clip, Color active) {
         Transform slots = Child(clip.transform, "Ammos").transform;
         GameObject template = Inactive(Child(clip.transform, "AmmoTemplate"));
-        template.AddComponent<Image>();
+        SceneKit.Quiet(template.AddComponent<Image>());
         Set(clip, "AmmoTemplate", template);
         Set(clip, "AmmoParent", slots);
         Set(clip, "ActiveColor", active);

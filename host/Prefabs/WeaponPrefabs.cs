@@ -31,8 +31,11 @@ public static class WeaponPrefabs {
         return weapon;
     }
 
-    static T Fire<T>(Weapon weapon, float range, float interval, float damage, float momentum) where T : WeaponFireComponent {
+    // hitType: the weapon's first bullet (EWEAPON_BULLET), as the HIT_TYPE attribute the research changes
+    static T Fire<T>(Weapon weapon, EWEAPON_BULLET hitType, float range, float interval, float damage, float momentum)
+            where T : WeaponFireComponent {
         T fire = weapon.gameObject.AddComponent<T>();
+        fire.HitType = (int)hitType;
         fire.MaxFireRange = range;
         fire.MinFireRange = 0f;
         fire.MaxFireInterval = interval;
@@ -73,7 +76,7 @@ public static class WeaponPrefabs {
     // fists (muzzles 0, 1 the two hands), then the groups of knife (2..9), golden staff (10..13) and light saber (14..21)
     static GameObject Gloves(ProjectilePrefabs proj) {
         Weapon weapon = NewWeapon("Weapon_Gloves", "gloves");
-        var fire = Fire<WeaponFire_Melee>(weapon, 1.6f, 0.5f, 60f, 6f);
+        var fire = Fire<WeaponFire_Melee>(weapon, EWEAPON_BULLET.FIST, 1.6f, 0.5f, 60f, 6f);
         Set(fire, "FX_ImpactHited", proj.HitEffect);
         Set(fire, "FX_ImpactCrit", proj.HitEffect);
         Ammo(weapon, 1, 0f);
@@ -108,7 +111,7 @@ public static class WeaponPrefabs {
     // aimed with the stick, thrown on release; a bomb arcs to its landing point and blows up
     static GameObject Throw(ProjectilePrefabs proj) {
         Weapon weapon = NewWeapon("Weapon_Throw", "throw");
-        var fire = Fire<WeaponFire_Thrower>(weapon, 6f, 0.8f, 80f, 8f);
+        var fire = Fire<WeaponFire_Thrower>(weapon, EWEAPON_BULLET.BOMB, 6f, 0.8f, 80f, 8f);
         fire.NeedChargedTime = true;
         Ammo(weapon, 3, 1.5f);
         TProjectileData data = Data(EWEAPON_BULLET.BOMB, proj.Bomb, 9f, 6f);
@@ -132,7 +135,7 @@ public static class WeaponPrefabs {
     // fires while the button is held, a magazine at a time, refilled over time
     static GameObject Guns(ProjectilePrefabs proj) {
         Weapon weapon = NewWeapon("Weapon_Guns", "guns");
-        var fire = Fire<WeaponFire_Firearms>(weapon, 8f, 0.25f, 30f, 3f);
+        var fire = Fire<WeaponFire_Firearms>(weapon, EWEAPON_BULLET.BULLET, 8f, 0.25f, 30f, 3f);
         fire.PelletOffset = new List<Vector3>();
         Ammo(weapon, 6, 1.2f);
         weapon.gameObject.AddComponent<WeaponPC_Bullet>().BulletData = Data(EWEAPON_BULLET.BULLET, proj.Bullet, 18f, 8f);
@@ -144,7 +147,7 @@ public static class WeaponPrefabs {
     // drawn with the stick: the longer the pull (up to the fire interval) the farther and harder the arrow
     static GameObject Bows(ProjectilePrefabs proj) {
         Weapon weapon = NewWeapon("Weapon_Bows", "bows");
-        var fire = Fire<WeaponFire_Bows>(weapon, 9f, 0.6f, 70f, 5f);
+        var fire = Fire<WeaponFire_Bows>(weapon, EWEAPON_BULLET.ARROW, 9f, 0.6f, 70f, 5f);
         fire.NeedChargedTime = true;
         Ammo(weapon, 1, 0f);
         weapon.gameObject.AddComponent<WeaponRE_PullBow>();
@@ -158,10 +161,13 @@ public static class WeaponPrefabs {
     // aimed with the stick, a fireball on release (flames while held with anti-gravity)
     static GameObject Staff(ProjectilePrefabs proj) {
         Weapon weapon = NewWeapon("Weapon_Staff", "staffs");
-        var fire = Fire<WeaponFire_Staff>(weapon, 7f, 0.5f, 60f, 4f);
+        var fire = Fire<WeaponFire_Staff>(weapon, EWEAPON_BULLET.FIREBALL, 7f, 0.5f, 60f, 4f);
         Set(fire, "StaffBody", Child(weapon.transform, "StaffBody").transform);
         Ammo(weapon, 3, 1.2f);
-        weapon.gameObject.AddComponent<WeaponPC_Bullet>().BulletData = Data(EWEAPON_BULLET.FIREBALL, proj.Fireball, 10f, 7f);
+        TProjectileData data = Data(EWEAPON_BULLET.FIREBALL, proj.Fireball, 10f, 7f);
+        data.bShouldExplode_NotSelf = true;      // its flames spare the caster and the team
+        data.bShouldExplode_NotTeamed = true;
+        weapon.gameObject.AddComponent<WeaponPC_Bullet>().BulletData = data;
         var mc = weapon.gameObject.AddComponent<WeaponMC_Staff>();
         Set(mc, "BaseColor", Color.white);
         Set(mc, "FX_FlameTiny", proj.FlameTiny);

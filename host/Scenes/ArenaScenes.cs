@@ -1,6 +1,6 @@
-// Arena and tutorial scenes: not built yet (a later helper fills this in).
+// Arena and tutorial scenes (host/Scenes/Arena), and the sandbox scenes of the scene components (host/Scenes/Components).
 public static class ArenaScenes {
     public static bool TryBuild(string sceneName) {
-        return false;
+        return ArenaSceneBuilder.TryBuild(sceneName) || ComponentScenes.TryBuild(sceneName);
     }
 }

@@ -14,7 +14,6 @@ public static class ArenaHud {
         hud.UILayer = go;
 
         var gem = Make<HUDInfoGem>("InfoGem", root);
-        Set(gem, "infoKilled", Make<Text>("Killed", gem.transform));
         Set(gem, "infoGems", Make<Text>("Gems", gem.transform));
         hud.hudMoneyInfo = gem;
 
@@ -88,6 +87,10 @@ public static class ArenaHud {
         for (int i = 0; i < elems.Length; i++) {
             elems[i] = RankRow("Rank" + (i + 1), board.transform);
             elems[i].GO.SetActive(false);
+        }
+        if (teamGems) {
+            elems[0].name.text = "Red";
+            elems[1].name.text = "Blue";
         }
         Set(board, "rankElems", elems);
         Set(board, "rankSelf", RankRow("RankSelf", board.transform));

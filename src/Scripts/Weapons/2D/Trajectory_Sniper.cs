@@ -82,7 +82,7 @@ namespace Weapons
         public void PlayStop(bool resetEnable = true)
         {
             needLerp = false;
-            snipeLine.enabled = false;
+            snipeLine.enabled = snipeLine.enabled && !resetEnable;
         }
 
         public void FixedUpdate()

@@ -94,6 +94,7 @@ public abstract class ATwining : AActor
 
     public static Vector3 GetTwinPos(int index, int maxTwins)
     {
+        buildRotPath();
         int Count = PATH_LENGTH;
         int Offset = Count / maxTwins * index;
 
