@@ -26,11 +26,14 @@ public class HostSession {
   key <1|2|3|5>            press a cheat key (1 invincible, 2 +1 level, 3 +5 levels, 5 +2000 score)
   frames <n>               run n frames (0.02 s each)
   wait <seconds>           run the loop for some seconds
+  robots                   list the robots: difficulty, level, weapon, place, goal and target
   show                     print the screen
   help                     this list
   quit                     leave (end of input too)";
 
     readonly List<string> notes = new List<string>();
+    // Every exception the screens reported since the session began (tests).
+    public readonly List<Exception> Errors = new List<Exception>();
 
     public HostSession(string playerPrefsPath = null) {
         Engine.SceneLoader = SceneKit.Load;
@@ -115,6 +118,9 @@ public class HostSession {
             return DoFire(args);
         case "key":
             return DoKey(args);
+        case "robots":
+            notes.AddRange(ArenaWorld.RobotLines());
+            return null;
         case "frames": {
             int n;
             if (2 > args.Length || !int.TryParse(args[1], out n) || 0 > n) {
@@ -361,6 +367,7 @@ public class HostSession {
             }
         }
         Debug.Logged.Clear();
+        Errors.AddRange(Engine.Exceptions);
         Engine.Exceptions.Clear();
         return sb.ToString().TrimEnd('\n');
     }

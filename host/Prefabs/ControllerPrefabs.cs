@@ -17,9 +17,10 @@ public static class ControllerPrefabs {
         T ctrl = go.AddComponent<T>();
         Set(ctrl, "isLocalControl", isLocal);
 
-        // TimerRegulator rates (updates a second); Robot_Parameter adds the robot's AI type on top
+        // TimerRegulator rates (updates a second); Robot_Parameter adds the robot's AI type on top. Thinking runs the
+        // goals, whose walk edges end within 0.1 of the point or 0.1 s late: at 3 units a second that takes 15+ a second.
         var param = go.AddComponent<Robot_Parameter>();
-        param.Think = new Robot_Parameter.TTimeElem { TimeR = 4 };
+        param.Think = new Robot_Parameter.TTimeElem { TimeR = 15 };
         param.Vision = new Robot_Parameter.TTimeElem { TimeR = 5 };
         param.Arbitration = new Robot_Parameter.TTimeElem { TimeR = 2 };
 

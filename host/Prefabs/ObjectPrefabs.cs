@@ -40,20 +40,24 @@ public static class ObjectPrefabs {
         return go;
     }
 
-    // orbits its owner and flies onto enemy bullets near it, which end on it
+    // Companions orbit just outside the soldier's body (radius 0.5): RotRadius scales the 0.4 path.
+    const float OrbitScale = 2.5f;
+
+    // orbits its owner and flies onto enemy bullets near it, which end on it (its trigger at the muzzles' height)
     static GameObject Shield() {
         GameObject go = Root("Twin_Shield");
         var twin = go.AddComponent<ATwining_EyeG>();
         twin.IsProjectileTarget = true;
         twin.bCanBeDamaged = false;
         Set(twin, "TRACE_BULLET", (LayerMask)Layers.TraceProjectile);
-        Sphere(go, 0.3f, true);
+        Set(twin, "RotRadius", OrbitScale);
+        Sphere(go, 0.3f, true, 0.5f);
         return go;
     }
 
     static GameObject Shuriken() {
         GameObject go = Root("Twin_Shuriken");
-        go.AddComponent<ATwining_EvilEye>();
+        Set(go.AddComponent<ATwining_EvilEye>(), "RotRadius", OrbitScale);
         return go;
     }
 }

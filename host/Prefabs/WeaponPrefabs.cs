@@ -158,13 +158,16 @@ public static class WeaponPrefabs {
         return weapon.gameObject;
     }
 
-    // aimed with the stick, a fireball on release (flames while held with anti-gravity)
+    // aimed with the stick, a fireball that bursts into flames on release (flames while held with anti-gravity)
     static GameObject Staff(ProjectilePrefabs proj) {
         Weapon weapon = NewWeapon("Weapon_Staff", "staffs");
         var fire = Fire<WeaponFire_Staff>(weapon, EWEAPON_BULLET.FIREBALL, 7f, 0.5f, 60f, 4f);
         Set(fire, "StaffBody", Child(weapon.transform, "StaffBody").transform);
         Ammo(weapon, 3, 1.2f);
         TProjectileData data = Data(EWEAPON_BULLET.FIREBALL, proj.Fireball, 10f, 7f);
+        data.bShouldExplode = true;               // the fireball bursts into flames (WeaponMC_Staff keeps ExplodeClass)
+        data.ExplodeClass = proj.FlameTiny;
+        data.ExplodeRadius = 1f;
         data.bShouldExplode_NotSelf = true;      // its flames spare the caster and the team
         data.bShouldExplode_NotTeamed = true;
         weapon.gameObject.AddComponent<WeaponPC_Bullet>().BulletData = data;

@@ -2,20 +2,21 @@ using System.Collections.Generic;
 using UnityEngine;
 
 //! A* over NavigationBuilder's grid (8 ways, no corner cutting); the path is shortened
-//! to the corners seen from each other and ends at the exact destination.
+//! to the corners seen from each other, begins where the walker stands and ends at the exact destination.
 public class NavigationManager : Singleton<NavigationManager>
 {
     protected static readonly int[] DirX = { 1, -1, 0, 0, 1, 1, -1, -1 };
     protected static readonly int[] DirY = { 0, 0, 1, -1, 1, -1, 1, -1 };
     protected const float DIAGONAL = 1.4142136f;
 
-    // world points without the start, or null when unreachable
+    // world points from the start (or the free cell next to it) to the destination, or null when unreachable;
+    // AIGoal_Explore takes a path of one point as no way
     public List<Vector3> FindBestPath(Vector3 from, Vector3 to)
     {
         NavigationBuilder aBuilder = MonoSingleton<NavigationBuilder>.Instance;
         if (null == aBuilder || null == aBuilder.CollideGrid)
         {
-            return new List<Vector3> { to };
+            return new List<Vector3> { from, to };
         }
 
         int sx, sy, gx, gy;
@@ -73,6 +74,10 @@ public class NavigationManager : Singleton<NavigationManager>
             path.Add(points[farthest]);
             anchor = points[farthest];
             index = farthest + 1;
+        }
+        if (startEmpty)
+        {
+            path.Insert(0, from);
         }
         return path;
     }

@@ -7,6 +7,8 @@ using static SceneKit;
 
 public static class ArenaSceneBuilder {
     public static readonly string[] TutorialScenes = { "NewGuide", "GameMode_NewGuide" };
+    // the contest's second map (DataArena_Tbl): the gem race without teams; its first map is teamed 3v3
+    public const string SoloContend = "Arena_Contend_Solo";
 
     public static bool TryBuild(string sceneName) {
         if (System.Array.IndexOf(TutorialScenes, sceneName) >= 0) {
@@ -19,7 +21,7 @@ public static class ArenaSceneBuilder {
         }
         switch (arena.Name) {
         case "ARENA_FREEALL": BuildArena<GameMode_FreeAll>(arena, GameMode.EG_MODE.ARENA, 8, false); return true;
-        case "ARENA_CONTEND": BuildArena<GameMode_Contend>(arena, GameMode.EG_MODE.CONTEND, 6, true); return true;
+        case "ARENA_CONTEND": BuildArena<GameMode_Contend>(arena, GameMode.EG_MODE.CONTEND, 6, SoloContend != sceneName.Trim()); return true;
         case "ARENA_SURVIVAL": BuildArena<GameMode_Survival>(arena, GameMode.EG_MODE.SURVIVAL, 8, false); return true;
         }
         return false;
@@ -142,14 +144,21 @@ public static class ArenaSceneBuilder {
         return go.AddComponent<T>();
     }
 
-    // gem maps also lay gems on the tiles (the only gems besides those dropped by the dead)
+    // Gem maps also lay gems (the only gems besides those dropped by the dead). Laid gems are not refilled
+    // (DroppedsBuilder refills types 0 and 1), so these maps hold GemMapUnits pickups on tiles of the whole
+    // grid (DroppedsBuilder.RebuildGrid, as the editor fills AllSpawnTiles): 36 gems, enough for 100.
+    public const int GemMapUnits = 60;
+
     static void BuildDrops(List<Vector2> tiles, bool playOnStart, bool gems) {
         var drops = Make<DroppedsBuilder>("DroppedsBuilder");
         Set(drops, "PlayOnStart", playOnStart);
         Set(drops, "RespawnTime", 5f);
         Set(drops, "RespawnCount", 5);
-        Set(drops, "TotalSpawnedUnits", -1);
+        Set(drops, "TotalSpawnedUnits", gems ? GemMapUnits : -1);
         Set(drops, "AllSpawnTiles", tiles);
+        if (gems) {
+            drops.RebuildGrid();
+        }
         var elems = new List<DroppedsBuilder.TDroppedElem> {
             new DroppedsBuilder.TDroppedElem { PrefabObj = GamePrefabs.ExpBean, TotalChances = gems ? 0.3f : 0.4f },
             new DroppedsBuilder.TDroppedElem { PrefabObj = GamePrefabs.Health, TotalChances = 0.1f },

@@ -1,6 +1,7 @@
 // The ground of a map: floor, walls and obstacles (AObstacle on the wall layer), the navigation grid over them,
 // spawn points, way points, the pickup tiles between them, and the orthographic camera above.
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityStandardAssets.ImageEffects;
 using static SceneKit;
@@ -109,5 +110,28 @@ public static class ArenaWorld {
         cam.gameObject.AddComponent<SmoothFollow2D>();
         cam.gameObject.AddComponent<Grayscale>().enabled = false;
         return cam;
+    }
+
+    static readonly string[] GoalNames = { "idle", "fighting", "exploring", "wandering", "picking up" };
+
+    // The host's `robots` command: a line a robot in play with its difficulty, level, weapon, place, goal and target.
+    public static List<string> RobotLines() {
+        var lines = new List<string>();
+        foreach (AIRobot robot in Object.FindObjectsOfType<AIRobot>()) {
+            AAgent pawn = robot.Pawn;
+            if (null == pawn || null == robot.ThinkerPtr) {
+                continue;
+            }
+            int goal = GoalNames.Length - 1;
+            while (0 < goal && robot.ThinkerPtr.IsNotPresent(goal)) {
+                goal--;
+            }
+            AAgent target = robot.AnalyzerPtr.LockedTarget;
+            lines.Add(string.Format(CultureInfo.InvariantCulture, "robot {0} {1} Lv{2} {3} at ({4:0.0}, {5:0.0}) {6}{7}",
+                robot.PlayerName, robot.AIType, robot.CurrentLevel, null == pawn.CurrWeapon ? "-" : pawn.CurrWeapon.WeaponClass,
+                pawn.Location.x, pawn.Location.z, GoalNames[goal],
+                null == target || null == target.Controller ? string.Empty : ", target " + target.Controller.PlayerName));
+        }
+        return lines;
     }
 }

@@ -83,7 +83,8 @@ public static class ProjectileHelper
         DOHurtArea(BaseData, DmgCauser, OwnerID, TeamID, HitLocation, BaseData.ExplodeRadius);
     }
 
-    // damages every actor within fRadius once: HitDamage * ExplodeFactor + ExplodeAddDamage, pushed outwards
+    // damages every actor within fRadius once: HitDamage * ExplodeFactor + ExplodeAddDamage, pushed outwards;
+    // NotSelf spares the owner, NotTeamed the owner's mates (a plain bomb hurts its thrower, not the team)
     public static void DOHurtArea(TProjectileData BaseData, AActor DmgCauser, int OwnerID, int TeamID, Vector3 HitLocation, float fRadius)
     {
         if (0.0f >= fRadius)
@@ -101,7 +102,7 @@ public static class ProjectileHelper
                 continue;
             if (BaseData.bShouldExplode_NotSelf && -1 != OwnerID && hit.ActorID == OwnerID)
                 continue;
-            if (BaseData.bShouldExplode_NotTeamed && hit.IsSameTeam(TeamID))
+            if (BaseData.bShouldExplode_NotTeamed && hit.ActorID != OwnerID && hit.IsSameTeam(TeamID))
                 continue;
 
             Hurted.Add(hit);

@@ -306,6 +306,8 @@ public class ASoldier : AAgent
         }
     }
 
+    protected static bool isReflecting = false;    // a reflected share is not reflected back
+
     protected override void notifyTakeDamage(AActor dmgCauser, int dmgAmount, int dmgType, Vector3 hitLoc, Vector3 hitMomentum)
     {
         base.notifyTakeDamage(dmgCauser, dmgAmount, dmgType, hitLoc, hitMomentum);
@@ -317,11 +319,13 @@ public class ASoldier : AAgent
             {
                 float fAntiPercent = ReasearchComp.AntiDamage * 0.2f;
                 float fAntiDamage = dmgAmount * fAntiPercent;
-                if (0 < fAntiDamage)
+                if (0 < fAntiDamage && !isReflecting)
                 {
                     Vector3 reflectHit = dmgCauser.Location;
                     dmgCauser.GetHitPoint(ref reflectHit);
+                    isReflecting = true;
                     dmgCauser.TakeDamage(Mathf.CeilToInt(fAntiDamage), this, reflectHit, Vector3.zero);
+                    isReflecting = false;
                 }
             }
         }

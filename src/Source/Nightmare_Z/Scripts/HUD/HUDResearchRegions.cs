@@ -182,7 +182,7 @@ public class HUDResearchRegions : MonoEnhance
         if(ReverseCount == 3)
         {
             ReverseCount = 0;
-            UpgradeCount--;
+            UpgradeCount = Mathf.Max(0, UpgradeCount - 1);
 
             StartCoroutine(doDelayAction(0.4f, () =>{
                 setShowOrNO(0 < UpgradeCount);

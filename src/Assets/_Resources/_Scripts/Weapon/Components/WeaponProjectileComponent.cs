@@ -33,7 +33,8 @@ public abstract class WeaponProjectileComponent : WeaponComponent
 		return (1.0f + ProjData.ZoomScale) * realFactor;
 	}
 
-	// fill the hit values of ProjData from the fire component and the instigator
+	// fill the hit values of ProjData from the fire component and the instigator; the fire factor (the bow's charge)
+	// scales the push and the damage
 	public void ProcessFireData(float realFireFactor, float realDmgFactor)
 	{
 		WeaponFireComponent FireComp = OwnerWeapon.FireComp;
@@ -45,7 +46,7 @@ public abstract class WeaponProjectileComponent : WeaponComponent
 		ProjData.HitMomentum = HasMomentum ? FireComp.HitMomentum * realFireFactor : 0.0f;
 
 		bool hasCrit = false;
-		float damage = FireComp.HitDamage * realDmgFactor;
+		float damage = FireComp.HitDamage * realFireFactor * realDmgFactor;
 		if (null != Instigator) {
 			damage += Instigator.CalcAdditionalDamage(damage, ProjData.HitType, ref hasCrit);
 		}

@@ -268,6 +268,7 @@ public class WeaponFire_Thrower : WeaponFireComponent
             {
                 doFire_TraceMissiles(3, 1.0f);
                 doFire_TraceMissiles(4, 1.0f);
+                OwnerWeapon.ConsumeAmmo(consumeAmmo);
             }
             return;
         }
@@ -396,7 +397,7 @@ public class WeaponFire_Thrower : WeaponFireComponent
 
             //  响应投射物开火逻辑（追踪、引信、速率、伤害）
             ProjectileComp.ProcessProjectileFire(muzzleID, NewProj,
-                Aim_s.SafeNormal2D(), traceDist, realFireFactor, realDmgFactor, mslScale);
+                Aim_s.SafeNormal2D(), traceDist, realFireFactor, dmgFactor, mslScale);
 
             if (null != NewProj.MoveComp && NewProj.BaseData.bShouldApplyGravity)
             {

@@ -1,0 +1,308 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// Robot AI (issue 8) in the free-for-all arena: the match's robots and player are frozen off the map (the robots serve
+// as targets), the pickups cleared; each test spawns its robots through the game mode (one team), which ticks them.
+public class RobotTests {
+    const int Aggression = 1, Explore = 2, Wander = 3, Pickup = 4;
+    const int Guns = 2;
+    static GameMode_Arena mode;
+    static List<AIRobot> idle;
+
+    static HostSession Arena() {
+        var game = Play.Session();
+        game.Start("Arena_FreeAll");
+        mode = game.Find<GameMode_Arena>();
+        idle = Object.FindObjectsOfType<AIRobot>().Where(r => r.IsAILow).ToList();
+        foreach (var r in Object.FindObjectsOfType<AIRobot>()) {
+            r.AIEnable = false;
+        }
+        foreach (AAgent pawn in PawnManager.Instance.AllLists) {
+            pawn.StopMovement();
+            Put(pawn, -60f, -60f);
+        }
+        Object.FindObjectOfType<DroppedsBuilder>().CancelInvoke();
+        foreach (var p in Object.FindObjectsOfType<APickup>()) {
+            p.gameObject.SetActive(false);
+        }
+        game.Execute("wait 3.2"); // the spawn shields wear off
+        return game;
+    }
+
+    // spawned as the game mode spawns a robot (every robot gets the weapon), then put at (x, z) as if spawned there
+    static AIRobot Robot(EAI_TYPE type, int weapon, float x, float z) {
+        SceneKit.Set(mode, "<UsedRndWeapon>k__BackingField", weapon);
+        MethodInfo spawn = typeof(GameMode_Arena).GetMethod("doBots_SpawnAI", BindingFlags.Instance | BindingFlags.NonPublic);
+        var robot = (AIRobot)spawn.Invoke(mode, new object[] { 20, type });
+        Put(robot.Pawn, x, z);
+        robot.InitSpot = At(x, z);
+        return robot;
+    }
+
+    static AAgent Target(float x, float z) {
+        AAgent pawn = idle[0].Pawn;
+        idle.RemoveAt(0);
+        Put(pawn, x, z);
+        return pawn;
+    }
+
+    static void Health(float x, float z) => DroppedsBuilder.Instance.DropHealth(At(x, z));
+    static Vector3 At(float x, float z) => new Vector3(x, 0f, z);
+    static void Put(AAgent pawn, float x, float z) => pawn.transform.position = At(x, z);
+    static float Dist(AAgent a, Vector3 p) => (a.Location - p).Size2D();
+    static bool Doing(AIRobot robot, int goal) => !robot.ThinkerPtr.IsNotPresent(goal);
+    static string Evals(AIRobot robot) => string.Join(" ", robot.ThinkerPtr.EvalList.Select(e => e.GetType().Name.Substring(7)));
+    static void Hurt(AAgent pawn, float rate) => pawn.ChangeHealth(Mathf.RoundToInt(pawn.MaxHealth * rate) - pawn.Health);
+
+    // runs the loop until done (at most `seconds`); whether it got done
+    static bool Until(HostSession game, float seconds, System.Func<bool> done) {
+        for (int i = 0; i < seconds / Time.fixedDeltaTime && !done(); i++) {
+            game.Frames(1);
+        }
+        return done();
+    }
+
+    // counts the thinker's Process calls
+    class Probe : AIGoal_Base {
+        public int Count;
+        public Probe(AIPlayer robot) : base(robot, 7) { }
+        public override E_STATE Process() { Count++; return E_STATE.Active; }
+        public override void Activate() { }
+        public override void Terminate() { }
+    }
+
+    [Fact]
+    public void Thinker_ArbitratesBetweenTheGoalsItsDifficultyGives() {
+        var game = Arena();
+        var hard = Robot(EAI_TYPE.VERY_HARD, Guns, 11f, 11f);
+        var mid = Robot(EAI_TYPE.MIDDILE, Guns, 11f, -11f);
+        var low = Robot(EAI_TYPE.LOW, Guns, -11f, 11f);
+        Assert.Equal("Aggression Explore Pickup", Evals(hard));
+        Assert.Equal("Aggression Wander Pickup", Evals(mid));
+        Assert.Equal("Aggression Wander", Evals(low));
+        Assert.True(Until(game, 1.5f, () => Doing(hard, Explore)));
+        Assert.True(Until(game, 1f, () => Doing(mid, Wander)));
+        Assert.True(Until(game, 1f, () => Doing(low, Wander)));
+
+        Target(low.Pawn.Location.x + 4f, low.Pawn.Location.z); // a soldier in sight: fight (pickups: below)
+        Assert.True(Until(game, 1.5f, () => Doing(low, Aggression)));
+        Play.NoExceptions();
+    }
+
+    [Fact]
+    public void Analyzer_NoticesSoldiersInRangeWallsBlockTheShotAndItLocksTheBest() {
+        var game = Arena();
+        var robot = Robot(EAI_TYPE.LOW, Guns, 0f, 3f);
+        robot.ThinkerPtr.EvalList.Clear(); // a sentry: only looks
+        var hidden = Target(0f, 9f); // 6 away behind the wall at z 6
+        var open = Target(6.5f, 3f);
+        var far = Target(-9f, 3f); // beyond the vision of 8
+        game.Execute("wait 0.5");
+        var seen = robot.AnalyzerPtr.NoticedList;
+        Assert.True(seen[hidden.ActorID].WithinVision && !seen[hidden.ActorID].WithinShootable);
+        Assert.True(seen[open.ActorID].WithinShootable);
+        Assert.False(seen[far.ActorID].WithinVision);
+        Assert.Same(open, robot.AnalyzerPtr.LockedTarget);
+        Assert.Same(open, robot.Pawn.LockedTarget);
+
+        Put(open, 20f, 3f); // gone from sight: remembered where last seen
+        game.Execute("wait 0.5");
+        Assert.False(seen[open.ActorID].WithinVision);
+        Assert.Equal(At(6.5f, 3f), seen[open.ActorID].LastSensedPosition);
+        Assert.Same(hidden, robot.AnalyzerPtr.LockedTarget);
+
+        hidden.TakeDamage(99999, null, hidden.Location, Vector3.zero); // dead: forgotten
+        game.Execute("wait 0.5");
+        Assert.False(seen.ContainsKey(hidden.ActorID));
+        Assert.Null(robot.AnalyzerPtr.LockedTarget);
+        Play.NoExceptions();
+    }
+
+    [Fact]
+    public void Goals_HuntTheTargetThenStrikeAndSidestep() {
+        var game = Arena();
+        var robot = Robot(EAI_TYPE.MIDDILE, 0, -4f, -12f); // gloves: reach 1.6
+        var target = Target(1f, -12f);
+        Vector3 struck = Vector3.zero, toTarget = Vector3.zero;
+        float sidestep = 0f;
+        for (int i = 0; i < 200 && sidestep < 1.2f; i++) {
+            Vector3 targetAt = target.Location;
+            game.Frames(1);
+            if (Vector3.zero == toTarget && target.Health < target.MaxHealth) {
+                struck = robot.Pawn.Location;
+                toTarget = (targetAt - struck).normalized;
+                Assert.InRange(Dist(robot.Pawn, targetAt), 0f, 2.1f);
+            }
+            else if (Vector3.zero != toTarget) {
+                sidestep = Mathf.Abs(Vector3.Cross(toTarget, robot.Pawn.Location - struck).y);
+            }
+        }
+        Assert.True(sidestep >= 1.2f);
+        Play.NoExceptions();
+    }
+
+    [Fact]
+    public void Attack_EveryWeaponFiresAtTheTarget_TheVeryHardGunnerInBursts() {
+        var game = Arena();
+        float[] xs = { -12f, 12f, -12f, 12f, -1.5f, 0f }, zs = { -12f, -12f, 12f, 12f, 0f, -12f };
+        var robots = new AIRobot[6];
+        var targets = new AAgent[6];
+        int[] burst = new int[6], from = new int[6];
+        for (int i = 0; i < 6; i++) {
+            robots[i] = i < 5 ? Robot(EAI_TYPE.MIDDILE, i, xs[i], zs[i]) : Robot(EAI_TYPE.VERY_HARD, Guns, xs[i], zs[i]);
+            targets[i] = Target(xs[i] + (xs[i] > 0f ? -3f : 3f), zs[i]);
+        }
+        bool thrown = false;
+        for (int f = 0; f < 200; f++) {
+            game.Frames(1);
+            thrown |= robots[1].Pawn.IsFiring;
+            for (int i = 0; i < 6; i++) {
+                int ammo = robots[i].Pawn.CurrWeapon.AmmosComp.TotalRemainingAmmoForHUD;
+                from[i] = robots[i].Pawn.IsFiring ? Mathf.Max(from[i], ammo) : 0;
+                burst[i] = Mathf.Max(burst[i], from[i] - ammo);
+            }
+        }
+        Assert.True(thrown); // the bombs may land wide
+        Assert.All(new[] { 0, 2, 3, 4, 5 }, i => Assert.True(targets[i].Health < targets[i].MaxHealth));
+        Assert.True(robots[5].ReasearchComp.HasGatlin); // picked on its way to level 6
+        Assert.True(1 <= burst[Guns] && burst[Guns] <= 2 && 5 <= burst[5], burst[Guns] + " " + burst[5]);
+        Play.NoExceptions();
+    }
+
+    [Fact]
+    public void Explore_VisitsWayPointsAndWander_StaysNearTheSpawn() {
+        var game = Arena();
+        var hard = Robot(EAI_TYPE.VERY_HARD, Guns, 5f, -2f);
+        var low = Robot(EAI_TYPE.LOW, Guns, 0f, 0f); // open all round
+        var wayPoints = Object.FindObjectsOfType<WayPoint>().Select(w => w.transform.position).ToList();
+        var visited = new HashSet<Vector3>();
+        float farthest = 0f;
+        for (int i = 0; i < 1000 && visited.Count < 2; i++) {
+            game.Frames(1);
+            visited.UnionWith(wayPoints.Where(p => Dist(hard.Pawn, p) < 0.8f));
+            farthest = Mathf.Max(farthest, Dist(low.Pawn, low.InitSpot));
+        }
+        Assert.Equal(2, visited.Count);
+        Assert.InRange(farthest, 2f, 7.5f); // Wander_Radius 5, then overshoots
+        Play.NoExceptions();
+    }
+
+    [Fact]
+    public void Pickup_HealthBeatsTheFightOnlyBelowSixTenths() {
+        var game = Arena();
+        var robot = Robot(EAI_TYPE.MIDDILE, Guns, 0f, -12f);
+        var target = Target(4f, -12f);
+        Health(-3f, -12f);
+        Hurt(robot.Pawn, 0.7f); // fight 0.7 > health (1 - 0.7) * 1.5
+        Assert.True(Until(game, 1.5f, () => Doing(robot, Aggression)));
+        Assert.False(Until(game, 1f, () => Doing(robot, Pickup)));
+        Hurt(robot.Pawn, 0.5f); // health 0.75 > fight 0.5
+        Assert.True(Until(game, 1.5f, () => Doing(robot, Pickup)));
+        Assert.True(Until(game, 3f, () => robot.Pawn.HealthRate > 0.5f));
+        Put(target, robot.Pawn.Location.x + 4f, robot.Pawn.Location.z); // the shots pushed it off
+        Assert.True(Until(game, 1.5f, () => Doing(robot, Aggression)));
+        Play.NoExceptions();
+    }
+
+    [Fact]
+    public void Aggression_GoesRoundWallsToTheSensedSpotButLeavesTheHiddenPlayerToVeryHard() {
+        var game = Arena();
+        var north = Robot(EAI_TYPE.MIDDILE, Guns, 0f, 3f);
+        Target(0f, 9f);
+        var mid = Robot(EAI_TYPE.MIDDILE, Guns, -1.5f, -3f);
+        var hard = Robot(EAI_TYPE.VERY_HARD, Guns, 1.5f, -3f);
+        AAgent player = GameManager.Instance.GPlayer.Pawn;
+        Put(player, 0f, -9f);
+        player.ChangeHealth(100000);
+        game.Execute("wait 2");
+        Assert.True(Dist(north.Pawn, At(0f, 3f)) > 3f);
+        Assert.True(Dist(mid.Pawn, At(-1.5f, -3f)) < 2f && !mid.AnalyzerPtr.IsTargetWithinShootable);
+        Assert.True(Dist(hard.Pawn, At(1.5f, -3f)) > 3f);
+        Play.NoExceptions();
+    }
+
+    [Fact]
+    public void Navigation_WalksTheShortPathRoundTheWallAndUnreachablePointsAreGivenUp() {
+        var game = Arena();
+        foreach (var w in Object.FindObjectsOfType<WayPoint>()) {
+            w.gameObject.SetActive(false);
+        }
+        var inWall = new GameObject("InWall");
+        inWall.AddComponent<WayPoint>().transform.position = At(0f, 6f); // the only way point, in the wall
+        var robot = Robot(EAI_TYPE.VERY_HARD, Guns, 0f, 3f);
+        bool chose = false, idle = false;
+        for (int i = 0; i < 50; i++) {
+            game.Frames(1);
+            chose |= Doing(robot, Explore);
+            idle |= !Doing(robot, Explore);
+        }
+        Assert.True(chose && idle && Dist(robot.Pawn, At(0f, 3f)) < 0.1f); // gave up and chose again
+
+        inWall.SetActive(false);
+        new GameObject("Behind").AddComponent<WayPoint>().transform.position = At(0f, 9f);
+        Assert.Equal(new[] { At(0f, 3f), At(-4f, 5f), At(-4f, 7f), At(0f, 9f) },
+            NavigationManager.Instance.FindBestPath(At(0f, 3f), At(0f, 9f))); // 10.9 long; 6 through the wall
+        float walked = 0f;
+        for (int i = 0; i < 300 && Dist(robot.Pawn, At(0f, 9f)) > 0.3f; i++) {
+            Vector3 before = robot.Pawn.Location;
+            game.Frames(1);
+            walked += Dist(robot.Pawn, before);
+            Assert.False(Mathf.Abs(robot.Pawn.Location.x) < 3f && Mathf.Abs(robot.Pawn.Location.z - 6f) < 0.5f, "in the wall");
+        }
+        Assert.True(Dist(robot.Pawn, At(0f, 9f)) <= 0.3f);
+        Assert.InRange(walked, 10.4f, 12.5f);
+        Play.NoExceptions();
+    }
+
+    [Fact]
+    public void Difficulty_HarderThinksAndLooksMoreOftenAndSeesPickupsFarther() {
+        var game = Arena();
+        float[] xs = { -6f, 6f, -4.24f }, zs = { -10f, -10f, -14.24f }; // 6 from the pickup at (0, -10)
+        var robots = new AIRobot[3];
+        var probes = new Probe[3];
+        var looks = new[] { new HashSet<float>(), new HashSet<float>(), new HashSet<float>() };
+        for (int i = 0; i < 3; i++) {
+            robots[i] = Robot((EAI_TYPE)(i + 1), Guns, xs[i], zs[i]); // LOW, MIDDILE, VERY_HARD
+            robots[i].ThinkerPtr.EvalList.Clear();
+            robots[i].ThinkerPtr.PushSubgoal(probes[i] = new Probe(robots[i]));
+        }
+        var target = Target(0f, -12f);
+        Health(0f, -10f);
+        for (int f = 0; f < 200; f++) {
+            game.Frames(1);
+            for (int i = 0; i < 3; i++) {
+                Robot_Analyzer.NoticedTarget seen;
+                if (robots[i].AnalyzerPtr.NoticedList.TryGetValue(target.ActorID, out seen)) {
+                    looks[i].Add(seen.TimeLastSensed);
+                }
+            }
+        }
+        Assert.True(probes[0].Count < probes[1].Count && probes[1].Count < probes[2].Count, string.Join(" ", probes.Select(p => p.Count)));
+        Assert.True(looks[0].Count < looks[1].Count && looks[1].Count < looks[2].Count, string.Join(" ", looks.Select(l => l.Count)));
+        Assert.Equal(new[] { false, true, true }, robots.Select(r => null != r.FindNearestHealth()));
+        Play.NoExceptions();
+    }
+
+    [Fact]
+    public void Difficulty_HarderKillerGainsMoreAndRobotsPickResearchAsTheyLevelUp() {
+        var game = Arena();
+        var low = Robot(EAI_TYPE.LOW, Guns, -11f, 11f);
+        var hard = Robot(EAI_TYPE.VERY_HARD, Guns, 11f, 11f);
+        var picked = new List<EREASEARCH_UPGRADE>();
+        low.OnNotify_DoReasearch += (ctl, research) => picked.Add(research);
+        int level = low.CurrentLevel, lowScore = low.CurrentScore, hardScore = hard.CurrentScore;
+
+        var victim = Target(-60f, 0f);
+        victim.TakeDamage(99999, low.Pawn, victim.Location, Vector3.zero);
+        victim = Target(60f, 0f);
+        victim.TakeDamage(99999, hard.Pawn, victim.Location, Vector3.zero);
+        game.Execute("frames 1");
+        Assert.Equal(2 * (low.CurrentScore - lowScore), hard.CurrentScore - hardScore); // x (type + 1): 2 and 4
+        Assert.Equal(level + 1, low.CurrentLevel);
+        Assert.Single(picked);
+        Play.NoExceptions();
+    }
+}
