@@ -14,10 +14,10 @@ public class FreeAllTests {
     static AIPlayer Player { get { return GameManager.Instance.GPlayer; } }
     static int Money { get { return PlayerPrefsManager.Instance.PlayerMoney; } }
 
-    // Runs a typed command; no script may have thrown (but for the open robot-AI fault in Robot_Analyzer).
+    // Runs a typed command; no script may have thrown.
     static string Do(string command) {
         string screen = game.Execute(command);
-        Assert.DoesNotContain(game.Errors, e => !("" + e.StackTrace).Contains("Robot_Analyzer"));
+        Assert.Empty(game.Errors);
         return screen;
     }
 

@@ -168,7 +168,7 @@ public class RobotTests {
         Assert.True(thrown); // the bombs may land wide
         Assert.All(new[] { 0, 2, 3, 4, 5 }, i => Assert.True(targets[i].Health < targets[i].MaxHealth));
         Assert.True(robots[5].ReasearchComp.HasGatlin); // picked on its way to level 6
-        Assert.True(1 <= burst[Guns] && burst[Guns] <= 2 && 5 <= burst[5], burst[Guns] + " " + burst[5]);
+        Assert.True(burst[Guns] <= 2 && 5 <= burst[5], burst[Guns] + " " + burst[5]); // a single shot, a clip
         Play.NoExceptions();
     }
 

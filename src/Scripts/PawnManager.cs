@@ -57,8 +57,7 @@ public class PawnManager : Singleton<PawnManager>
         AActor aActor = FactoryPawns.Instance.CreatePawnByID(bodyID, newPos, newRot);
         if (null != aActor)
         {
-            aActor.PawnID = pawnID;
-            aActor.ActorID = actorGUID++;
+            aActor.PawnID = pawnID;     // a pooled pawn keeps its ActorID (AddTo gives one to a new pawn)
             if (!spawnedLists.Contains(aActor))
             {
                 spawnedLists.Add(aActor);
