@@ -103,7 +103,7 @@ public class BuffsTests {
     }
 
     [Fact]
-    public void Companions_ShieldsOrbitAndMeetBullets_UpToTheCap() {
+    public void Companions_ShieldsMeetBullets_ShurikensThrowKnives_UpToTheCap() {
         var game = Arena("Arena_FreeAll", out var robots);
         var me = Me.Pawn;
         game.Execute("wait 3");
@@ -143,8 +143,17 @@ public class BuffsTests {
         Me.DoResearch((int)EREASEARCH_UPGRADE.TWINING_COPYIED);
         Assert.Equal(5, me.GetComponentsInChildren<ATwining>().Length);
         Me.DoResearch((int)EREASEARCH_UPGRADE.GET_SHURIKEN);
-        Assert.Equal(3, me.GetComponentsInChildren<ATwining_EvilEye>().Length);
+        Assert.Equal(3, me.GetComponentsInChildren<ATwining_EyeB>().Length);
         Assert.Equal(2, me.GetComponentsInChildren<ATwining_EyeG>().Length);
+
+        // the player shoots at the robot in front: each shot makes the shurikens throw knives its way, which hit it too
+        var hits = new List<int>();
+        gun.OnNotify_TakeDamage += (t, by, amount, type, at, push) => hits.Add(me == by ? type % 10000 / 100 : -1);
+        gun.transform.position = me.Location + new Vector3(2.5f, 0f, 0f);
+        game.Execute("fire down");
+        game.Execute("wait 1");
+        game.Execute("fire up");
+        Assert.Contains((int)EWEAPON_BULLET.KNIFE, hits);
 
         var twins = me.GetComponentsInChildren<ATwining>();
         me.TakeDamage(9999, gun, Vector3.zero, Vector3.zero);

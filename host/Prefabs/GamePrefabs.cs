@@ -30,6 +30,6 @@ public static class GamePrefabs {
         health = PickupPrefabs.Health();
         gem = PickupPrefabs.Gem();
         weapons = WeaponPrefabs.All(projectiles);
-        objects = ObjectPrefabs.All();
+        objects = ObjectPrefabs.All(projectiles);
     }
 }

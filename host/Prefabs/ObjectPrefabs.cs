@@ -4,7 +4,7 @@ using UnityEngine;
 using static PrefabKit;
 
 public static class ObjectPrefabs {
-    public static FactoryObjects.TObjectElem[] All() {
+    public static FactoryObjects.TObjectElem[] All(ProjectilePrefabs proj) {
         return new[] {
             Elem(10, Buff<BuffComp_Slowed>("Buff_Slowed", 10, "psBurn")),
             Elem(11, Buff<BuffComp_Shock>("Buff_Shock", 11, "psShock")),
@@ -13,7 +13,7 @@ public static class ObjectPrefabs {
             Elem(15, Buff<BuffComp_Invincible>("Buff_Invincible", 15, "psShield")),
             Elem(16, Buff<BuffComp_FlyingShoes>("Buff_FlyingShoes", 16, "goTrail")),
             Elem(90, Shield()),
-            Elem(91, Shuriken()),
+            Elem(91, Shuriken(proj)),
         };
     }
 
@@ -55,9 +55,22 @@ public static class ObjectPrefabs {
         return go;
     }
 
-    static GameObject Shuriken() {
+    // orbits its owner and, each time the owner's weapon fires, throws a knife the way the owner aims (its own
+    // thrower, muzzle 0 turned to the owner's rotation, at the weapon socket's height; no reload time: endless)
+    static GameObject Shuriken(ProjectilePrefabs proj) {
         GameObject go = Root("Twin_Shuriken");
-        Set(go.AddComponent<ATwining_EvilEye>(), "RotRadius", OrbitScale);
+        var twin = go.AddComponent<ATwining_EyeB>();
+        Set(twin, "RotRadius", OrbitScale);
+        Weapon weapon = WeaponPrefabs.NewWeapon("Weapon_Shuriken", "throw");
+        weapon.transform.SetParent(go.transform, false);
+        weapon.transform.localPosition = new Vector3(0f, 0.5f, 0f);
+        var fire = WeaponPrefabs.Fire<WeaponFire_Thrower>(weapon, EWEAPON_BULLET.KNIFE, 6f, 0.1f, 30f, 2f);
+        WeaponPrefabs.Ammo(weapon, 1, 0f);
+        weapon.gameObject.AddComponent<WeaponPC_Bullet>().BulletData =
+            WeaponPrefabs.Data(EWEAPON_BULLET.KNIFE, proj.Knife, 14f, 6f);
+        fire.MuzzleInfos = WeaponPrefabs.Muzzles<Muzzle_Bomber>(weapon, 1);
+        fire.MuzzleInfos[0].transform.localPosition = Vector3.zero;
+        Set(twin, "CurrWeapon", weapon);
         return go;
     }
 }

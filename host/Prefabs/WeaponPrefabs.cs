@@ -22,7 +22,7 @@ public static class WeaponPrefabs {
         return new[] { Gloves(proj), Throw(proj), Guns(proj), Bows(proj), Staff(proj) };
     }
 
-    static Weapon NewWeapon(string name, string weaponClass) {
+    internal static Weapon NewWeapon(string name, string weaponClass) {
         Weapon weapon = Root<Weapon>(name);
         weapon.WeaponClass = weaponClass;
         weapon.TRACE_BULLET = Layers.TraceBullet;
@@ -32,7 +32,7 @@ public static class WeaponPrefabs {
     }
 
     // hitType: the weapon's first bullet (EWEAPON_BULLET), as the HIT_TYPE attribute the research changes
-    static T Fire<T>(Weapon weapon, EWEAPON_BULLET hitType, float range, float interval, float damage, float momentum)
+    internal static T Fire<T>(Weapon weapon, EWEAPON_BULLET hitType, float range, float interval, float damage, float momentum)
             where T : WeaponFireComponent {
         T fire = weapon.gameObject.AddComponent<T>();
         fire.HitType = (int)hitType;
@@ -48,21 +48,21 @@ public static class WeaponPrefabs {
         return fire;
     }
 
-    static void Ammo(Weapon weapon, int magSize, float reloadTime) {
+    internal static void Ammo(Weapon weapon, int magSize, float reloadTime) {
         var ammo = weapon.gameObject.AddComponent<WeaponAmmunitionComponent>();
         ammo.AmmoMagSize = magSize;
         ammo.AmmoSpareAmmo = 0;
         ammo.AmmoReloadTime = reloadTime;
     }
 
-    static TProjectileData Data(EWEAPON_BULLET bullet, GameObject prefab, float speed, float range) {
+    internal static TProjectileData Data(EWEAPON_BULLET bullet, GameObject prefab, float speed, float range) {
         return new TProjectileData {
             TRACE_BULLET = Layers.TraceBullet, PrefabBullet = bullet, PrefabClass = prefab,
             InitialMoveSpeed = speed, MaxMoveSpeed = speed, MaxLimitDistance = range, ExplodeFactor = 1f,
         };
     }
 
-    static T[] Muzzles<T>(Weapon weapon, int count) where T : Muzzle_Component {
+    internal static T[] Muzzles<T>(Weapon weapon, int count) where T : Muzzle_Component {
         var muzzles = new T[count];
         for (int i = 0; i < count; i++) {
             MuzzlePose p = Poses[i % Poses.Length];
