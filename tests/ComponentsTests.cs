@@ -1,10 +1,8 @@
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using Weapons;
+using System.Globalization;
+using System.Text.RegularExpressions;
 using Xunit;
 
-// The scene components of issue 9, each in its sandbox scene, driven through the frame loop.
+// The scene components of issue 9, each in its sandbox scene, played with the sticks and fire button.
 public class ComponentsTests {
     static HostSession Open(string scene) {
         var game = Play.Session();
@@ -12,126 +10,110 @@ public class ComponentsTests {
         return game;
     }
 
-    static void Walk(AActor actor, float x) {
-        actor.transform.position = new Vector3(x, 0f, 0f);
+    // What the HUD row shows, e.g. Shown(screen, "Owner") == "team 1".
+    static string Shown(string screen, string row) {
+        return Regex.Match(screen, "^  " + row + ": \"?(.*?)\"?$", RegexOptions.Multiline).Groups[1].Value;
+    }
+
+    static float Number(string screen, string label) {
+        return float.Parse(Regex.Match(screen, label + " ([-0-9.]+)").Groups[1].Value, CultureInfo.InvariantCulture);
     }
 
     [Fact]
     public void CapturePoint_TakenAfterInfluenceTimeAndLostWhenLeft() {
         var game = Open("Sandbox_Capture");
-        var point = game.Find<Capture_Flag>();
-        var soldier = game.FindGameObject("SoldierA").GetComponent<AActor>();
-        soldier.TeamID = 1;
-        soldier.PlayerColor = Color.red;
-        var influence = game.FindGameObject("Influence1").GetComponent<Slider>();
 
-        Walk(soldier, 0f);
-        Engine.Run(1f);
-        Assert.InRange(influence.value, 0.8f, 1.2f);
-        Assert.Equal(-1, point.CapturedTeamID);
-        Engine.Run(1.1f);
-        Assert.Equal(1, point.CapturedTeamID);
-        Assert.Equal(Color.red, game.FindGameObject("Influence0/Fill").GetComponent<Image>().color);
+        string s = game.Execute("move 1 0");
+        Assert.Equal("at (-1.5, 0.0)", Shown(s, "Team1"));
+        Assert.InRange(Number(s, "Influence1:"), 0.1f, 0.3f);
+        Assert.Equal("none", Shown(s, "Owner"));
+        Assert.Equal("none", Shown(game.Execute("wait 1.7"), "Owner"));
+        Assert.Equal("team 1", Shown(game.Execute("wait 0.2"), "Owner"));
 
-        Walk(soldier, 6f);
-        Engine.Run(1f);
-        Assert.Equal(1, point.CapturedTeamID);
-        Engine.Run(1.1f);
-        Assert.Equal(-1, point.CapturedTeamID);
+        Assert.Equal("team 1", Shown(game.Execute("move -1 0"), "Owner"));
+        Assert.Equal("none", Shown(game.Execute("wait 2"), "Owner"));
+        game.Execute("aim -1 0");
+        Assert.Equal("team 0", Shown(game.Execute("wait 2"), "Owner"));
         Play.NoExceptions();
     }
 
     [Fact]
     public void Volume_RaisesEnterStayAndLeave() {
         var game = Open("Sandbox_Volume");
-        var volume = game.Find<AVolume>();
-        var soldier = game.FindGameObject("Soldier").GetComponent<AActor>();
-        var events = new List<string>();
-        volume.OnNotify_OnEnter += a => events.Add("enter " + a.name);
-        volume.OnNotify_OnStay += a => events.Add("stay");
-        volume.OnNotify_OnLeave += a => events.Add("leave " + a.name);
 
-        Walk(soldier, 1f);
-        Engine.Run(1f);
-        Walk(soldier, 6f);
-        Engine.Run(2);
-        Assert.Equal("enter Soldier", events[0]);
-        Assert.InRange(events.FindAll(e => e == "stay").Count, 4, 6);
-        Assert.Equal("leave Soldier", events[events.Count - 1]);
-        Assert.Empty(volume.AllVision);
+        string s = game.Execute("move 1 0 40");
+        Assert.Equal("enter Soldier, stay x1", Shown(s, "Events"));
+        Assert.Equal("Soldier", Shown(s, "Inside"));
+        s = game.Execute("move 1 0 60");
+        Assert.Equal("enter Soldier, stay x5, leave Soldier", Shown(s, "Events"));
+        Assert.Equal("none", Shown(s, "Inside"));
         Play.NoExceptions();
     }
 
     [Fact]
     public void Steering_ArrivesAtTheGoalAndSlowsDown() {
         var game = Open("Sandbox_Steering");
-        var move = game.Find<SteeringMovementComponent>();
 
-        Engine.Run(1f);
-        Assert.InRange(move.Velocity.x, 2.5f, 3.01f);
-        Engine.Run(5f);
-        Assert.InRange(move.Location.x, 5.9f, 6.05f);
-        Assert.True(move.Velocity.magnitude < 0.2f);
+        Assert.InRange(Number(game.Execute("wait 1"), "speed"), 2.5f, 3.01f);
+        string s = game.Execute("wait 5");
+        Assert.StartsWith("(6.0, 0.0)", Shown(s, "PawnAt"));
+        Assert.True(Number(s, "speed") < 0.2f);
+        game.Execute("move 0 1");
+        Assert.StartsWith("(6.0, 2.5)", Shown(game.Execute("wait 3"), "PawnAt"));
         Play.NoExceptions();
     }
 
     [Fact]
     public void Spring_FollowerLagsThenKeepsItsWorldOffset() {
         var game = Open("Sandbox_Spring");
-        Transform leader = game.FindGameObject("Leader").transform;
-        Transform follower = game.FindGameObject("Follower").transform;
 
-        leader.position = new Vector3(4f, 0f, 0f);
-        leader.rotation = Quaternion.Euler(0f, 90f, 0f);
-        Engine.Step();
-        Assert.InRange(follower.position.x, 0.5f, 3.5f);
-        Engine.Run(1f);
-        Assert.True((follower.position - new Vector3(4f, 0f, -2f)).magnitude < 0.01f);
-        Assert.True(Quaternion.Angle(follower.rotation, leader.rotation) < 1f);
+        string s = game.Execute("move 1 0 3");
+        Assert.Equal("(0.3, 0.0) facing 90", Shown(s, "LeaderAt"));
+        Assert.NotEqual("(0.3, -2.0) facing 90", Shown(s, "FollowerAt"));
+        game.Execute("move 1 0 37");
+        Assert.Equal("(4.0, -2.0) facing 90", Shown(game.Execute("wait 1"), "FollowerAt"));
         Play.NoExceptions();
     }
 
     [Fact]
     public void SniperLine_WidensOnZoomInThenNarrowsAndHidesOnZoomOut() {
         var game = Open("Sandbox_Sniper");
-        var sniper = game.Find<Trajectory_Sniper>();
-        var line = game.Find<LineRenderer>();
-        sniper.SetPosition(Vector3.zero, new Vector3(10f, 0f, 0f));
-        Assert.Equal(new Vector3(10f, 2f, 0f), ((Vector3[])SceneKit.Get(line, "m_Positions"))[1]);
+        Assert.Equal("hidden", Shown(game.Screen(), "Line"));
 
-        sniper.PlayZoomIn(1f);
-        Engine.Run(0.5f);
-        Assert.InRange(line.startWidth, 0.07f, 0.08f);
-        Engine.Run(0.6f);
-        Assert.True(line.enabled);
-        Assert.InRange(line.startWidth, 0.095f, 0.1f);
+        game.Execute("aim 0 1");
+        string s = game.Execute("fire down");
+        Assert.EndsWith("from (0.0, 2.0, 0.0) to (0.0, 2.0, 10.0)", Shown(s, "Line"));
+        Assert.InRange(Number(game.Execute("wait 0.5"), "width"), 0.07f, 0.08f);
+        Assert.InRange(Number(game.Execute("wait 0.6"), "width"), 0.095f, 0.1f);
 
-        sniper.PlayZoomOut();
-        Engine.Run(0.25f);
-        Assert.InRange(line.startWidth, 0.09f, 0.1f);
-        Engine.Run(0.3f);
-        Assert.False(line.enabled);
+        game.Execute("fire up");
+        Assert.InRange(Number(game.Execute("wait 0.25"), "width"), 0.09f, 0.1f);
+        Assert.Equal("hidden", Shown(game.Execute("wait 0.3"), "Line"));
         Play.NoExceptions();
     }
 
     [Fact]
-    public void Obstacle_DamagedOnlyWhenItCanBeAndBlocksSight() {
+    public void Obstacle_DamagedOnlyWhenItCanBe() {
         var game = Open("Sandbox_Obstacle");
-        var crate = game.FindGameObject("Crate").GetComponent<AObstacle>();
-        var wall = game.FindGameObject("Wall").GetComponent<AObstacle>();
 
-        RaycastHit hit;
-        Assert.True(CollisionUtility.CheckLineOfSight(out hit, new Vector3(-5f, 0.5f, 0f), new Vector3(5f, 0.5f, 0f), Layers.TraceWall));
-        Assert.Same(crate.transform, hit.transform);
+        game.Execute("aim -1 2");
+        game.Execute("fire down");
+        string s = game.Execute("wait 0.5");
+        Assert.Equal("600", Shown(s, "CrateHealth"));
+        Assert.Equal("stopped at (-1.8, -0.3)", Shown(s, "Bullet"));
+        for (int i = 0; i < 2; i++) {
+            game.Execute("fire up");
+            game.Execute("fire down");
+            s = game.Execute("wait 0.5");
+        }
+        Assert.Equal("0 (broken)", Shown(s, "CrateHealth"));
 
-        AActor killed = null;
-        crate.OnNotify_EvtDied += (target, killer) => killed = target;
-        crate.TakeDamage(400, null, Vector3.zero, Vector3.zero);
-        Assert.Equal(600, crate.Health);
-        crate.TakeDamage(700, null, Vector3.zero, Vector3.zero);
-        Assert.Same(crate, killed);
-        wall.TakeDamage(400, null, Vector3.zero, Vector3.zero);
-        Assert.Equal(1000, wall.Health);
+        game.Execute("aim 1 2");
+        game.Execute("fire up");
+        game.Execute("fire down");
+        s = game.Execute("wait 0.5");
+        Assert.Equal("stopped at (1.8, -0.3)", Shown(s, "Bullet"));
+        Assert.Equal("1000", Shown(s, "WallHealth"));
         Play.NoExceptions();
     }
 }

@@ -176,6 +176,7 @@ public static class ComponentScenes {
         Readout("CrateHealth", () => crate.Health + (crate.IsAlive ? "" : " (broken)"));
         Readout("WallHealth", () => wall.Health + (wall.IsAlive ? "" : " (broken)"));
         Readout("ShooterAt", () => Facing(shooter.transform));
+        Readout("Bullet", () => shooter.BulletState);
     }
 
     static AObstacle Block(string name, float x, bool canBeDamaged) {
@@ -274,6 +275,9 @@ public class SniperCaller : MonoBehaviour {
 // Stands in for the player's gun: the aim stick turns the shooter, the fire button fires the game's bullet
 // (ProjectileManager and FactoryProjectiles) ahead, and each tick updates the flying projectiles, as GameMode does.
 public class SandboxShooter : MonoBehaviour {
+    public string BulletState = "none";
+    AProjectile bullet;
+
     public void Bind(ETCJoystick stick, ETCButton fire) {
         stick.onMove.AddListener(dir => {
             if (0f < dir.sqrMagnitude) {
@@ -289,7 +293,7 @@ public class SandboxShooter : MonoBehaviour {
 
     void Fire() {
         Vector3 muzzle = transform.position + transform.forward * 0.5f + Vector3.up * 0.5f;
-        AProjectile bullet = Singleton<ProjectileManager>.Instance.Spawn(GamePrefabs.Projectiles.Bullet, muzzle, transform.rotation);
+        bullet = Singleton<ProjectileManager>.Instance.Spawn(GamePrefabs.Projectiles.Bullet, muzzle, transform.rotation);
         bullet.InitializeComponent(new TProjectileData {
             TRACE_BULLET = Layers.TraceFloor | Layers.TraceWall, PrefabBullet = EWEAPON_BULLET.BULLET,
             Trajectory = EWEAPON_TRAJECTORY.LINEAR, InitialMoveSpeed = 20f, MaxMoveSpeed = 20f, MaxLimitDistance = 10f,
@@ -300,5 +304,9 @@ public class SandboxShooter : MonoBehaviour {
 
     void FixedUpdate() {
         Singleton<ProjectileManager>.Instance.UpdateAll(Time.fixedDeltaTime);
+        if (null != bullet) {
+            BulletState = (bullet.IsActive ? "flying at " : "stopped at ") + ComponentScenes.At(bullet.transform.position);
+            bullet = bullet.IsActive ? bullet : null;
+        }
     }
 }
