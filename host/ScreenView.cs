@@ -1,4 +1,4 @@
-// Renders what the screen shows: active texts, buttons, toggles, input fields, sliders, marker images and joysticks,
+// Renders what the screen shows: active texts, buttons, toggles, input fields, sliders, images and joysticks,
 // grouped under the panel (nearest object carrying a game script) and, inside a panel, by its first-level child
 // (or list item, for children of a ScrollRect).
 using System;
@@ -7,6 +7,7 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityStandardAssets.ImageEffects;
 
 public static class ScreenView {
     class Row {
@@ -23,6 +24,7 @@ public static class ScreenView {
     static readonly System.Reflection.Assembly GameAssembly = typeof(UIPanel_MainMenu).Assembly;
 
     public static void Render(StringBuilder sb) {
+        RenderCamera(sb);
         var groups = new List<Group>();
         var byPanel = new Dictionary<Transform, Group>();
         foreach (var t in UnityEngine.Object.FindObjectsOfType<Transform>()) {
@@ -74,8 +76,23 @@ public static class ScreenView {
         }
     }
 
+    // The game camera (it follows the player): where it looks on the ground, its size, gray after a death.
+    static void RenderCamera(StringBuilder sb) {
+        Camera cam = Camera.main;
+        if (null == cam || null == cam.GetComponent<SmoothFollow2D>()) {
+            return;
+        }
+        var inv = System.Globalization.CultureInfo.InvariantCulture;
+        Vector3 at = cam.transform.position;
+        Grayscale gray = cam.GetComponent<Grayscale>();
+        sb.Append(cam.gameObject.name).Append(": x=").Append(at.x.ToString("0.##", inv))
+            .Append(" z=").Append(at.z.ToString("0.##", inv)).Append(" size=").Append(cam.orthographicSize.ToString("0.##", inv))
+            .Append(null != gray && gray.enabled ? " (gray)" : "").Append('\n');
+    }
+
     // What one object shows, or null. Buttons: [Name], toggles: Name:on/off, input fields: Name="text",
-    // texts: the text (+ "(red)" when red), joysticks/fire button: <Name>, marker images: (Name).
+    // texts: the text (+ "(red)" when red), joysticks/fire button: <Name>, slot rows (ammo clips): n/m lit (the slots
+    // not grayed), images showing a sprite: its name, marker images: (Name).
     static string Describe(GameObject go, out bool isButton) {
         isButton = false;
         var parts = new List<string>();
@@ -103,9 +120,16 @@ public static class ScreenView {
         if (null != go.GetComponent<ETCJoystick>() || null != go.GetComponent<ETCButton>()) {
             parts.Add("<" + go.name + ">");
         }
+        if (null != go.GetComponent<ScreenSlots>()) {
+            Image[] slots = go.GetComponentsInChildren<Image>();
+            parts.Add(slots.Count(i => Color.gray != i.color) + "/" + slots.Length + " lit");
+        }
         if (0 == parts.Count) {
             var image = go.GetComponent<Image>();
-            if (null != image && image.enabled && null == go.GetComponent<ScreenQuiet>() && !HasGameScript(go)) {
+            if (null != image && image.enabled && null != image.overrideSprite) {
+                parts.Add(Quote(Clean(image.overrideSprite.name)));
+            }
+            else if (null != image && image.enabled && null == go.GetComponent<ScreenQuiet>() && !HasGameScript(go)) {
                 parts.Add("(" + go.name + ")");
             }
         }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityStandardAssets.ImageEffects;
 using Xunit;
@@ -156,6 +158,8 @@ public class FreeAllTests {
         Assert.Equal(2, Player.CurrentLevel);
         Shown(screen, "Level: \"Lv 2\"", "[Card0]");
         int id = Player.RMModifier.AllUpMap[0];
+        string icon = TDataTable_Reasearch.Instance.GetIcon(id);
+        Assert.Matches("Card0\n  \\[Card0]\n  Face: .*Icon=Icons/" + icon + "\n", screen);   // the card's face
         Do("card 0");
         Assert.Contains(id, Player.ReasearchComp.aRecordValue);
         Assert.DoesNotContain("[Card", Do("wait 1"));
@@ -351,10 +355,11 @@ public class FreeAllTests {
         Assert.Equal(6f, cam.orthographicSize);
         Vector3 from = Player.Pawn.Location;
         Do("move 1 0 50");
-        Do("wait 1");
+        var shown = Regex.Match(Do("wait 1"), "Main Camera: x=(\\S+) z=(\\S+) size=6\n").Groups;
         Vector3 at = Player.Pawn.Location;
         Assert.True(at.x - from.x > 2f);
-        Assert.True(new Vector2(cam.transform.position.x - at.x, cam.transform.position.z - at.z).magnitude < 0.2f);
+        var inv = CultureInfo.InvariantCulture;
+        Assert.True(new Vector2(float.Parse(shown[1].Value, inv) - at.x, float.Parse(shown[2].Value, inv) - at.z).magnitude < 0.2f);
 
         Research(EYE);
         Do("wait 1");
@@ -364,8 +369,7 @@ public class FreeAllTests {
         Hit(Player, Robots()[0], 99999);
         Assert.False(follow.enabled);
         Assert.True(cam.GetComponent<Grayscale>().enabled);
-        Do("wait 3.5");
-        Assert.Equal(8.7f, cam.orthographicSize, 3);
+        Assert.Contains(" size=8.7 (gray)\n", Do("wait 3.5"));
 
         Retry();
         Assert.Equal(6f, cam.orthographicSize, 3);

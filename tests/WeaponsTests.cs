@@ -41,13 +41,14 @@ public class WeaponsTests {
     }
 
     // a command as the player types it: no error, nothing thrown (the robots that came in meanwhile get no AI either)
-    static void Do(string command) {
+    static string Do(string command) {
         foreach (var r in Object.FindObjectsOfType<AIRobot>()) {
             r.AIEnable = false;
         }
         string screen = Game.Execute(command);
         Assert.DoesNotContain("error:", screen);
         Assert.DoesNotContain("[Error]", screen);
+        return screen;
     }
 
     static void Research(params int[] ids) {
@@ -135,12 +136,10 @@ public class WeaponsTests {
         Assert.Single(Fire("aim 1 0 10", 0.8f));
         Assert.True(Hurt(r[0]) && !Hurt(r[1]));
         Do("aim 1 0 1");
-        Do("aim 1 0 1");
-        Assert.Equal(0, Lit("Clip_Bomber"));
+        Assert.Matches("Clip_Bomber\n(  Charger.*\n)?  Ammos: 0/3 lit", Do("aim 1 0 1"));
         Do("aim 1 0 1");
         Assert.Equal(2, Flying.Count(p => p.OwnerID == Player.ActorID)); // none left for a fourth
-        Do("wait 1.6");
-        Assert.Equal(1, Lit("Clip_Bomber"));
+        Assert.Matches("Clip_Bomber\n(  Charger.*\n)?  Ammos: 1/3 lit", Do("wait 1.6"));
     }
 
     [Fact]
@@ -149,8 +148,9 @@ public class WeaponsTests {
         var reloads = new List<string>();
         Held.OnNotify_AmmoReload += (a, t) => reloads.Add(t + " " + Lit("Clip_Revolver"));
         Do("fire down");
-        Do("wait 1.6");
+        Assert.Contains("Clip_Revolver\n  Ammos: 0/6 lit", Do("wait 1.4"));
         Assert.Equal(new[] { "1.2 0" }, reloads);                       // 1.2 s from an empty clip
+        Assert.Contains("Clip_Revolver\n  Ammos: 3/6 lit", Do("wait 0.6")); // lit again slot by slot
         Assert.True(Held.IsReloading && r.Health < r.MaxHealth - 60);
         Do("fire up");
         Do("wait 1.1");

@@ -96,7 +96,7 @@ public static class PawnPrefabs {
     }
 
     static void AmmoSlots(HUDMagClip_Base clip, Color active) {
-        Transform slots = Child(clip.transform, "Ammos").transform;
+        Transform slots = Child<ScreenSlots>(clip.transform, "Ammos").transform;
         GameObject template = Inactive(Child(clip.transform, "AmmoTemplate"));
         SceneKit.Quiet(template.AddComponent<Image>());
         Set(clip, "AmmoTemplate", template);

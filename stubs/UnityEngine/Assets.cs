@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine (Unity engine core): the asset types Material, Texture, Texture2D, Sprite, AudioClip,
-// TextAsset, and Resources (text files only; art is absent).
+// TextAsset, and Resources (text files; art is absent and loads as a blank placeholder named by its path).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -60,8 +60,16 @@ namespace UnityEngine {
 
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
-        // Only text assets exist; anything else (sprites, prefabs, clips) is absent and gives null.
+        // The game's art (sprites, textures, sound clips) is absent: a blank asset named by its path stands in.
+        private static readonly Type[] Art = { typeof(Sprite), typeof(Texture), typeof(AudioClip) };
+
+        // Text assets are files; art is a blank placeholder; anything else (prefabs) is absent and gives null.
         public static Object Load(string path, Type systemTypeInstance) {
+            if (Array.IndexOf(Art, systemTypeInstance) >= 0) {
+                Object blank = (Object)Activator.CreateInstance(systemTypeInstance);
+                blank.name = path;
+                return blank;
+            }
             if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;
             foreach (string root in Roots) {
                 string full = Path.Combine(root, path);
