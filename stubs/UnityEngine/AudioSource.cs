@@ -8,7 +8,6 @@ namespace UnityEngine {
 
         public void Play() { }
         public void Stop() { }
-        public void PlayOneShot(AudioClip oneShot) { }
 
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }

@@ -22,16 +22,6 @@ namespace UnityEngine {
             return co;
         }
 
-        public void StopCoroutine(IEnumerator routine) {
-            foreach (Coroutine co in coroutines.ToArray()) {
-                if (co.root == routine) co.Stop();
-            }
-        }
-
-        public void StopCoroutine(Coroutine routine) {
-            if (routine != null) routine.Stop();
-        }
-
         public void StopAllCoroutines() {
             foreach (Coroutine co in coroutines.ToArray()) co.Stop();
         }
@@ -44,9 +34,5 @@ namespace UnityEngine {
         public void CancelInvoke() { invokes.Clear(); }
 
         public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.method == methodName); }
-
-        public bool IsInvoking() { return invokes.Count > 0; }
-
-        public bool IsInvoking(string methodName) { return invokes.Exists(i => i.method == methodName); }
     }
 }

@@ -16,7 +16,6 @@ namespace UnityEngine {
     public static class Physics {
         public const int DefaultRaycastLayers = ~(1 << 2);
         public const int AllLayers = -1;
-        public const int IgnoreRaycastLayer = 1 << 2;
 
         internal static readonly List<Collider> colliders = new List<Collider>();
         private static HashSet<long> touching = new HashSet<long>();

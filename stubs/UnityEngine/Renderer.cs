@@ -11,11 +11,6 @@ namespace UnityEngine {
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 
-        public Material sharedMaterial {
-            get { return m_Material; }
-            set { m_Material = value; instance = null; }
-        }
-
         // Like Unity: the first use makes this renderer's own copy of the shared material.
         public Material material {
             get {

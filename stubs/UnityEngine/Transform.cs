@@ -29,11 +29,6 @@ namespace UnityEngine {
             set { rotation = Quaternion.Euler(value); }
         }
 
-        public Vector3 localEulerAngles {
-            get { return localRot.eulerAngles; }
-            set { localRotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 lossyScale {
             get { return parentT == null ? localScl : Vector3.Scale(parentT.lossyScale, localScl); }
         }
@@ -135,15 +130,6 @@ namespace UnityEngine {
         public void Rotate(Vector3 axis, float angle, Space relativeTo) {
             Vector3 worldAxis = relativeTo == Space.Self ? TransformDirection(axis) : axis;
             rotation = Quaternion.AngleAxis(angle, worldAxis) * rotation;
-        }
-
-        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-        public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
-        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp) {
-            Vector3 dir = worldPosition - position;
-            if (dir.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(dir, worldUp);
         }
 
         // Space conversion -----------------------------------------------------------------------------------------------

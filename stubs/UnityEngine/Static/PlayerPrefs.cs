@@ -57,22 +57,11 @@ namespace UnityEngine {
 
         public static bool HasKey(string key) { EnsureLoaded(); return values.ContainsKey(key); }
 
-        public static void DeleteKey(string key) { EnsureLoaded(); values.Remove(key); Save(); }
-
-        public static void DeleteAll() { EnsureLoaded(); values.Clear(); Save(); }
-
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) {
             EnsureLoaded();
             object v;
             return values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
-        }
-
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) {
-            EnsureLoaded();
-            object v;
-            return values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
         }
 
         public static string GetString(string key) { return GetString(key, ""); }
@@ -83,7 +72,6 @@ namespace UnityEngine {
         }
 
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
 
         private static void Set(string key, object value) {

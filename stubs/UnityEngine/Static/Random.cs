@@ -25,23 +25,5 @@ namespace UnityEngine {
                 }
             }
         }
-
-        public static Vector3 insideUnitSphere {
-            get {
-                while (true) {
-                    Vector3 p = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-                    if (p.sqrMagnitude <= 1f) return p;
-                }
-            }
-        }
-
-        public static Vector3 onUnitSphere {
-            get {
-                while (true) {
-                    Vector3 p = insideUnitSphere;
-                    if (p.sqrMagnitude > 1e-6f) return p.normalized;
-                }
-            }
-        }
     }
 }
