@@ -31,10 +31,12 @@ public static class WeaponPrefabs {
         return weapon;
     }
 
-    // hitType: the weapon's first bullet (EWEAPON_BULLET), as the HIT_TYPE attribute the research changes
-    internal static T Fire<T>(Weapon weapon, EWEAPON_BULLET hitType, float range, float interval, float damage, float momentum)
-            where T : WeaponFireComponent {
+    // hitType: the weapon's first bullet (EWEAPON_BULLET), as the HIT_TYPE attribute the research changes;
+    // charged: aimed with the stick and fired on release (NeedChargedTime)
+    internal static T Fire<T>(Weapon weapon, EWEAPON_BULLET hitType, float range, float interval, float damage, float momentum,
+            bool charged = false) where T : WeaponFireComponent {
         T fire = weapon.gameObject.AddComponent<T>();
+        fire.NeedChargedTime = charged;
         fire.HitType = (int)hitType;
         fire.MaxFireRange = range;
         fire.MinFireRange = 0f;
@@ -111,8 +113,7 @@ public static class WeaponPrefabs {
     // aimed with the stick, thrown on release; a bomb arcs to its landing point and blows up
     static GameObject Throw(ProjectilePrefabs proj) {
         Weapon weapon = NewWeapon("Weapon_Throw", "throw");
-        var fire = Fire<WeaponFire_Thrower>(weapon, EWEAPON_BULLET.BOMB, 6f, 0.8f, 80f, 8f);
-        fire.NeedChargedTime = true;
+        var fire = Fire<WeaponFire_Thrower>(weapon, EWEAPON_BULLET.BOMB, 6f, 0.8f, 80f, 8f, true);
         Ammo(weapon, 3, 1.5f);
         TProjectileData data = Data(EWEAPON_BULLET.BOMB, proj.Bomb, 9f, 6f);
         data.bShouldApplyGravity = true;
@@ -147,11 +148,9 @@ public static class WeaponPrefabs {
     // drawn with the stick: the longer the pull (up to the fire interval) the farther and harder the arrow
     static GameObject Bows(ProjectilePrefabs proj) {
         Weapon weapon = NewWeapon("Weapon_Bows", "bows");
-        var fire = Fire<WeaponFire_Bows>(weapon, EWEAPON_BULLET.ARROW, 9f, 0.6f, 70f, 5f);
-        fire.NeedChargedTime = true;
+        var fire = Fire<WeaponFire_Bows>(weapon, EWEAPON_BULLET.ARROW, 9f, 0.6f, 70f, 5f, true);
         Ammo(weapon, 1, 0f);
         weapon.gameObject.AddComponent<WeaponRE_PullBow>();
-        Set(weapon.GetComponent<WeaponRE_PullBow>(), "PullVec", Vector3.zero);
         weapon.gameObject.AddComponent<WeaponPC_Arrows>().BulletData = Data(EWEAPON_BULLET.ARROW, proj.Arrow, 16f, 9f);
         Set(weapon.gameObject.AddComponent<WeaponMC_Bows>(), "BaseColor", Color.white);
         fire.MuzzleInfos = Muzzles<Muzzle_Component>(weapon, 8);

@@ -1,5 +1,4 @@
 // The "MainMenu" scene: UIPanel_MainMenu with its widgets, the hero gallery (UIPanel_Heros), AudioManager, camera.
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 using static SceneKit;
@@ -60,7 +59,7 @@ public static class MainMenuScene {
         var view = Make<ScrollRect>("HeroView", heros.transform);
         Set(heros, "heroView", view);
 
-        int count = HeroCount();
+        int count = TDataTable_FacadeInfo.Instance.GetMaxCount();
         var elems = new UIPanel_Heros.THeroElems[count];
         for (int i = 0; i < count; i++) {
             elems[i] = new UIPanel_Heros.THeroElems { GO = BuildCard(i, view.transform) };
@@ -95,25 +94,5 @@ public static class MainMenuScene {
         }
         Make<Text>("GeniusDescr", t);
         return card;
-    }
-
-    // One card per facade row: the loaded table, else the rows of the table file.
-    static int HeroCount() {
-        int count = TDataTable_FacadeInfo.Instance.GetMaxCount();
-        if (0 < count) {
-            return count;
-        }
-        var asset = Resources.Load("TextAssets/Facade_Tbl", typeof(TextAsset)) as TextAsset;
-        if (null == asset) {
-            return 0;
-        }
-        string[] lines = asset.text.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
-        int rows = 0;
-        for (int i = 1; i < lines.Length; i++) {
-            if (0 < lines[i].Trim().Length) {
-                rows++;
-            }
-        }
-        return rows;
     }
 }

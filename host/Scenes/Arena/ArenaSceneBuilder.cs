@@ -29,7 +29,6 @@ public static class ArenaSceneBuilder {
 
     // The arena whose maps (MapSprites, the scene names) include the scene.
     static TDataTable_ArenaInfo.TDataElem FindArena(string sceneName) {
-        TDataTable_ArenaInfo.Instance.LoadAllTable();
         for (int id = 0; id < 100; id++) {
             TDataTable_ArenaInfo.TDataElem elem = TDataTable_ArenaInfo.Instance.GetDB(id);
             if (null != elem && null != elem.MapSprites && System.Array.IndexOf(elem.MapSprites, sceneName.Trim()) >= 0) {
@@ -49,18 +48,17 @@ public static class ArenaSceneBuilder {
 
         ArenaWorld.BuildGround();
         Transform spawns = Make("SpawnPoints").transform;
-        var points = new List<SpawnPoint>();
         if (teamed) {
             for (int i = -1; i <= 1; i++) {
-                points.Add(ArenaWorld.Spawn(spawns, -12f, 4f * i, 0));
-                points.Add(ArenaWorld.Spawn(spawns, 12f, 4f * i, 1));
+                ArenaWorld.Spawn(spawns, -12f, 4f * i, 0);
+                ArenaWorld.Spawn(spawns, 12f, 4f * i, 1);
             }
         }
         else {
             float[] xz = { -12f, 0f, 12f };
             foreach (float x in xz) {
                 foreach (float z in xz) {
-                    points.Add(ArenaWorld.Spawn(spawns, x, z));
+                    ArenaWorld.Spawn(spawns, x, z);
                 }
             }
         }
@@ -69,7 +67,7 @@ public static class ArenaSceneBuilder {
         bool usedGems = GameMode.EG_MODE.ARENA != mode;
         ArenaHud.Build(usedGems, teamed);
         BuildFactories();
-        BuildDrops(ArenaWorld.PickupTiles(points), true, usedGems);
+        BuildDrops(true, usedGems);
         ArenaWorld.BuildCamera(Vector3.zero);
     }
 
@@ -86,7 +84,7 @@ public static class ArenaSceneBuilder {
         Set(gameMode, "Tuto_KillEnemyJoy", ArenaHud.Hint(hud, "Tuto_KillEnemyJoy", "Aim with the right stick to beat the enemy"));
 
         BuildFactories();
-        BuildDrops(new List<Vector2>(), false, false);
+        BuildDrops(false, false);
 
         // a bean to walk to, and a soldier that stands still to be beaten
         GameObject bean = Object.Instantiate(GamePrefabs.ExpBean, new Vector3(-6f, 0f, 4f), Quaternion.identity);
@@ -144,21 +142,18 @@ public static class ArenaSceneBuilder {
         return go.AddComponent<T>();
     }
 
-    // Gem maps also lay gems (the only gems besides those dropped by the dead). Laid gems are not refilled
-    // (DroppedsBuilder refills types 0 and 1), so these maps hold GemMapUnits pickups on tiles of the whole
-    // grid (DroppedsBuilder.RebuildGrid, as the editor fills AllSpawnTiles): 36 gems, enough for 100.
-    public const int GemMapUnits = 60;
+    // Every map holds MapUnits pickups on tiles of the whole grid (DroppedsBuilder.RebuildGrid, as the editor fills
+    // AllSpawnTiles). Gem maps also lay gems (the only gems besides those dropped by the dead); laid gems are not
+    // refilled (DroppedsBuilder refills types 0 and 1): 36 gems, enough for 100.
+    public const int MapUnits = 60;
 
-    static void BuildDrops(List<Vector2> tiles, bool playOnStart, bool gems) {
+    static void BuildDrops(bool playOnStart, bool gems) {
         var drops = Make<DroppedsBuilder>("DroppedsBuilder");
         Set(drops, "PlayOnStart", playOnStart);
         Set(drops, "RespawnTime", 5f);
         Set(drops, "RespawnCount", 5);
-        Set(drops, "TotalSpawnedUnits", gems ? GemMapUnits : -1);
-        Set(drops, "AllSpawnTiles", tiles);
-        if (gems) {
-            drops.RebuildGrid();
-        }
+        Set(drops, "TotalSpawnedUnits", MapUnits);
+        drops.RebuildGrid();
         var elems = new List<DroppedsBuilder.TDroppedElem> {
             new DroppedsBuilder.TDroppedElem { PrefabObj = GamePrefabs.ExpBean, TotalChances = gems ? 0.3f : 0.4f },
             new DroppedsBuilder.TDroppedElem { PrefabObj = GamePrefabs.Health, TotalChances = 0.1f },

@@ -1,5 +1,5 @@
 // The ground of a map: floor, walls and obstacles (AObstacle on the wall layer), the navigation grid over them,
-// spawn points, way points, the pickup tiles between them, and the orthographic camera above.
+// spawn points, way points, and the orthographic camera above.
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
@@ -21,18 +21,7 @@ public static class ArenaWorld {
         new Vector2(10f, 0f), new Vector2(-11f, 11f), new Vector2(0f, 10f), new Vector2(11f, 11f), new Vector2(0f, 0f),
     };
 
-    public static readonly List<Rect2> Obstacles = new List<Rect2>();
-
-    public struct Rect2 {
-        public float X, Z, SizeX, SizeZ;
-
-        public bool Contains(float x, float z, float margin) {
-            return Mathf.Abs(x - X) <= SizeX / 2f + margin && Mathf.Abs(z - Z) <= SizeZ / 2f + margin;
-        }
-    }
-
     public static void BuildGround() {
-        Obstacles.Clear();
         GameObject floor = Make("Floor");
         floor.layer = Layers.Floor;
         floor.transform.position = new Vector3(-0.5f, -0.5f, -0.5f);
@@ -62,7 +51,6 @@ public static class ArenaWorld {
         wall.IsWorldGeometry = true;
         wall.IsProjectileTarget = true;
         wall.gameObject.AddComponent<BoxCollider>().size = new Vector3(sizeX, 3f, sizeZ);   // y -1 to 2: across the traces at y 0
-        Obstacles.Add(new Rect2 { X = x, Z = z, SizeX = sizeX, SizeZ = sizeZ });
     }
 
     public static SpawnPoint Spawn(Transform parent, float x, float z, int teamID = 0, bool primary = true) {
@@ -79,26 +67,6 @@ public static class ArenaWorld {
         foreach (Vector2 p in WayPoints) {
             Make<WayPoint>("WayPoint", parent).transform.position = new Vector3(p.x, 0f, p.y);
         }
-    }
-
-    // Pickup tiles every 4 units, off the obstacles and away from the spawn points.
-    public static List<Vector2> PickupTiles(IList<SpawnPoint> spawns) {
-        var tiles = new List<Vector2>();
-        for (float x = -14f; x <= 14f; x += 4f) {
-            for (float z = -14f; z <= 14f; z += 4f) {
-                bool free = true;
-                foreach (Rect2 r in Obstacles) {
-                    free &= !r.Contains(x, z, 1f);
-                }
-                foreach (SpawnPoint sp in spawns) {
-                    free &= (new Vector3(x, 0f, z) - sp.transform.position).magnitude > 2.5f;
-                }
-                if (free) {
-                    tiles.Add(new Vector2(x, z));
-                }
-            }
-        }
-        return tiles;
     }
 
     public static Camera BuildCamera(Vector3 lookAt) {

@@ -19,14 +19,7 @@ public class APickup_Health : APickup
             return false;
         }
 
-        int addHP = HealthValue;
-        AAgent aAgent = aActor as AAgent;
-        AIPlayer aPlayer = (null != aAgent) ? aAgent.Controller as AIPlayer : null;
-        if (null != aPlayer && null != aPlayer.ReasearchComp)
-        {
-            addHP += HealthValue * aPlayer.ReasearchComp.GiveHP_AddUP / 2;     // GIVEHP_ADDUP: +50% a level
-        }
-        aActor.ChangeHealth(addHP);
+        aActor.ChangeHealth(HealthValue);
         return true;
     }
 }
