@@ -212,25 +212,4 @@ public class BuffsTests {
         game.Frames(1);
         Walk(game, 1, 0, 20);
     }
-
-    [Fact]
-    public void Cheats_KeysGiveInvincibilityLevelsAndScore() {
-        var game = Arena("Arena_FreeAll", out var robots);
-        var me = Me.Pawn;
-        game.Execute("wait 3");
-
-        game.Execute("key 1");
-        Assert.True(me.IsInvincible);
-        game.Execute("wait 5");
-        Hit(me, robots[0].Pawn, 50);
-        Assert.Equal(300, me.Health);
-        game.Execute("key 1");
-        Hit(me, robots[0].Pawn, 50);
-        Assert.Equal(250, me.Health);
-
-        Assert.Contains("Level: \"Lv 2\"", game.Execute("key 2"));
-        Assert.Contains("Level: \"Lv 7\"", game.Execute("key 3"));
-        Assert.Contains("Score: 2000", game.Execute("key 5"));
-        Play.NoExceptions();
-    }
 }

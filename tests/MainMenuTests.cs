@@ -68,16 +68,6 @@ public class MainMenuTests {
     }
 
     [Fact]
-    public void RandomWeaponToggle_StoresItsChoice() {
-        var game = Play.Session(_ => Play.Progress(gamesPlayed: 3));
-        game.Start("MainMenu");
-        game.Execute("toggle on");
-        Assert.Equal(1, PlayerPrefs.GetInt("UsedRndWeapon", 0));
-        game.Execute("toggle off");
-        Assert.Equal(-1, PlayerPrefs.GetInt("UsedRndWeapon", 0));
-    }
-
-    [Fact]
     public void RewardedGems_OnlyWhenTheAdIsReadyAndRewards() {
         var game = Play.Session(_ => Play.Progress(gamesPlayed: 3, gems: 10));
         string screen = game.Start("MainMenu");

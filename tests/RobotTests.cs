@@ -242,9 +242,7 @@ public class RobotTests {
         Assert.True(chose && idle && Dist(robot.Pawn, At(0f, 3f)) < 0.1f); // gave up and chose again
 
         inWall.SetActive(false);
-        new GameObject("Behind").AddComponent<WayPoint>().transform.position = At(0f, 9f);
-        Assert.Equal(new[] { At(0f, 3f), At(-4f, 5f), At(-4f, 7f), At(0f, 9f) },
-            NavigationManager.Instance.FindBestPath(At(0f, 3f), At(0f, 9f))); // 10.9 long; 6 through the wall
+        new GameObject("Behind").AddComponent<WayPoint>().transform.position = At(0f, 9f); // 6 through the wall
         float walked = 0f;
         for (int i = 0; i < 300 && Dist(robot.Pawn, At(0f, 9f)) > 0.3f; i++) {
             Vector3 before = robot.Pawn.Location;

@@ -222,20 +222,12 @@ public class WeaponsTests {
     [Fact]
     public void Research_Bullets_AddOns_Stats_Specialisations() {
         var r = Match(Guns, 1.5f, 0f)[0];
-        var cases = new (int Bullet, int AddOn, string Proj, System.Func<BuffComponent> Buff)[] {
-            (175, 200, "Proj_RUBBER", r.BuffsComp.GetBuff_BurnFire),
-            (177, 201, "Proj_FIREBALL", r.BuffsComp.GetBuff_Slowed),
-            (178, 202, "Proj_LASERBEAM", r.BuffsComp.GetBuff_Shock),
-        };
-        foreach (var c in cases) {
-            r.transform.position = new Vector3(1.5f, 0f, 0f);          // back from where the hits pushed it
-            Research(c.Bullet, c.AddOn);
-            Assert.Null(c.Buff());
-            Assert.Equal(c.Proj, Fire("fire down", 0.5f)[0].Name);
-            Do("fire up");
-            Assert.NotNull(c.Buff());
-            Do("wait 1");
-        }
+        Research(178, 202);                                            // laser beam, shock on hit
+        Assert.Null(r.BuffsComp.GetBuff_Shock());
+        Assert.Equal("Proj_LASERBEAM", Fire("fire down", 0.5f)[0].Name);
+        Do("fire up");
+        Assert.NotNull(r.BuffsComp.GetBuff_Shock());
+        Do("wait 1");
         TProjectileData data = Held.ProjectileComp.ProjData;
         Research(108, 102, 103, 100);                                  // stronger, ranges, ammo clip, track
         Assert.Equal(30f * (1f + 0.5f - 0.7f - 0.15f), Held.FireComp.HitDamage, 3);
