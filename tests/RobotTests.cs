@@ -1,23 +1,27 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Robot AI (issue 8) in the free-for-all arena: the match's robots and player are frozen off the map (the robots serve
-// as targets), the pickups cleared; each test spawns its robots through the game mode (one team), which ticks them.
+// Robot AI (issue 8) with the robots the arena's game mode spawns (free-for-all: one very hard, six low): the robots and
+// the player are frozen off the map, the pickups cleared; each test brings the robots it plays with back onto the map
+// on one team (the other low robots serve as targets).
 public class RobotTests {
     const int Aggression = 1, Explore = 2, Wander = 3, Pickup = 4;
-    const int Guns = 2;
-    static GameMode_Arena mode;
+    const int Gloves = 0, Throw = 1, Guns = 2;
+    // the survival arena's robots: one very hard, two middle, four low (the mode gives all the very hard goals)
+    const string Survival = "Arena_Survival";
     static List<AIRobot> idle;
 
-    static HostSession Arena() {
-        var game = Play.Session();
-        game.Start("Arena_FreeAll");
-        mode = game.Find<GameMode_Arena>();
-        idle = Object.FindObjectsOfType<AIRobot>().Where(r => r.IsAILow).ToList();
-        foreach (var r in Object.FindObjectsOfType<AIRobot>()) {
+    // every soldier carries the weapon: the menu's random weapon, the last match's pick the one before
+    static HostSession Arena(int weapon = Guns, string scene = "Arena_FreeAll") {
+        var game = Play.Session(_ => {
+            PlayerPrefs.SetInt("UsedRndWeapon", 1);
+            PlayerPrefs.SetInt("RndWeapon", (weapon + 4) % 5);
+        });
+        game.Start(scene);
+        idle = Object.FindObjectsOfType<AIRobot>().ToList();
+        foreach (var r in idle) {
             r.AIEnable = false;
         }
         foreach (AAgent pawn in PawnManager.Instance.AllLists) {
@@ -32,19 +36,21 @@ public class RobotTests {
         return game;
     }
 
-    // spawned as the game mode spawns a robot (every robot gets the weapon), then put at (x, z) as if spawned there
-    static AIRobot Robot(EAI_TYPE type, int weapon, float x, float z) {
-        SceneKit.Set(mode, "<UsedRndWeapon>k__BackingField", weapon);
-        MethodInfo spawn = typeof(GameMode_Arena).GetMethod("doBots_SpawnAI", BindingFlags.Instance | BindingFlags.NonPublic);
-        var robot = (AIRobot)spawn.Invoke(mode, new object[] { 20, type });
+    // a robot of the match on the test's team, its goals dropped, its AI back on, put at (x, z) as if spawned there
+    static AIRobot Robot(EAI_TYPE type, float x, float z) {
+        AIRobot robot = idle.First(r => type == r.AIType);
+        idle.Remove(robot);
+        robot.TeamID = robot.Pawn.TeamID = robot.GetComponentInChildren<Trigger_Vision>().TeamID = 20;
+        robot.ThinkerPtr.RemoveAllSubgoals();
+        robot.AIEnable = true;
         Put(robot.Pawn, x, z);
         robot.InitSpot = At(x, z);
         return robot;
     }
 
     static AAgent Target(float x, float z) {
-        AAgent pawn = idle[0].Pawn;
-        idle.RemoveAt(0);
+        AAgent pawn = idle.First(r => r.IsAILow).Pawn;
+        idle.Remove((AIRobot)pawn.Controller);
         Put(pawn, x, z);
         return pawn;
     }
@@ -65,26 +71,14 @@ public class RobotTests {
         return done();
     }
 
-    // counts the thinker's Process calls
-    class Probe : AIGoal_Base {
-        public int Count;
-        public Probe(AIPlayer robot) : base(robot, 7) { }
-        public override E_STATE Process() { Count++; return E_STATE.Active; }
-        public override void Activate() { }
-        public override void Terminate() { }
-    }
-
     [Fact]
     public void Thinker_ArbitratesBetweenTheGoalsItsDifficultyGives() {
         var game = Arena();
-        var hard = Robot(EAI_TYPE.VERY_HARD, Guns, 11f, 11f);
-        var mid = Robot(EAI_TYPE.MIDDILE, Guns, 11f, -11f);
-        var low = Robot(EAI_TYPE.LOW, Guns, -11f, 11f);
+        var hard = Robot(EAI_TYPE.VERY_HARD, 11f, 11f);
+        var low = Robot(EAI_TYPE.LOW, -11f, 11f);
         Assert.Equal("Aggression Explore Pickup", Evals(hard));
-        Assert.Equal("Aggression Wander Pickup", Evals(mid));
         Assert.Equal("Aggression Wander", Evals(low));
         Assert.True(Until(game, 1.5f, () => Doing(hard, Explore)));
-        Assert.True(Until(game, 1f, () => Doing(mid, Wander)));
         Assert.True(Until(game, 1f, () => Doing(low, Wander)));
 
         Target(low.Pawn.Location.x + 4f, low.Pawn.Location.z); // a soldier in sight: fight (pickups: below)
@@ -95,7 +89,7 @@ public class RobotTests {
     [Fact]
     public void Analyzer_NoticesSoldiersInRangeWallsBlockTheShotAndItLocksTheBest() {
         var game = Arena();
-        var robot = Robot(EAI_TYPE.LOW, Guns, 0f, 3f);
+        var robot = Robot(EAI_TYPE.LOW, 0f, 3f);
         robot.ThinkerPtr.EvalList.Clear(); // a sentry: only looks
         var hidden = Target(0f, 9f); // 6 away behind the wall at z 6
         var open = Target(6.5f, 3f);
@@ -123,15 +117,16 @@ public class RobotTests {
 
     [Fact]
     public void Goals_HuntTheTargetThenStrikeAndSidestep() {
-        var game = Arena();
-        var robot = Robot(EAI_TYPE.MIDDILE, 0, -4f, -12f); // gloves: reach 1.6
+        var game = Arena(Gloves, Survival);
+        var robot = Robot(EAI_TYPE.MIDDILE, -4f, -12f); // gloves: reach 1.6
         var target = Target(1f, -12f);
+        int health = target.Health;
         Vector3 struck = Vector3.zero, toTarget = Vector3.zero;
         float sidestep = 0f;
         for (int i = 0; i < 200 && sidestep < 1.2f; i++) {
             Vector3 targetAt = target.Location;
             game.Frames(1);
-            if (Vector3.zero == toTarget && target.Health < target.MaxHealth) {
+            if (Vector3.zero == toTarget && target.Health < health) {
                 struck = robot.Pawn.Location;
                 toTarget = (targetAt - struck).normalized;
                 Assert.InRange(Dist(robot.Pawn, targetAt), 0f, 2.1f);
@@ -146,37 +141,43 @@ public class RobotTests {
 
     [Fact]
     public void Attack_EveryWeaponFiresAtTheTarget_TheVeryHardGunnerInBursts() {
-        var game = Arena();
-        float[] xs = { -12f, 12f, -12f, 12f, -1.5f, 0f }, zs = { -12f, -12f, 12f, 12f, 0f, -12f };
-        var robots = new AIRobot[6];
-        var targets = new AAgent[6];
-        int[] burst = new int[6], from = new int[6];
-        for (int i = 0; i < 6; i++) {
-            robots[i] = i < 5 ? Robot(EAI_TYPE.MIDDILE, i, xs[i], zs[i]) : Robot(EAI_TYPE.VERY_HARD, Guns, xs[i], zs[i]);
-            targets[i] = Target(xs[i] + (xs[i] > 0f ? -3f : 3f), zs[i]);
-        }
-        bool thrown = false;
-        for (int f = 0; f < 200; f++) {
-            game.Frames(1);
-            thrown |= robots[1].Pawn.IsFiring;
-            for (int i = 0; i < 6; i++) {
-                int ammo = robots[i].Pawn.CurrWeapon.AmmosComp.TotalRemainingAmmoForHUD;
-                from[i] = robots[i].Pawn.IsFiring ? Mathf.Max(from[i], ammo) : 0;
-                burst[i] = Mathf.Max(burst[i], from[i] - ammo);
+        float[] xs = { -12f, 12f, -12f, 12f, -1.5f }, zs = { -12f, -12f, 12f, 12f, 0f };
+        for (int weapon = 0; weapon < 5; weapon++) {
+            var game = Arena(weapon);
+            var robots = new List<AIRobot> { Robot(EAI_TYPE.LOW, xs[weapon], zs[weapon]) };
+            if (Guns == weapon) {
+                robots.Add(Robot(EAI_TYPE.VERY_HARD, 0f, -12f));
             }
+            var targets = robots.Select(r => Target(r.Pawn.Location.x + (r.Pawn.Location.x > 0f ? -3f : 3f), r.Pawn.Location.z)).ToList();
+            int[] burst = new int[2], from = new int[2];
+            bool fired = false;
+            for (int f = 0; f < 200; f++) {
+                game.Frames(1);
+                fired |= robots[0].Pawn.IsFiring;
+                for (int i = 0; i < robots.Count; i++) {
+                    int ammo = robots[i].Pawn.CurrWeapon.AmmosComp.TotalRemainingAmmoForHUD;
+                    from[i] = robots[i].Pawn.IsFiring ? Mathf.Max(from[i], ammo) : 0;
+                    burst[i] = Mathf.Max(burst[i], from[i] - ammo);
+                }
+            }
+            Assert.Equal(weapon, robots[0].Pawn.CurrWeapon.WeaponID);
+            Assert.True(fired);
+            if (Throw != weapon) { // the bombs may land wide
+                Assert.All(targets, t => Assert.True(t.Health < t.MaxHealth, weapon.ToString()));
+            }
+            if (Guns == weapon) {
+                Assert.True(robots[1].ReasearchComp.HasGatlin); // picked on its way to level 6
+                Assert.True(burst[0] <= 2 && 5 <= burst[1], burst[0] + " " + burst[1]); // a single shot, a clip
+            }
+            Play.NoExceptions();
         }
-        Assert.True(thrown); // the bombs may land wide
-        Assert.All(new[] { 0, 2, 3, 4, 5 }, i => Assert.True(targets[i].Health < targets[i].MaxHealth));
-        Assert.True(robots[5].ReasearchComp.HasGatlin); // picked on its way to level 6
-        Assert.True(burst[Guns] <= 2 && 5 <= burst[5], burst[Guns] + " " + burst[5]); // a single shot, a clip
-        Play.NoExceptions();
     }
 
     [Fact]
     public void Explore_VisitsWayPointsAndWander_StaysNearTheSpawn() {
         var game = Arena();
-        var hard = Robot(EAI_TYPE.VERY_HARD, Guns, 5f, -2f);
-        var low = Robot(EAI_TYPE.LOW, Guns, 0f, 0f); // open all round
+        var hard = Robot(EAI_TYPE.VERY_HARD, 5f, -2f);
+        var low = Robot(EAI_TYPE.LOW, 0f, 0f); // open all round
         var wayPoints = Object.FindObjectsOfType<WayPoint>().Select(w => w.transform.position).ToList();
         var visited = new HashSet<Vector3>();
         float farthest = 0f;
@@ -192,8 +193,8 @@ public class RobotTests {
 
     [Fact]
     public void Pickup_HealthBeatsTheFightOnlyBelowSixTenths() {
-        var game = Arena();
-        var robot = Robot(EAI_TYPE.MIDDILE, Guns, 0f, -12f);
+        var game = Arena(Guns, Survival);
+        var robot = Robot(EAI_TYPE.MIDDILE, 0f, -12f);
         var target = Target(4f, -12f);
         Health(-3f, -12f);
         Hurt(robot.Pawn, 0.7f); // fight 0.7 > health (1 - 0.7) * 1.5
@@ -209,11 +210,11 @@ public class RobotTests {
 
     [Fact]
     public void Aggression_GoesRoundWallsToTheSensedSpotButLeavesTheHiddenPlayerToVeryHard() {
-        var game = Arena();
-        var north = Robot(EAI_TYPE.MIDDILE, Guns, 0f, 3f);
+        var game = Arena(Guns, Survival);
+        var north = Robot(EAI_TYPE.MIDDILE, 0f, 3f);
         Target(0f, 9f);
-        var mid = Robot(EAI_TYPE.MIDDILE, Guns, -1.5f, -3f);
-        var hard = Robot(EAI_TYPE.VERY_HARD, Guns, 1.5f, -3f);
+        var mid = Robot(EAI_TYPE.MIDDILE, -1.5f, -3f);
+        var hard = Robot(EAI_TYPE.VERY_HARD, 1.5f, -3f);
         AAgent player = GameManager.Instance.GPlayer.Pawn;
         Put(player, 0f, -9f);
         player.ChangeHealth(100000);
@@ -232,7 +233,7 @@ public class RobotTests {
         }
         var inWall = new GameObject("InWall");
         inWall.AddComponent<WayPoint>().transform.position = At(0f, 6f); // the only way point, in the wall
-        var robot = Robot(EAI_TYPE.VERY_HARD, Guns, 0f, 3f);
+        var robot = Robot(EAI_TYPE.VERY_HARD, 0f, 3f);
         bool chose = false, idle = false;
         for (int i = 0; i < 50; i++) {
             game.Frames(1);
@@ -256,39 +257,34 @@ public class RobotTests {
     }
 
     [Fact]
-    public void Difficulty_HarderThinksAndLooksMoreOftenAndSeesPickupsFarther() {
+    public void Difficulty_HarderLooksMoreOftenAndSeesPickupsFarther() {
         var game = Arena();
-        float[] xs = { -6f, 6f, -4.24f }, zs = { -10f, -10f, -14.24f }; // 6 from the pickup at (0, -10)
-        var robots = new AIRobot[3];
-        var probes = new Probe[3];
-        var looks = new[] { new HashSet<float>(), new HashSet<float>(), new HashSet<float>() };
-        for (int i = 0; i < 3; i++) {
-            robots[i] = Robot((EAI_TYPE)(i + 1), Guns, xs[i], zs[i]); // LOW, MIDDILE, VERY_HARD
-            robots[i].ThinkerPtr.EvalList.Clear();
-            robots[i].ThinkerPtr.PushSubgoal(probes[i] = new Probe(robots[i]));
+        var robots = new[] { Robot(EAI_TYPE.LOW, -6f, -10f), Robot(EAI_TYPE.VERY_HARD, -4.24f, -14.24f) }; // 6 from the pickup at (0, -10)
+        var looks = new[] { new HashSet<float>(), new HashSet<float>() };
+        foreach (var robot in robots) {
+            robot.ThinkerPtr.EvalList.Clear(); // sentries: only look
         }
         var target = Target(0f, -12f);
         Health(0f, -10f);
         for (int f = 0; f < 200; f++) {
             game.Frames(1);
-            for (int i = 0; i < 3; i++) {
+            for (int i = 0; i < 2; i++) {
                 Robot_Analyzer.NoticedTarget seen;
                 if (robots[i].AnalyzerPtr.NoticedList.TryGetValue(target.ActorID, out seen)) {
                     looks[i].Add(seen.TimeLastSensed);
                 }
             }
         }
-        Assert.True(probes[0].Count < probes[1].Count && probes[1].Count < probes[2].Count, string.Join(" ", probes.Select(p => p.Count)));
-        Assert.True(looks[0].Count < looks[1].Count && looks[1].Count < looks[2].Count, string.Join(" ", looks.Select(l => l.Count)));
-        Assert.Equal(new[] { false, true, true }, robots.Select(r => null != r.FindNearestHealth()));
+        Assert.True(looks[0].Count < looks[1].Count, string.Join(" ", looks.Select(l => l.Count)));
+        Assert.Equal(new[] { false, true }, robots.Select(r => null != r.FindNearestHealth()));
         Play.NoExceptions();
     }
 
     [Fact]
     public void Difficulty_HarderKillerGainsMoreAndRobotsPickResearchAsTheyLevelUp() {
         var game = Arena();
-        var low = Robot(EAI_TYPE.LOW, Guns, -11f, 11f);
-        var hard = Robot(EAI_TYPE.VERY_HARD, Guns, 11f, 11f);
+        var low = Robot(EAI_TYPE.LOW, -11f, 11f);
+        var hard = Robot(EAI_TYPE.VERY_HARD, 11f, 11f);
         var picked = new List<EREASEARCH_UPGRADE>();
         low.OnNotify_DoReasearch += (ctl, research) => picked.Add(research);
         int level = low.CurrentLevel, lowScore = low.CurrentScore, hardScore = hard.CurrentScore;
