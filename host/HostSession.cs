@@ -32,6 +32,7 @@ public class HostSession {
   quit                     leave (end of input too)";
 
     readonly List<string> notes = new List<string>();
+    int urlsShown, quitsShown;
     // Every exception the screens reported since the session began (tests).
     public readonly List<Exception> Errors = new List<Exception>();
 
@@ -352,6 +353,13 @@ public class HostSession {
         var sb = new StringBuilder();
         sb.Append("== ").Append(Engine.ActiveSceneName).Append(" ==").Append('\n');
         ScreenView.Render(sb);
+        for (; urlsShown < Application.OpenedURLs.Count; urlsShown++) {
+            notes.Add("opened " + Application.OpenedURLs[urlsShown]);
+        }
+        if (quitsShown < Application.QuitCount) {
+            quitsShown = Application.QuitCount;
+            notes.Add("the game quit (Application.Quit)");
+        }
         foreach (string n in notes) {
             sb.Append("note: ").Append(n).Append('\n');
         }

@@ -1,5 +1,5 @@
 // The start: `dotnet run --project host -- [Scene]` starts the game at the scene (default MainMenu) and reads typed
-// commands from stdin, one a line, printing the screen after each; end of input or `quit` ends.
+// commands from stdin, one a line, printing the screen after each; end of input, `quit` or the game's Application.Quit ends.
 using System;
 
 public static class Program {
@@ -16,6 +16,9 @@ public static class Program {
             Console.WriteLine();
             Console.WriteLine("> " + cmd);
             Console.WriteLine(session.Execute(cmd));
+            if (0 < UnityEngine.Application.QuitCount) {
+                break;
+            }
         }
         return 0;
     }

@@ -120,6 +120,7 @@ public class FreeAllTests {
         int rank = GameManager.Instance.GMode.RankingList.IndexOf(Player) + 1;
         Assert.InRange(rank, 1, 7);
         Assert.Matches("RankSelf: Rank=\\S*#" + rank + "\\S*  Name=\\S*Bob\\S*  Score=\\S*3000", screen);
+        Shown(screen, "Rank1: Rank=\"<color=#ffff00>1</color>\"", "Rank2: Rank=\"<color=#00ff00>2</color>\"");
 
         foreach (int face in new[] { 1, 0 }) {          // a potion on one face of three (a hit rolls for curse bombs first)
             int potions = Object.FindObjectsOfType<APickup_Health>().Length;
@@ -146,6 +147,11 @@ public class FreeAllTests {
             }
         }
         Assert.Equal(new[] { 1.0, 2.0 }, spawned.Skip(1).Select((t, i) => Math.Round(t - spawned[i], 1)));
+
+        AIRobot bomber = Robots()[0];
+        int score = bomber.CurrentScore;
+        Hit(bomber, bomber, 99999);                     // its own plain bomb: no kill to credit
+        Assert.Equal(score, bomber.CurrentScore);
         Do("show");
     }
 

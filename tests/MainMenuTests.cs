@@ -14,6 +14,7 @@ public class MainMenuTests {
         screen = game.Execute("press BtnRight");
         Assert.Contains("Survival", screen);
         Assert.Contains("Kills needed: 0 / 20", screen);
+        Assert.DoesNotContain("[BtnPlay]", screen);      // a locked arena cannot be played
         Assert.DoesNotContain("[BtnRight]", screen);
 
         screen = game.Execute("press BtnLeft");
@@ -105,9 +106,8 @@ public class MainMenuTests {
     public void QuitAndRating_ReachTheApplication() {
         var game = Play.Session(_ => Play.Progress(gamesPlayed: 5));
         game.Start("MainMenu");
-        game.Execute("press BtnRating");
-        Assert.Single(Application.OpenedURLs);
-        game.Execute("press BtnQuit");
-        Assert.Equal(1, Application.QuitCount);
+        Assert.Contains("note: opened https://play.google.com/store/apps/details?id=com.cyvator.shooterio", game.Execute("press BtnRating"));
+        Assert.Contains("note: opened https://play.google.com/store/apps/details?id=com.cyvator.miniwars", game.Execute("press BtnMoreGames"));
+        Assert.Contains("note: the game quit (Application.Quit)", game.Execute("press BtnQuit"));
     }
 }

@@ -87,7 +87,7 @@ public class ModesTests {
         Assert.Contains(Robots, r => r.CurrentScore > me.CurrentScore);
         string screen = Do("frames 1");
         Assert.Contains("Gems: \"x 30\"", screen);
-        Assert.Contains("Rank1: Rank=\"<color=#ffff00>0</color>\"  Name=\"<color=#ffff00>" + me.PlayerName, screen);
+        Assert.Contains("Rank1: Rank=\"<color=#ffff00>1</color>\"  Name=\"<color=#ffff00>" + me.PlayerName, screen);
 
         // the dead come back three seconds after death, as they were
         Assert.Null(victim.Pawn);
@@ -242,6 +242,7 @@ public class ModesTests {
         Assert.True(me.Pawn.IsAlive);
         me.ChangeMoneys(100);
         Assert.Contains("Title: Victory!", Do("wait 12"));
+        Assert.Contains("SurvivalTime: 00:20", Do("wait 3"));   // the game clock since the start, not the wall clock
     }
 
     [Fact]
@@ -294,5 +295,25 @@ public class ModesTests {
         Assert.Contains("Title: Victory!", screen);
         Assert.Contains("CurrScore: 888", screen);
         Assert.Contains("PanelStars: (Star1)  (Star2)  (Star3)", screen);
+    }
+
+    [Fact]
+    public void Tutorial_GunsAutoAimAtTheRobot() {
+        game = Play.Session();
+        int card = -1;
+        for (int i = 0; i < 9 && 0 > card; i++) {     // a new tutorial until guns are offered
+            game.Start("NewGuide");
+            me = GameManager.Instance.GPlayer;
+            Do("wait 2");
+            card = System.Array.IndexOf(me.RMModifier.AllUpMap, 53);
+        }
+        Do("card " + card);
+        Do("move 0 1 50");                              // north to the bean; the robot lies east
+        var idiot = game.FindGameObject("Tuto_IdiotAI").GetComponent<AAgent>();
+        Do("fire down");
+        Do("frames 30");
+        Do("fire up");
+        Do("wait 1");
+        Assert.True(idiot.Health < idiot.MaxHealth);
     }
 }

@@ -16,6 +16,9 @@ public static class MainMenuScene {
         Set(menu, "BtnQuit", Make<Button>("BtnQuit", root));
         Set(menu, "BtnLeaderboard", Make<Button>("BtnLeaderboard", root));
         Set(menu, "BtnRating", Make<Button>("BtnRating", root));
+        var moreGames = Make<Button>("BtnMoreGames", root);
+        Set(menu, "BtnMoreGames", moreGames);
+        moreGames.onClick.AddListener(menu.OnBtnMoreGames);
         Set(menu, "BtnLeft", Make<Button>("BtnLeft", root));
         Set(menu, "BtnRight", Make<Button>("BtnRight", root));
         var skinBtn = Make<Button>("SkinBtn", root);
@@ -42,7 +45,7 @@ public static class MainMenuScene {
         Set(menu, "BestStars", bestStars);
         Set(menu, "PanelStars", stars);
         Set(menu, "PanelCrowns", crowns);
-        Set(menu, "BtnPlay", Make<Button>("BtnPlay", root));
+        Set(menu, "BtnPlay", Make<Button>("BtnPlay", unlocked.transform));
         Set(menu, "UsedRndWeapon", Make<Toggle>("UsedRndWeapon", root));
 
         var money = Make("PanelMoney", root);

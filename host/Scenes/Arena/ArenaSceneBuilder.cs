@@ -96,7 +96,7 @@ public static class ArenaSceneBuilder {
         Set(pickup, "isDroped", false);
         Set(gameMode, "Tuto_ExpBean", pickup);
 
-        GameObject idiot = Object.Instantiate(GamePrefabs.Soldier, new Vector3(0f, 0f, 0f), Quaternion.identity);
+        GameObject idiot = Object.Instantiate(GamePrefabs.Soldier, new Vector3(0f, 0f, 2f), Quaternion.identity);
         idiot.name = "Tuto_IdiotAI";
         Built.Add(idiot);
         Set(gameMode, "Tuto_IdiotAI", idiot.GetComponent<AAgent>());

@@ -52,7 +52,7 @@ public class AIController : AController
 
     public void NotifyAgentDied(AActor aVictim, AActor aKiller)
     {
-        AAgent aKillerAgent = aKiller as AAgent;
+        AAgent aKillerAgent = (aVictim != aKiller) ? aKiller as AAgent : null;
         AIController aiKiller = (null != aKillerAgent) ? aKillerAgent.Controller : null;
         if (null != OnNotify_AgentDied)
         {

@@ -53,7 +53,7 @@ public abstract class GameMode : MonoEnhance
     [SerializeField] protected Dictionary<int, TPlayerInfo> PlayerInfos;
     protected List<SpawnPoint> AllSpawnPoss;
     protected List< Color > AllSkinColors;
-    protected System.DateTime lastInterval;
+    protected float lastInterval;
     protected bool hasBegunPlay = false;
     protected int begunPlayCount = 0;
 
@@ -227,7 +227,7 @@ public abstract class GameMode : MonoEnhance
 
         int CurrentGems = GPlayer.CurrentGems;
 
-        System.TimeSpan CurrSurTime = DateTime.Now - lastInterval;
+        System.TimeSpan CurrSurTime = TimeSpan.FromSeconds(Time.time - lastInterval);
 
         IsGameOver = true;
         doGameOver( isFailed, isNewRecord, 
@@ -500,7 +500,7 @@ public abstract class GameMode : MonoEnhance
             }
         }
 
-        lastInterval = DateTime.Now;
+        lastInterval = Time.time;
     }
 
     //----

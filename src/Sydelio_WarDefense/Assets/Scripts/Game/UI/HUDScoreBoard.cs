@@ -120,7 +120,7 @@ public class HUDScoreBoard : MonoBehaviour {
 						rankElems[index].name.text = string.Format( "<color=#ffff00>{0}</color>", player.PlayerName );
 					rankElems[index].score.text = string.Format( "<color=#ffff00>{0}</color>", playerVal );
 					if( null != rankElems[index].rank )
-						rankElems[index].rank.text = string.Format( "<color=#ffff00>{0}</color>", index );
+						rankElems[index].rank.text = string.Format( "<color=#ffff00>{0}</color>", index + 1 );
 				}
 				else if( index == 1 )
 				{
@@ -128,7 +128,7 @@ public class HUDScoreBoard : MonoBehaviour {
 						rankElems[index].name.text = string.Format( "<color=#00ff00>{0}</color>", player.PlayerName );
 					rankElems[index].score.text = string.Format( "<color=#00ff00>{0}</color>", playerVal );
 					if( null != rankElems[index].rank )
-						rankElems[index].rank.text = string.Format( "<color=#00ff00>{0}</color>", index );
+						rankElems[index].rank.text = string.Format( "<color=#00ff00>{0}</color>", index + 1 );
 				}
 				else
 				{
