@@ -148,11 +148,12 @@ public class FreeAllTests {
         }
         Assert.Equal(new[] { 1.0, 2.0 }, spawned.Skip(1).Select((t, i) => Math.Round(t - spawned[i], 1)));
 
+        Do("wait 3");                                   // past the spawn shield
         AIRobot bomber = Robots()[0];
         int score = bomber.CurrentScore;
         Hit(bomber, bomber, 99999);                     // its own plain bomb: no kill to credit
         Assert.Equal(score, bomber.CurrentScore);
-        Do("show");
+        Do("wait 1");
     }
 
     [Fact]
