@@ -96,6 +96,8 @@ public class WeaponsTests {
     [Fact]
     public void MoveAndAim_LocksTheNearestEnemy_SetsTheLandingPoint() {
         var enemy = Match(Throw, 12f, 12f)[0];
+        Do("move -1 0 300");
+        Assert.Equal(-15.5f, Player.Location.x, 2);                     // stopped at the west wall (x -17 to -16)
         Vector3 start = Player.Location;
         Do("move 1 0");
         Assert.InRange(Player.Location.x - start.x, 1.65f, 1.8f);       // 3.5 a second for 25 frames

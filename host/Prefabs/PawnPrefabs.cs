@@ -19,9 +19,7 @@ public static class PawnPrefabs {
         capsule.radius = 0.5f;
         capsule.height = 2f;
         capsule.center = new Vector3(0f, 0.5f, 0f);
-        var body = go.AddComponent<Rigidbody>();
-        body.useGravity = false;
-        body.isKinematic = true;
+        go.AddComponent<Rigidbody>();   // a moving body (AAgent switches its gravity): walls and other pawns stop it
         go.AddComponent<CharacterMovementComponent>();
 
         // the lock marker shown on the local player's target

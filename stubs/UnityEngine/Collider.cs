@@ -88,7 +88,7 @@ namespace UnityEngine {
         }
     }
 
-    // Fields only: the stand-in does not simulate bodies.
+    // No forces: Physics.Step only pushes a moving (non-kinematic) body's solid colliders out of the others.
     public class Rigidbody : Component {
         public float mass = 1f;
         public bool useGravity = true;

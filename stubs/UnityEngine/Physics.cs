@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine (Unity engine core): Physics queries, RaycastHit and trigger messages (no dynamics).
+// Stand-in for UnityEngine (Unity engine core): Physics queries, RaycastHit, trigger messages and
+// depenetration of moving bodies (no forces).
 using System;
 using System.Collections.Generic;
 
@@ -154,12 +155,13 @@ namespace UnityEngine {
             return true;
         }
 
-        // Triggers (after each fixed step) ---------------------------------------------------------------------------------
+        // Pushes and triggers (after each fixed step) -----------------------------------------------------------------------
         internal static void Step() {
             List<Collider> live = new List<Collider>();
             foreach (Collider c in colliders) {
                 if (Usable(c)) live.Add(c);
             }
+            Depenetrate(live);
             int n = live.Count;
             PhysicsShape[] shapes = new PhysicsShape[n];
             Bounds[] boxes = new Bounds[n];
@@ -198,6 +200,42 @@ namespace UnityEngine {
             foreach (var p in exit) Send(p, 2);
             foreach (var p in enter) Send(p, 0);
             foreach (var p in stay) Send(p, 1);
+        }
+
+        // Each solid collider of a moving (non-kinematic) body is pushed level out of the solid colliders it overlaps: all
+        // the way out of a static one (no body or a kinematic one), half the way each out of another moving body's.
+        private static void Depenetrate(List<Collider> live) {
+            int n = live.Count;
+            PhysicsShape[] shapes = new PhysicsShape[n];
+            Bounds[] boxes = new Bounds[n];
+            Rigidbody[] bodies = new Rigidbody[n];
+            for (int i = 0; i < n; i++) {
+                if (live[i].isTrigger) continue;
+                shapes[i] = live[i].Shape();
+                boxes[i] = Collider.BoundsOf(shapes[i]);
+                bodies[i] = live[i].attachedRigidbody;
+                if (bodies[i] != null && bodies[i].isKinematic) bodies[i] = null;
+            }
+            for (int i = 0; i < n; i++) {
+                if (bodies[i] == null || live[i].isTrigger) continue;
+                for (int j = 0; j < n; j++) {
+                    if (live[j].isTrigger || ReferenceEquals(bodies[i], bodies[j]) || (bodies[j] != null && j < i)) continue;
+                    if (!boxes[i].Intersects(boxes[j])) continue;
+                    Vector3 push = PhysicsShape.PushOut(shapes[i], boxes[i], shapes[j], boxes[j]);
+                    if (push == Vector3.zero) continue;
+                    if (bodies[j] != null) {
+                        push *= 0.5f;
+                        Move(bodies[j], -push, shapes, boxes, j);
+                    }
+                    Move(bodies[i], push, shapes, boxes, i);
+                }
+            }
+        }
+
+        private static void Move(Rigidbody body, Vector3 push, PhysicsShape[] shapes, Bounds[] boxes, int i) {
+            body.transform.position += push;
+            shapes[i] = shapes[i].Moved(push);
+            boxes[i].center += push;
         }
 
         // A collider that leaves the world (deactivated, disabled) loses its contacts without an exit message.

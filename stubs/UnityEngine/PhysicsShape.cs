@@ -169,6 +169,32 @@ namespace UnityEngine {
             return true;
         }
 
+        // Depenetration --------------------------------------------------------------------------------------------------
+        // The shortest level (x, z) shift that takes the upright shape s (sphere or capsule, round its core's centre) out of
+        // o (an upright box, sphere or capsule), given both bounds; zero when they are apart or when they overlap less in
+        // height than that (o is the ground under s: s is not lifted).
+        public static Vector3 PushOut(PhysicsShape s, Bounds sb, PhysicsShape o, Bounds ob) {
+            float high = Math.Min(sb.max.y - ob.min.y, ob.max.y - sb.min.y);
+            Vector3 dir, c = s.Center;
+            float depth;
+            if (o.isBox) {
+                Vector3 l = o.ToLocal(c);
+                float dx = l.x - Mathf.Clamp(l.x, -o.half.x, o.half.x), dz = l.z - Mathf.Clamp(l.z, -o.half.z, o.half.z);
+                float d = Mathf.Sqrt(dx * dx + dz * dz);
+                if (d > 1e-6f) { depth = s.radius - d; dir = (o.ax * dx + o.az * dz) / d; }
+                else if (o.half.x - Math.Abs(l.x) < o.half.z - Math.Abs(l.z)) { depth = s.radius + o.half.x - Math.Abs(l.x); dir = o.ax * Mathf.Sign(l.x); }
+                else { depth = s.radius + o.half.z - Math.Abs(l.z); dir = o.az * Mathf.Sign(l.z); }
+            } else {
+                dir = c - o.Center;
+                dir.y = 0f;
+                depth = s.radius + o.radius - dir.magnitude;
+                if (dir.sqrMagnitude < 1e-12f) dir = Vector3.right;
+            }
+            dir.y = 0f;
+            if (depth <= 0f || high <= 0f || high < depth) return Vector3.zero;
+            return dir.normalized * depth;
+        }
+
         // Sweeps shape s along dir (unit) up to maxDist against o; contact can only happen within [from, to].
         // 0 = miss, -1 = touching at the start, 1 = hit at distance t with the contact point and the surface normal of o.
         public static int Sweep(PhysicsShape s, Vector3 dir, float from, float to, float maxDist, PhysicsShape o,
