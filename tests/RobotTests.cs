@@ -286,6 +286,41 @@ public class RobotTests {
         Play.NoExceptions();
     }
 
+    // Issue 12: two minutes of a free-for-all, the player invincible: the robots keep moving and killing, none goes into a wall.
+    [Fact]
+    public void Match_RobotsKeepFightingForTwoMinutes_NoneGoesIntoAWall() {
+        var game = Play.Session();
+        game.Start("Arena_FreeAll");
+        game.Execute("card 1");
+        game.Execute("wait 3.2");                      // the spawn shield wears off before the cheat
+        game.Execute("key 1");
+        var seen = new HashSet<AIRobot>();
+        int kills = 0;
+        string last = null;
+        int before = 0;
+        for (int second = 1; second <= 120; second++) {
+            foreach (AIRobot r in Object.FindObjectsOfType<AIRobot>().Where(seen.Add)) {   // shielded for their first 3 s
+                r.OnNotify_AgentDied += (victim, killer) => kills++;
+            }
+            for (int i = 0; i < 50; i++) {
+                game.Frames(1);
+                foreach (AAgent pawn in PawnManager.Instance.AllLists.Where(p => p.IsAlive)) {
+                    Assert.DoesNotContain(ArenaWorld.Obstacles, w => w.Contains(pawn.Location.x, pawn.Location.z, 0f));
+                }
+            }
+            if (60 == second) {
+                before = kills;
+            }
+            if (0 == second % 10 && 60 <= second) {
+                string robots = game.Execute("robots");
+                Assert.NotEqual(last, robots);
+                last = robots;
+            }
+        }
+        Assert.True(kills > before, "no kill after 60 s");
+        Play.NoExceptions();
+    }
+
     [Fact]
     public void Difficulty_HarderKillerGainsMoreAndRobotsPickResearchAsTheyLevelUp() {
         var game = Arena();
