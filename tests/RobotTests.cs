@@ -312,7 +312,8 @@ public class RobotTests {
                 before = kills;
             }
             if (0 == second % 10 && 60 <= second) {
-                string robots = game.Execute("robots");
+                string robots = string.Join("\n", game.Execute("robots").Split('\n').Where(l => l.StartsWith("note: robot")));
+                Assert.Contains("note: robot", robots);
                 Assert.NotEqual(last, robots);
                 last = robots;
             }
