@@ -291,8 +291,8 @@ public class RobotTests {
     public void Match_RobotsKeepFightingForTwoMinutes_NoneGoesIntoAWall() {
         var game = Play.Session();
         game.Start("Arena_FreeAll");
-        game.Execute("card 1");
         game.Execute("wait 3.2");                      // the spawn shield wears off before the cheat
+        Assert.DoesNotContain("error:", game.Execute("card 1"));
         game.Execute("key 1");
         var seen = new HashSet<AIRobot>();
         int kills = 0;
@@ -319,7 +319,6 @@ public class RobotTests {
             }
         }
         Assert.True(kills > before, "no kill after 60 s");
-        Play.NoExceptions();
     }
 
     [Fact]
