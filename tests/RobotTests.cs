@@ -299,7 +299,7 @@ public class RobotTests {
             for (int i = 0; i < 50; i++) {
                 game.Frames(1);
                 foreach (AAgent pawn in PawnManager.Instance.AllLists.Where(p => p.IsAlive)) {
-                    Assert.DoesNotContain(ArenaWorld.Obstacles, w => w.Contains(pawn.Location.x, pawn.Location.z, 0f));
+                    Assert.False(Physics.CheckSphere(pawn.Location + Vector3.up * 0.5f, 0f, Layers.TraceWall), pawn.name + " inside a wall");
                 }
             }
             if (60 == second) {
@@ -313,6 +313,7 @@ public class RobotTests {
             }
         }
         Assert.True(kills > before, "no kill after 60 s");
+        Play.NoExceptions();
     }
 
     [Fact]
