@@ -37,7 +37,7 @@ public static class ScreenView {
             Transform panel = PanelOf(t);
             Group group;
             if (!byPanel.TryGetValue(panel, out group)) {
-                group = new Group { Header = HostSession.PathOf(panel) };
+                group = new Group { Header = HostSession.PathOf(panel) + Owner(panel) };
                 byPanel[panel] = group;
                 groups.Add(group);
             }
@@ -148,6 +148,12 @@ public static class ScreenView {
             root = p;
         }
         return root;
+    }
+
+    // Whose soldier a panel rides on (the health bar and ammo clips over each pawn).
+    static string Owner(Transform t) {
+        AAgent pawn = t.GetComponentInParent<AAgent>();
+        return null == pawn || null == pawn.Controller ? "" : " (" + pawn.Controller.PlayerName + ")";
     }
 
     static bool HasGameScript(GameObject go) {

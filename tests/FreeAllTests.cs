@@ -237,7 +237,7 @@ public class FreeAllTests {
         int killerScore = killer.CurrentScore;
         Do("key 1");
         Hit(Player, killer, 100);
-        Assert.Matches("HealthBar\n  200\n  TeamName: Bob", Do("frames 1"));
+        Assert.Matches("HealthBar \\(Bob\\)\n  200\n  TeamName: Bob", Do("frames 1"));
 
         Hit(Player, killer, 99999);
         Assert.Equal(killerScore + 100 * 10 * ((int)killer.AIType + 1), killer.CurrentScore);
