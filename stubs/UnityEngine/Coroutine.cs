@@ -30,7 +30,6 @@ namespace UnityEngine {
         internal enum Wait { Frame, Seconds, FixedUpdate, Custom, Routine }
 
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator root;
         private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;
         internal Wait wait;
@@ -42,7 +41,6 @@ namespace UnityEngine {
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine) {
             this.owner = owner;
-            root = routine;
             stack.Push(routine);
         }
 

@@ -30,7 +30,6 @@ namespace UnityEngine {
                 string val = Unescape(parts[2]);
                 switch (parts[0]) {
                     case "int": values[key] = int.Parse(val, CultureInfo.InvariantCulture); break;
-                    case "float": values[key] = float.Parse(val, CultureInfo.InvariantCulture); break;
                     case "string": values[key] = val; break;
                 }
             }
@@ -46,7 +45,6 @@ namespace UnityEngine {
             foreach (KeyValuePair<string, object> kv in values) {
                 string type, val;
                 if (kv.Value is int) { type = "int"; val = ((int)kv.Value).ToString(CultureInfo.InvariantCulture); }
-                else if (kv.Value is float) { type = "float"; val = ((float)kv.Value).ToString("R", CultureInfo.InvariantCulture); }
                 else { type = "string"; val = (string)kv.Value; }
                 sb.Append(type).Append('\t').Append(Escape(kv.Key)).Append('\t').Append(Escape(val)).Append('\n');
             }
