@@ -153,7 +153,7 @@ public static class ScreenView {
     // Whose soldier a panel rides on (the health bar and ammo clips over each pawn).
     static string Owner(Transform t) {
         AAgent pawn = t.GetComponentInParent<AAgent>();
-        return null == pawn || null == pawn.Controller ? "" : " (" + pawn.Controller.PlayerName + ")";
+        return null == pawn || null == pawn.Controller || string.IsNullOrEmpty(pawn.Controller.PlayerName) ? "" : " (" + pawn.Controller.PlayerName + ")";
     }
 
     static bool HasGameScript(GameObject go) {

@@ -22,6 +22,7 @@ public class WeaponsTests {
     static ASoldier[] Match(string scene, int weapon, params float[] xz) {
         Game = Play.Session(p => {
             PlayerPrefs.SetInt("UsedRndWeapon", 1);
+            PlayerPrefs.SetString("PlayerName", "Bob");
             PlayerPrefs.SetInt("RndWeapon", (weapon + 4) % 5);
         });
         Game.Start(scene);
@@ -138,10 +139,10 @@ public class WeaponsTests {
         Assert.Single(Fire("aim 1 0 10", 0.8f));
         Assert.True(Hurt(r[0]) && !Hurt(r[1]));
         Do("aim 1 0 1");
-        Assert.Matches("Clip_Bomber \\(" + Me.PlayerName + "\\)\n(  Charger.*\n)?  Ammos: 0/3 lit", Do("aim 1 0 1"));
+        Assert.Matches("Clip_Bomber \\(Bob\\)\n(  Charger.*\n)?  Ammos: 0/3 lit", Do("aim 1 0 1"));
         Do("aim 1 0 1");
         Assert.Equal(2, Flying.Count(p => p.OwnerID == Player.ActorID)); // none left for a fourth
-        Assert.Matches("Clip_Bomber \\(" + Me.PlayerName + "\\)\n(  Charger.*\n)?  Ammos: 1/3 lit", Do("wait 1.6"));
+        Assert.Matches("Clip_Bomber \\(Bob\\)\n(  Charger.*\n)?  Ammos: 1/3 lit", Do("wait 1.6"));
     }
 
     [Fact]
@@ -150,9 +151,9 @@ public class WeaponsTests {
         var reloads = new List<string>();
         Held.OnNotify_AmmoReload += (a, t) => reloads.Add(t + " " + Lit("Clip_Revolver"));
         Do("fire down");
-        Assert.Contains("Clip_Revolver (" + Me.PlayerName + ")\n  Ammos: 0/6 lit", Do("wait 1.4"));
+        Assert.Contains("Clip_Revolver (Bob)\n  Ammos: 0/6 lit", Do("wait 1.4"));
         Assert.Equal(new[] { "1.2 0" }, reloads);                       // 1.2 s from an empty clip
-        Assert.Contains("Clip_Revolver (" + Me.PlayerName + ")\n  Ammos: 3/6 lit", Do("wait 0.6")); // lit again slot by slot
+        Assert.Contains("Clip_Revolver (Bob)\n  Ammos: 3/6 lit", Do("wait 0.6")); // lit again slot by slot
         Assert.True(Held.IsReloading && r.Health < r.MaxHealth - 60);
         Do("fire up");
         Do("wait 1.1");
