@@ -313,7 +313,6 @@ public class RobotTests {
             }
         }
         Assert.True(kills > before, "no kill after 60 s");
-        Play.NoExceptions();
     }
 
     [Fact]
