@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine (Unity engine core): the asset types Material, Texture, Texture2D, Sprite, AudioClip,
-// TextAsset, and Resources (text files; art is absent and loads as a blank placeholder named by its path).
+// TextAsset, and Resources (text files; art is absent and a sprite loads as a blank one named by its path).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -60,15 +60,11 @@ namespace UnityEngine {
 
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
-        // The game's art (sprites, textures, sound clips) is absent: a blank asset named by its path stands in.
-        private static readonly Type[] Art = { typeof(Sprite), typeof(Texture), typeof(AudioClip) };
-
-        // Text assets are files; art is a blank placeholder; anything else (prefabs) is absent and gives null.
+        // Text assets are files; the game's art (sprites) is absent and a blank sprite named by its path stands in;
+        // anything else (prefabs) is absent and gives null.
         public static Object Load(string path, Type systemTypeInstance) {
-            if (Array.IndexOf(Art, systemTypeInstance) >= 0) {
-                Object blank = (Object)Activator.CreateInstance(systemTypeInstance);
-                blank.name = path;
-                return blank;
+            if (typeof(Sprite) == systemTypeInstance) {
+                return new Sprite { name = path };
             }
             if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;
             foreach (string root in Roots) {
