@@ -29,6 +29,10 @@ public class ComponentsTests {
         Assert.Equal("none", Shown(s, "Owner"));
         Assert.Equal("none", Shown(game.Execute("wait 1.7"), "Owner"));
         Assert.Equal("team 1", Shown(game.Execute("wait 0.2"), "Owner"));
+        game.Execute("move 0 -1 10");                   // the teammate walks in too, then the first one leaves
+        Assert.Equal("at (-1.5, -0.5)", Shown(game.Execute("move 0 -1 20"), "Team1Mate"));
+        Assert.Equal("team 1", Shown(game.Execute("wait 2"), "Owner"));
+        game.Execute("move 0 1 30");
 
         Assert.Equal("team 1", Shown(game.Execute("move -1 0"), "Owner"));
         Assert.Equal("none", Shown(game.Execute("wait 2"), "Owner"));
@@ -54,8 +58,10 @@ public class ComponentsTests {
     public void Steering_ArrivesAtTheGoalAndSlowsDown() {
         var game = Open("Sandbox_Steering");
 
-        Assert.InRange(Number(game.Execute("wait 1"), "speed"), 2.5f, 3.01f);
-        string s = game.Execute("wait 5");
+        string s = game.Execute("wait 1");
+        Assert.InRange(Number(s, "speed"), 2.5f, 3.01f);
+        Assert.Equal("(6.0, -5.1)", Shown(s, "ShyAt"));      // the shy pawn keeps apart from the goal
+        s = game.Execute("wait 5");
         Assert.StartsWith("(6.0, 0.0)", Shown(s, "PawnAt"));
         Assert.True(Number(s, "speed") < 0.2f);
         game.Execute("move 0 1");
@@ -71,7 +77,10 @@ public class ComponentsTests {
         Assert.Equal("(0.3, 0.0) facing 90", Shown(s, "LeaderAt"));
         Assert.NotEqual("(0.3, -2.0) facing 90", Shown(s, "FollowerAt"));
         game.Execute("move 1 0 37");
-        Assert.Equal("(4.0, -2.0) facing 90", Shown(game.Execute("wait 1"), "FollowerAt"));
+        s = game.Execute("wait 1");
+        Assert.Equal("(4.0, -2.0) facing 90", Shown(s, "FollowerAt"));
+        Assert.Equal("(4.0, -4.0) facing 90", Shown(s, "TailAt"));           // its spring connected to the leader alone
+        Assert.Equal("(4.0, -2.0) facing 90", Shown(game.Execute("fire down"), "FollowerAt"));   // reset keeps the offset
         Play.NoExceptions();
     }
 

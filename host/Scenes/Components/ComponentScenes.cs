@@ -67,7 +67,7 @@ public static class ComponentScenes {
     }
 
     // The point at the origin (trigger radius 2) with its two influence sliders on the HUD; the soldier of team 0
-    // at x 4 walks with the aim stick, that of team 1 at x -4 with the move stick.
+    // at x 4 walks with the aim stick, the two of team 1 at x -4 (z 0 and z 2.5) with the move stick.
     static void Capture() {
         var region = Hud(true, true, false);
         var point = Make<Capture_Flag>("CapturePoint");
@@ -81,9 +81,12 @@ public static class ComponentScenes {
         Set(controll, "Influence1", Influence("Influence1", hud));
         AActor blue = Soldier("Soldier0", 4f, 0, Color.blue, Stick(region, "etcJoyRotate"));
         AActor red = Soldier("Soldier1", -4f, 1, Color.red, Stick(region, "etcJoyMove"));
+        AActor mate = Soldier("Soldier2", -4f, 1, Color.red, Stick(region, "etcJoyMove"));
+        mate.transform.position += new Vector3(0f, 0f, 2.5f);
         Readout("Owner", () => -1 == point.CapturedTeamID ? "none" : "team " + point.CapturedTeamID);
         Readout("Team0", () => "at " + At(blue.transform.position));
         Readout("Team1", () => "at " + At(red.transform.position));
+        Readout("Team1Mate", () => "at " + At(mate.transform.position));
     }
 
     static Capture_Controll.TInfluence Influence(string name, Transform hud) {
@@ -109,8 +112,8 @@ public static class ComponentScenes {
         Readout("SoldierAt", () => At(soldier.transform.position));
     }
 
-    // A pawn at the origin steering to the goal (Arrive, prioritised), driven as its agent would; the goal starts
-    // at x 6 and walks with the move stick.
+    // A pawn at the origin steering to the goal (Arrive, prioritised), driven as its agent would, and a shy one at
+    // (6, -3) keeping apart from it (Separation); the goal starts at x 6 and walks with the move stick.
     static void Steering() {
         var region = Hud(true, false, false);
         var goal = Make("Goal").transform;
@@ -121,22 +124,33 @@ public static class ComponentScenes {
         Set(move, "StopDist", 0.05f);
         Set(Make<Steering_Arrive>("Arrive", move.transform), "SlowRadius", 2f);
         move.gameObject.AddComponent<SteeringPilot>().Goal = goal;
+        var shy = Make<SteeringMovementComponent>("Shy");
+        shy.transform.position = new Vector3(6f, 0f, -3f);
+        Make<Steering_Separation>("Separation", shy.transform);
+        shy.gameObject.AddComponent<SteeringPilot>().Goal = goal;
         Readout("PawnAt", () => At(move.Location) + " speed " + move.Velocity.magnitude.ToString("0.00", CultureInfo.InvariantCulture));
+        Readout("ShyAt", () => At(shy.Location));
         Readout("GoalAt", () => At(goal.position));
     }
 
-    // A follower 2 behind its leader, held by a critically damped spring (position and rotation); the leader walks
-    // and turns with the move stick.
+    // A follower 2 behind its leader, held by a critically damped spring (position and rotation), and a tail 4 behind
+    // whose own spring is connected to the leader alone; the leader walks and turns with the move stick, the fire
+    // button resets the follower's spring.
     static void Spring() {
-        var region = Hud(true, false, false);
+        var region = Hud(true, false, true);
         var leader = Make("Leader").transform;
         leader.gameObject.AddComponent<SandboxWalker>().Bind(Stick(region, "etcJoyMove"));
         var follower = Make("Follower").transform;
         follower.position = new Vector3(0f, 0f, -2f);
         var spring = Make<SpringComponent>("Spring");
         spring.Connect2Target(leader, follower);
+        ((ETCButton)Get(region, "etcJoyBtnFire")).onDown.AddListener(spring.Reset);
+        var tail = Make<SpringComponent>("Tail");
+        tail.transform.position = new Vector3(0f, 0f, -4f);
+        tail.Connect2Target(leader, null);
         Readout("LeaderAt", () => Facing(leader));
         Readout("FollowerAt", () => Facing(follower));
+        Readout("TailAt", () => Facing(tail.transform));
     }
 
     static string Facing(Transform t) {
@@ -231,7 +245,7 @@ public class SandboxWalker : MonoBehaviour {
         stick.onMove.AddListener(dir => {
             var d = new Vector3(dir.x, 0f, dir.y);
             if (0f < d.sqrMagnitude) {
-                transform.position += d.normalized * Speed * Time.fixedDeltaTime;
+                transform.position += d.normalized * Speed * Time.deltaTime;
                 transform.rotation = Quaternion.LookRotation(d);
             }
         });

@@ -12,12 +12,14 @@ public class Capture_Trigger : MonoEnhance
     [SerializeField]
     protected Dictionary<int,Color>
                                 InfoForces          = null; // <TeamId, TeamColor>
+    protected List<AActor>      InfoMembers         = null; // actors inside
     [SerializeField]
     protected Capture_Point     affectedTarget      = null;
 
     private void        Awake()
     {
         InfoForces  = new Dictionary<int,Color>();
+        InfoMembers = new List<AActor>();
     }
 
     private void        OnTriggerEnter( Collider collider )
@@ -56,19 +58,20 @@ public class Capture_Trigger : MonoEnhance
 
     public void         ForceEnter( AActor agent )
     {
-        if ( null != agent && agent.IsAlive && affectedTarget.IsSpecifiedTarget( agent ) )
+        if ( null != agent && agent.IsAlive && affectedTarget.IsSpecifiedTarget( agent ) && !InfoMembers.Contains( agent ) )
         {
             var TargetID    = agent.TeamID;
+            InfoMembers.Add( agent );
+
+            // register die notify
+            AActor.ENotify_TargetEvent  del = new AActor.ENotify_TargetEvent( OnNotify_TargetDied );
+            del                             += agent.OnNotify_EvtDied;
+            agent.OnNotify_EvtDied          = del;
 
             // case1 : not found.
             if ( !InfoForces.ContainsKey( TargetID ) )
             {
                 InfoForces.Add( TargetID, agent.PlayerColor );
-
-                // register die notify
-                AActor.ENotify_TargetEvent  del = new AActor.ENotify_TargetEvent( OnNotify_TargetDied );
-                del                             += agent.OnNotify_EvtDied;
-                agent.OnNotify_EvtDied          = del;
 
                 // notify
                 doValidationForce();
@@ -78,17 +81,17 @@ public class Capture_Trigger : MonoEnhance
 
     public void         ForceExit( AActor agent )
     {
-        if ( null != agent && affectedTarget.IsSpecifiedTarget( agent ) )
+        if ( null != agent && affectedTarget.IsSpecifiedTarget( agent ) && InfoMembers.Remove( agent ) )
         {
             var TargetID    = agent.TeamID;
 
-            // case1 : found.
-            if ( InfoForces.ContainsKey( TargetID ) )
+            // remove die notify
+            agent.OnNotify_EvtDied          -= OnNotify_TargetDied;
+
+            // case1 : found, and no teammate left inside.
+            if ( InfoForces.ContainsKey( TargetID ) && !InfoMembers.Exists( a => a.TeamID == TargetID ) )
             {
                 InfoForces.Remove( TargetID );
-
-                // remove die notify
-                agent.OnNotify_EvtDied          -= OnNotify_TargetDied;
 
                 // notify
                 doValidationForce();

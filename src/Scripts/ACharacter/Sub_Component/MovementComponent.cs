@@ -85,7 +85,7 @@ abstract public class MovementComponent : MonoBehaviour {
 		float maxsize = MaxSpeed * MaxSpeed;
 		
 		float tolerance = 1.01f;
-		return (Vector3Extensions.Size2D(currVelocity) > maxsize * tolerance);
+		return (Vector3Extensions.SizeSquared2D(currVelocity) > maxsize * tolerance);
 	}
 	
 	public void ClampedToMaxSizePrecise(ref Vector3 vel, float MaxSize)

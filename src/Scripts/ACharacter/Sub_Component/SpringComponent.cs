@@ -93,6 +93,7 @@ public class SpringComponent : MonoBehaviour {
       Debug.LogWarning("SpringComponent: you need to set Connected and/or Targeted for the component to have any affect.");
       return;
     }
+    if (Connected == null) { Connected = transform; } else if (Targeted == null) { Targeted = transform; }   // the other one is this
     
     if( tweakPoint.fixRelativePositionAtStart == E_FREEZE.IN_WORLD_FRAME) {
       tweakPoint.frozenWorldlOffset = Targeted.position - Connected.position;
@@ -206,7 +207,7 @@ public class SpringComponent : MonoBehaviour {
     // Avoiding denormalization
     const float PI = 3.1415926535897932384626433832795f;
     if (angleVelInRadian * zDt > PI) {
-      newVelocity *= PI/angleVelInRadian;
+      newVelocity *= PI/(angleVelInRadian * zDt);
     }
     
     tweakRot.springVelocity = newVelocity + convertedVelocity;
@@ -229,7 +230,7 @@ public class SpringComponent : MonoBehaviour {
   //-----------------------------------------------
   public void FixedUpdate() {
     if (resetOnNextUpdate) {
-      Targeted.position = Connected.TransformPoint(tweakPoint.frozenLocalOffset);
+      Targeted.position = tweakPoint.frozenWorldlOffset + Connected.TransformPoint(tweakPoint.frozenLocalOffset);
 			if(E_FREEZE.DONT_FIX_INITIAL_RELATIVE_POSITION == tweakPoint.fixRelativePositionAtStart) {
 				tweakPoint.lastSourcePosition = Connected.position;
       }else {

@@ -32,7 +32,7 @@ namespace SteeringBehaviour
             var tdir = inTargetPos - loc;
             var dist = tdir.Size2D();
 
-            var tHeading = ( ( inTargetPos - loc ).normalized * maxSpeed );
+            var tHeading = ( ( loc - inTargetPos ).normalized * maxSpeed );
             if ( dist <= MovementComp.MaxStopDist )
             {
                 tHeading = Vector3.zero;
