@@ -225,6 +225,14 @@ public class FreeAllTests {
         Hit(Player, Robots()[0], 300, 20000);           // 211 through the armour
         Do("key 2");
         Assert.Equal(hp - 211 + 300, soldier.Health);
+
+        Research(SPEC_FLAMEBURN);                       // each specialisation replaces the last
+        Research(SPEC_SNIPER);
+        Research(SPEC_GATLIN);
+        AIRobot target = Robots()[0];
+        Hit(target, Player, 10, WeaponHelper.CombDamageType(soldier.CurrWeapon.FireComp));
+        Assert.Null(target.Pawn.BuffsComp.GetBuff_BurnFire());
+        Assert.Equal(0f, Player.ReasearchComp.Value(SPEC_SNIPER));
         Do("show");
     }
 

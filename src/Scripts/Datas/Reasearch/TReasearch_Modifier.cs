@@ -83,6 +83,7 @@ public class TReasearch_Modifier
 		if (!this.AllProps.ContainsKey(propID))
 		{
 			Debug.Log("propID = " + propID);
+			return;
 		}
 		TReasearch_TPropertys tReasearch_TPropertys = this.AllProps[propID];
 		if (0 < tReasearch_TPropertys.Count)

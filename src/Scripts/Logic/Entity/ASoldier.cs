@@ -791,7 +791,7 @@ public class ASoldier : AAgent
                     comTwin.ObjectID = eID;
                     comTwin.PossessedBy(localPosition, this);
                     comTwin.ModifyScale(1.0f + ReasearchComp.TwinScale);
-                    comTwin.ModifyDamage(ReasearchComp.TwinScale);
+                    comTwin.ModifyDamage(ReasearchComp.TwinScale * 2.0f);
 
                     AllTwins.Add(comTwin);
                 }
@@ -1167,7 +1167,6 @@ public class ASoldier : AAgent
                     }
                     else
                     {
-                        ReasearchComp.ModifyReasearch(eRU, aOpp);
                         BaseInfo.Clone(BKBaseInfo);
                     }
                 }
@@ -1190,7 +1189,6 @@ public class ASoldier : AAgent
                     }
                     else
                     {
-                        ReasearchComp.ModifyReasearch(eRU, aOpp);
                         BaseInfo.Clone(BKBaseInfo);
                     }
                 }
@@ -1212,7 +1210,7 @@ public class ASoldier : AAgent
                 {
                     WMC.Modify_Weapons(EWEAPON_ATTRIB.EXPLODE_RADIUS, 0.5f, aOpp);
                     int nAppendFire = 1;
-                    WMC.Modify_Weapons(EWEAPON_ATTRIB.HIT_ADDIT, nAppendFire);
+                    WMC.Modify_Weapons(EWEAPON_ATTRIB.HIT_ADDIT, nAppendFire, aOpp);
                 }
                 break;
             default:

@@ -468,7 +468,7 @@ public class AIPlayer : AIController
                     {
                         ReasearchComp.ModifyReasearch((EREASEARCH_UPGRADE)ID_Reseach, 1.0f);
 
-                        doModifyLocalResearch(eRU);
+                        doModifyLocalResearch((EREASEARCH_UPGRADE)ID_Reseach);
                         if (RMModifier.NeedApplyUnit(ID_Reseach))
                         {
                             asSoldier.ApplyReasearch(ID_Reseach);
