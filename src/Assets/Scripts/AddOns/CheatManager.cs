@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class CheatManager : MonoSingleton<CheatManager>
 {
-	public void FixedUpdate()
+	public void Update()
 	{
 		if (Input.GetKeyUp(KeyCode.Alpha1))
 		{

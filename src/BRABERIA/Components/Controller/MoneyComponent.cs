@@ -35,7 +35,7 @@ public class MoneyComponent : ControllerComponent
         currValue                       = Mathf.Max( 0, Value );
         if ( null != OnNotify_ValueChanged )
         {
-            OnNotify_ValueChanged( Controller, Value );
+            OnNotify_ValueChanged( Controller, currValue );
         }
     }
 };

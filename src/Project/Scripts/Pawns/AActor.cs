@@ -162,7 +162,7 @@ public class AActor : AObject
         }
 
         if (hitLoc == Vector3.zero) hitLoc = this.Location;
-        notifyTakeDamage(LastDamager, newDamage, dmgType, hitLoc, hitMomentum);
+        notifyTakeDamage(dmgCauser, newDamage, dmgType, hitLoc, hitMomentum);
         if (this.Health <= 0)
         {
             Died(dmgCauser, hitLoc, hitMomentum);

@@ -59,6 +59,7 @@ public abstract class AObject : MonoEnhance
             AudioSourceComp.clip = clip;
             AudioSourceComp.pitch = Random.Range(0.8f, 1.0f);
             AudioSourceComp.loop = isLoop;
+            AudioSourceComp.volume = volumeScale;
             AudioSourceComp.Play();
         }
         else
@@ -69,7 +70,7 @@ public abstract class AObject : MonoEnhance
 
     public Vector3 GetCollisionCenter()
     {
-        return (CollisionComp != null) ? OrigBound.center : this.Location;
+        return (CollisionComp != null) ? CollisionComp.bounds.center : this.Location;
     }
 
     public Vector3 GetCollisionExtents()
@@ -82,6 +83,7 @@ public abstract class AObject : MonoEnhance
                 Vector3 scale = RootComp.lossyScale;
                 Vector3 deltaScale = new Vector3(scale.x / OrigScale.x, scale.y / OrigScale.y, scale.z / OrigScale.z);
                 vecExtents.Scale(deltaScale);
+                OrigBound.extents = vecExtents;
                 OrigScale = RootComp.lossyScale;
             }
             return vecExtents;

@@ -211,7 +211,7 @@ public class TDataTable_ArenaInfo : Singleton<TDataTable_ArenaInfo>
 
 		public string Name;
 
-		public string[] MapSprites;
+		public string[] MapSprites = new string[] { "" };
 
 		public Color32 crBanner;
 

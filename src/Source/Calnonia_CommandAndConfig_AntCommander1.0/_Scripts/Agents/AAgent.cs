@@ -644,7 +644,7 @@ public abstract class AAgent : AActor
         }
         AAgent.EAIM_MODE aimMode2 = this.AimMode;
         this.AimMode = aimMode;
-        if (aimMode2 == this.AimMode)
+        if (aimMode2 != this.AimMode)
         {
             this.Lock2Target(null);
         }

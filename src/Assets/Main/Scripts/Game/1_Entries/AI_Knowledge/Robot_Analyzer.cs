@@ -100,6 +100,8 @@ public class Robot_Analyzer
 
     public void ClearVision()
     {
+        visionTarget = null;
+        lockedTarget = null;
         NoticedList.Clear();
         NoticedInvalids.Clear();
     }
@@ -126,10 +128,11 @@ public class Robot_Analyzer
             aNoticed.TimeLastSensed = Time.time;
             aNoticed.LastSensedPosition = aActor.Location;
 
+            bool wasShootable = aNoticed.WithinShootable;
             aNoticed.WithinShootable = doCanFireTarget(aOwner, aActor);
             aNoticed.TimeLastVisible = Time.time;
 
-            if (aNoticed.WithinShootable)
+            if (aNoticed.WithinShootable && !wasShootable)
             {
                 aNoticed.TimeBecameVisible = aNoticed.TimeLastVisible;
             }
