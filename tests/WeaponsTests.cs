@@ -130,6 +130,13 @@ public class WeaponsTests {
         Do("wait 0.6");
         Assert.True(Hurt(r[0]) && !Hurt(r[1]));
         Assert.False(Player.IsFiring);                                  // the fists are back
+        int hp = r[0].Health;
+        r[0].transform.position = new Vector3(-1.8f, 0f, 0f);          // back in reach after the push
+        Research(174, 100);                                            // homing knives cut on contact, then come back
+        Do("fire down");
+        Do("fire up");
+        Do("wait 2");
+        Assert.True(r[0].Health < hp && !Player.IsFiring);
     }
 
     [Fact]
@@ -244,6 +251,13 @@ public class WeaponsTests {
         Assert.Equal(4, Held.AmmosComp.AmmoMagSize);
         Assert.Equal(3, Fire("fire down", 0f).Count);
         Do("fire up");
+        Research(135);                                                 // forward 3 (damage x 0.81), then dead
+        Player.TakeDamage(10000, r, Player.Location, Vector3.zero);
+        Do("wait 3.5");
+        Do("press BtnRetry");
+        Do("wait 3");
+        Research(108);                                                 // the new soldier's gun is the old one, reset
+        Assert.Equal(30f * 1.5f, Held.FireComp.HitDamage, 3);
     }
 
     [Fact]

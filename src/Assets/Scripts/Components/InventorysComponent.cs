@@ -229,6 +229,7 @@ public class InventorysComponent : ActorComponent
                 // case new weapon type, add to inventory.
                 return null != FindWeaponType( aWeapon.WeaponClass );
             }
+            return true;
         }
 
         return false;
@@ -277,6 +278,11 @@ public class InventorysComponent : ActorComponent
                 SwitchNextWeapon();
                 // revert old weapon.
                 doWeaponChange();
+                // no other weapon to switch to: put it down, none is current.
+                if ( aWeapon == CurrWeapon )
+                {
+                    ThrowActiveWeapon();
+                }
             }
 
             AllEquipWeapon.Remove( aWeapon );

@@ -37,6 +37,7 @@ public class WeaponMA_Tremble : WeaponComponent
         {
             MoveComp.OnNotify_MoveStart -= OnNotify_MoveStart;
             MoveComp.OnNotify_MoveEnd -= OnNotify_MoveEnd;
+            OnNotify_MoveEnd(MoveComp);
         }
         base.NotifyPutdown();
     }

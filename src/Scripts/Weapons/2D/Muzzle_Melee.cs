@@ -447,7 +447,7 @@ public class Muzzle_Melee : Muzzle_Component
     {
         if(null != currImpact.HitComponent && null != currImpact.HitTarget)
         {
-            if(!IsPunched || IsBackingOut)
+            if(IsPunched)
             {
                 doProcessHit(currImpact.HitTarget, currImpact.HitLocation, currImpact.HitNormal, currImpact.HitRayDir, IsMelee_Ranged);
             }

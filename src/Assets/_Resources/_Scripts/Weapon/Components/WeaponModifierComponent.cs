@@ -49,6 +49,8 @@ public class WeaponModifierComponent : WeaponComponent
 	{
 		base.ResetComponent();
 		allValueReset();
+		allCachedValue = new float[62];
+		fDamageAtten = 1;
 	}
 
 	protected float		doGetDamageAtten(float additVal)
@@ -230,8 +232,8 @@ public class WeaponModifierComponent : WeaponComponent
 
 		if( null != ProjectileComp ) {
 			ProjectileComp.ProjData.PrefabBullet = eID;
+			ProjectileComp.HasMomentum = true;
 		}
-		ProjectileComp.HasMomentum = true;
 
 		switch( eID )
 		{
@@ -272,14 +274,14 @@ public class WeaponModifierComponent : WeaponComponent
 			}
 			break;
 		case EWEAPON_BULLET.LASERBEAM:
-			ProjectileComp.HasMomentum = false;
 			if( null != ProjectileComp ) {
+				ProjectileComp.HasMomentum = false;
 				ProjectileComp.ProjData.PrefabClass = MonoSingleton<FactoryProjectiles>.Instance.Proj_LASERBEAM;
 			}
 			break;
 		case EWEAPON_BULLET.LIGHTSABER:
-			ProjectileComp.HasMomentum = false;
 			if( null != ProjectileComp ) {
+				ProjectileComp.HasMomentum = false;
 				ProjectileComp.ProjData.PrefabClass = MonoSingleton<FactoryProjectiles>.Instance.Proj_LIGHTSWORD;
 			}
 			break;
