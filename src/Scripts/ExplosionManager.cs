@@ -96,7 +96,7 @@ public class ExplosionManager : MonoSingleton<ExplosionManager> {
 			for(int i=0; i<mergeCount; ++i)
 			{
 				Vector3 currPos = explodeList.AllExplodePos[i];
-				if( Vector3Extensions.SizeSquared2D(currPos - ExplodPos) <= explodeList.MaxConstraintRadius)
+				if( Vector3Extensions.SizeSquared2D(currPos - ExplodPos) <= explodeList.MaxConstraintRadius * explodeList.MaxConstraintRadius)
 				{
 					//too close do not store
 					return;
@@ -110,7 +110,7 @@ public class ExplosionManager : MonoSingleton<ExplosionManager> {
 
 	//!@note ExplodPos is position tall (yup position y is tall)
 	public GameObject ApplyExplode( GameObject ExplodClass, Vector3 ExplodPos, AudioClip ExplodFX, float LifeTime) {
-		GameObject newGO = thisPool.Spawn(ExplodClass, ExplodPos, Quaternion.identity).gameObject;
+		GameObject newGO = thisPool.Spawn(ExplodClass, ExplodPos, Quaternion.identity)?.gameObject;
 		if (null != newGO) {			
 			//particle life time?
 			AExplosion newExplode  = newGO.GetComponent<AExplosion> ();

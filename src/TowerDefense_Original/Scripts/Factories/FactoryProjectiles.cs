@@ -52,7 +52,7 @@ public class FactoryProjectiles : MonoSingleton<FactoryProjectiles>
 	/// <param name="vRot">V rot.</param>
 	public GameObject CreateProjectile(GameObject ProjectileClass, Vector3 vPos, Quaternion vRot)
 	{
-        GameObject newProj =	thisPool.Spawn(ProjectileClass , vPos , vRot).gameObject;
+        GameObject newProj =	thisPool.Spawn(ProjectileClass , vPos , vRot)?.gameObject;
 
 		if (null != newProj)
 		{
@@ -74,7 +74,7 @@ public class FactoryProjectiles : MonoSingleton<FactoryProjectiles>
 	/// <param name="vRot">V rot.</param>
     public GameObject CreateByPrefab(GameObject objectPrefab, Vector3 vPos, Quaternion vRot)
 	{
-		var newObject = thisPool.Spawn(objectPrefab, vPos, vRot).gameObject;
+		var newObject = thisPool.Spawn(objectPrefab, vPos, vRot)?.gameObject;
 
 		if (null != newObject)
 		{

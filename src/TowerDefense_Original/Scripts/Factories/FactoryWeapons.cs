@@ -50,7 +50,7 @@ public class FactoryWeapons : MonoSingleton<FactoryWeapons>
 
 		// create new weapon
 		WeapID = Mathf.Min(WeapID, AllWeaponClass.Length - 1);
-        GameObject newWeaponObject = thisPool.Spawn(AllWeaponClass[WeapID], Vector3.zero, Quaternion.identity).gameObject;
+        GameObject newWeaponObject = thisPool.Spawn(AllWeaponClass[WeapID], Vector3.zero, Quaternion.identity)?.gameObject;
 
 		if (null != newWeaponObject)
 		{
@@ -70,7 +70,7 @@ public class FactoryWeapons : MonoSingleton<FactoryWeapons>
 
 	public Weapon CreateWeaponByPrefab(GameObject WeaponClass)
 	{
-        GameObject newWeaponObject =  thisPool.Spawn(WeaponClass, Vector3.zero, Quaternion.identity).gameObject;
+        GameObject newWeaponObject =  thisPool.Spawn(WeaponClass, Vector3.zero, Quaternion.identity)?.gameObject;
 
         if (null != newWeaponObject)
         {

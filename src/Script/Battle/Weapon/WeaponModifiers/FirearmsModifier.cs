@@ -32,6 +32,8 @@ public class WeaponMC_Firearms : WeaponModifierComponent
             FirearmsComp.FireSound = FireGatlinSound;
         else if (FirearmsComp.HasShotgun)
             FirearmsComp.FireSound = FireShotSound;
+        else
+            FirearmsComp.FireSound = FireBaseSound;
     }
 
     protected int getBaseMagSize()

@@ -258,9 +258,10 @@ public class PC_MovementBullet : PC_Movement
                 CurrentDist = StopDist;
             }
         }
-        else if (null != LockedTarget)
+        else if (!bDoNotMove && null != LockedTarget)
         {
             MoveDelta = doUpdateMoveXYZ_LockedTarget(deltaTime);
+            CurrentDist -= MoveDelta.Size2D();
         }
         if (!MoveDelta.IsZero())
         {
