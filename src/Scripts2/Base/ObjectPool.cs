@@ -1,7 +1,5 @@
 //! Pool of small bookkeeping items (pending shots, explosion lists).
-//! New() always hands out an item in its initial state: the callers adjust fields relative to their initial
-//! values (`RealDmgFactor -= ...`), so a recycled item must not carry old values. The items are tiny, so Store
-//! only lets the item go.
+//! New() hands out a new item; the items are tiny, so Store only lets the item go.
 public class ObjectPool<T> where T : class, new()
 {
     public enum PoolGrowPolicy

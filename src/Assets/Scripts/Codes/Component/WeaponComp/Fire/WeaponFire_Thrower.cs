@@ -162,7 +162,7 @@ public class WeaponFire_Thrower : WeaponFireComponent
                 newPending.RealFactor = realFireFactor;
                 newPending.RealSpreeds = FireSpread + (i + 1) * 0.3f;
                 //	multiple lower damage
-                newPending.RealDmgFactor -= 0.15f + i * 0.2f;
+                newPending.RealDmgFactor = 1.0f - (0.15f + i * 0.2f);
 
                 PendingBombs.Add(newPending);
             }
@@ -193,7 +193,7 @@ public class WeaponFire_Thrower : WeaponFireComponent
             newPending.RealFactor = realFireFactor;
             newPending.RealSpreeds = FireSpread + (i + 1) * 0.5f;
             //	multiple lower damage
-            newPending.RealDmgFactor -= 0.15f + i * 0.2f;
+            newPending.RealDmgFactor = 1.0f - (0.15f + i * 0.2f);
 
             PendingBombs.Add(newPending);
         }

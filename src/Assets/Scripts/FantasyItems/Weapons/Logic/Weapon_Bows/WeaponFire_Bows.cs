@@ -120,7 +120,7 @@ public class WeaponFire_Bows : WeaponFireComponent
                     subTemp.RealFactor = realFireFactor;
                     subTemp.RealSpreeds = FireSpread + (i + 1) * 0.3f + (i + 1) * LongRangeOffsetTime;
                     subTemp.RealPullBow = realPullBow_Vec;
-                    subTemp.RealDmgFactor -= 0.15f + i * 0.2f;
+                    subTemp.RealDmgFactor = 1f - (0.15f + i * 0.2f);
                     PendingArrows.Add(subTemp);
                 }
             }
