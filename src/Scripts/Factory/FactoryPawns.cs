@@ -58,7 +58,7 @@ public class FactoryPawns : MonoSingleton<FactoryPawns> {
 
 		GameObject newBody = getPawnPrefab (BodyID);
 		if (null != newBody) {
-			GameObject newObject = thisPool.Spawn(newBody, newPos, newRot).gameObject;
+			GameObject newObject = thisPool.Spawn(newBody, newPos, newRot)?.gameObject;
 			if (null != newObject) {      
         newObject.transform.localScale = Vector3.one;
         
