@@ -355,6 +355,24 @@ public class FreeAllTests {
     }
 
     [Fact]
+    public void Joysticks_APressIsOneInput_AfterWeaponChanges() {
+        Match();                                        // a gun: the fire button
+        int stops = 0;
+        Research(WEAPON_GLOVES);                        // a button weapon to another
+        Player.Pawn.CurrWeapon.OnNotify_FireFinished += w => stops++;
+        Do("fire down");
+        Do("fire up");
+        Assert.Equal(1, stops);
+        Research(WEAPON_BOW);
+        Research(WEAPON_STAFF);                         // a stick weapon to another
+        stops = 0;
+        Player.Pawn.CurrWeapon.OnNotify_FireFinished += w => stops++;
+        Do("aim 1 0 5");
+        Assert.Equal(1, stops);
+        Do("show");
+    }
+
+    [Fact]
     public void Camera_FollowsThePlayer_ZoomsOutGreyOnDeath_HawkEyeWithEye() {
         Match();
         Camera cam = Camera.main;

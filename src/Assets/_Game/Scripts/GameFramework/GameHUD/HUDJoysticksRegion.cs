@@ -197,12 +197,9 @@ public class HUDJoysticksRegion : MonoBehaviour
             etcJoyBtnFire.gameObject.SetActive(isEnable);
             etcJoyBtnFire.transform.localScale = Vector3.one;
 
-            if (!isEnable)
-            {
-                etcJoyBtnFire.onDown.RemoveAllListeners();
-                etcJoyBtnFire.onUp.RemoveAllListeners();
-            }
-            else
+            etcJoyBtnFire.onDown.RemoveAllListeners();
+            etcJoyBtnFire.onUp.RemoveAllListeners();
+            if (isEnable)
             {
                 etcJoyBtnFire.onDown.AddListener(() => { var GInput = GameManager.Instance.GInput; if (null != GInput) { GInput.InputFire(0); } });
                 etcJoyBtnFire.onUp.AddListener(() => { var GInput = GameManager.Instance.GInput; if (null != GInput) { GInput.InputFire(1); } });
@@ -217,13 +214,10 @@ public class HUDJoysticksRegion : MonoBehaviour
         {
             etcJoyRotate.gameObject.SetActive(isEnable);
 
-            if (!isEnable)
-            {
-                etcJoyRotate.onMoveStart.RemoveAllListeners();
-                etcJoyRotate.onMoveEnd.RemoveAllListeners();
-                etcJoyRotate.onMove.RemoveAllListeners();
-            }
-            else
+            etcJoyRotate.onMoveStart.RemoveAllListeners();
+            etcJoyRotate.onMoveEnd.RemoveAllListeners();
+            etcJoyRotate.onMove.RemoveAllListeners();
+            if (isEnable)
             {
                 etcJoyRotate.onMoveStart.AddListener(() => { var GInput = GameManager.Instance.GInput; if (null != GInput) { GInput.InputRotation(Vector3.zero, 0); GInput.InputFire(0); } });
                 etcJoyRotate.onMoveEnd.AddListener(() => { var GInput = GameManager.Instance.GInput; if (null != GInput) { GInput.InputRotation(Vector3.zero, 1); GInput.InputFire(1); } });
