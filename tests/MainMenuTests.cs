@@ -85,6 +85,7 @@ public class MainMenuTests {
             game.Start("MainMenu");
             game.Execute("press GemBtnPlus");
             Assert.Equal(110, Singleton<PlayerPrefsManager>.Instance.PlayerMoney);
+            Assert.Contains("ArenaName: \"Gem Contest\"", game.Execute("press BtnRight"));    // the arrows work again
         }
         finally {
             admob.Admob.TestRewardedReady = false;

@@ -136,15 +136,19 @@ public class ADSProvider_Google : ADSProvider {
             (AdmobEvent.onAdClosed == eventName)) {         // 用户关闭了广告, 这里改为继续游戏了
 
             if (ADSFinishedCallback != null) {
-                ADSFinishedCallback(true);
+                var callback = ADSFinishedCallback;
+                ADSFinishedCallback = null;
+                callback(true);
             }
         }
     }
 
     protected void doRewardedVideoEvent(string eventName, string msg) {
 
-        if (VideoFinishedCallback != null) {
-            VideoFinishedCallback((AdmobEvent.onRewarded == eventName));
+        if (VideoFinishedCallback != null && (AdmobEvent.onRewarded == eventName || AdmobEvent.onAdClosed == eventName)) {
+            var callback = VideoFinishedCallback;
+            VideoFinishedCallback = null;
+            callback((AdmobEvent.onRewarded == eventName));
         }
     }
 }

@@ -315,10 +315,10 @@ public class UIPanel_MainMenu : MonoEnhance {
 
     protected void doADSGems(bool isOK) {
         GemBtnPlus.interactable = true;
+        bWaitVideoComplete = false;
         if (isOK) {
             int money = Singleton<PlayerPrefsManager>.Instance.PlayerMoney;
             money += 100;
-            bWaitVideoComplete = false;
             Singleton<PlayerPrefsManager>.Instance.SetMoneys(money);
             this.UpdateMoney();
             Singleton<GameAnalyticsReport>.Instance.doReport_ADSBuyGems(100, isOK);
