@@ -143,6 +143,8 @@ public class WeaponsTests {
         Do("aim 1 0 1");
         Assert.Equal(2, Flying.Count(p => p.OwnerID == Player.ActorID)); // none left for a fourth
         Assert.Matches("Clip_Bomber \\(Bob\\)\n(  Charger.*\n)?  Ammos: 1/3 lit", Do("wait 1.6"));
+        Research(51 + Bows, 51 + Throw);                               // to the one-round bow and back: the empty slots show
+        Assert.Matches("Clip_Bomber \\(Bob\\)\n(  Charger.*\n)?  Ammos: 1/3 lit", Do("frames 1"));
     }
 
     [Fact]
@@ -159,6 +161,10 @@ public class WeaponsTests {
         Do("wait 1.1");
         Assert.False(Held.IsReloading);
         Assert.Equal(6, Lit("Clip_Revolver"));
+        Do("fire down");
+        Do("fire up");
+        Research(51 + Throw, 51 + Guns);                               // to the three-round throw and back
+        Assert.Contains("Clip_Revolver (Bob)\n  Ammos: 5/6 lit", Do("frames 1"));
     }
 
     [Fact]

@@ -68,6 +68,11 @@ public class HUDMagClip_Revolver : HUDMagClip_Base
         int ammoMags    = AmmoComp.TotalAmmoForHUD;
         int ammoNums    = AmmoAll.Count;
 
+        for (int i = 0; i < ammoMags && i < ammoNums; i++)
+        {
+            AmmoAll[i].gameObject.SetActive(true);
+        }
+
         if (ammoMags != ammoNums)
         {
             int activeMax = Mathf.Min(ammoMags, ammoNums);

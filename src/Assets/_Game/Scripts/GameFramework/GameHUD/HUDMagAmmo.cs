@@ -91,6 +91,10 @@ public class HUDMagAmmo : MonoBehaviour
                 currClip.gameObject.SetActive(true);
             }
         }
+        else if (null != currClip)
+        {
+            currClip.ResetClip(aWeapon);
+        }
     }
 
     public void OnNotify_PlayStart(Weapon aWeapon, float fireDelay)

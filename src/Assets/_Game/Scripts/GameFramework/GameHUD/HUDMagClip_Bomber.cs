@@ -68,6 +68,11 @@ public class HUDMagClip_Bomber : HUDMagClip_Charge
         int magSize = AmmoComp.TotalAmmoForHUD;
         int ammoNums = AmmoAll.Count;
 
+        for (int i = 0; i < magSize && i < ammoNums; i++)
+        {
+            AmmoAll[i].gameObject.SetActive(true);
+        }
+
         if (magSize != ammoNums)
         {
             int minNums = Mathf.Min(magSize, ammoNums);
