@@ -181,7 +181,7 @@ public class HUDHealthBar : MonoBehaviour
             float                       ratio = currHealth / HealthSider.maxValue;
             ratio                       = Mathf.Clamp01(ratio);
 
-            SetAlwaysShow(ratio <= GlobalConst.HEALTH_MIDDLE_RATE);
+            isAllShow                   = ratio <= GlobalConst.HEALTH_MIDDLE_RATE;
             doSetHealth(currHealth, oldHealth < currHealth);
             doBlinkHealth();
         }

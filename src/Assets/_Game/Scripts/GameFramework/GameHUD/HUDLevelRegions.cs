@@ -17,7 +17,7 @@ public class HUDLevelRegions : MonoBehaviour
         currUpgradeComp.OnNotify_ExpersChanged += OnNotify_ExpersChanged;
         currUpgradeComp.OnNotify_LevelUpdate += OnNotify_LevelUpdate;
 
-        OnNotify_ExpersChanged(currPlayer, currUpgradeComp.CurrentExper, 0);
+        OnNotify_ExpersChanged(currPlayer, currUpgradeComp.CurrentExper, Singleton<DataManager>.Instance.GetLevelExper(currUpgradeComp.CurrentLevel));
         OnNotify_LevelUpdate(currPlayer, currUpgradeComp.CurrentLevel);
     }
 

@@ -150,7 +150,7 @@ public class HUDScoreBoard : MonoBehaviour {
 		for( int index = 0; index < count; index++ )
 		{
 			AIPlayer player = rankingList[index] as AIPlayer;
-			if( player.IsLocalControll )
+			if( null != player && player.IsLocalControll )
 			{
 				int playerVal = UsedGems ? player.CurrentGems : player.CurrentScore;
 				if( index == 0 )
