@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-using SUP = SingleUnitProducer;
 using System.Collections.Generic;
 
 public class DroppedsBuilder : MonoSingleton<DroppedsBuilder> {

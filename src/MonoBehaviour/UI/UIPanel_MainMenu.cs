@@ -1,4 +1,3 @@
-using PathFinder2D;
 using System.Linq;
 using UnityEngine.Advertisements;
 using UnityEngine;

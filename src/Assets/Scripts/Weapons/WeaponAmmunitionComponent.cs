@@ -1,5 +1,4 @@
 using UnityEngine;
-using Solsavik;
 
 /// <summary>
 /// 弹弹弹

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SBGameScene;
 
 
 public abstract class AExplosion : MonoEnhance

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Solsavik;
 
 /// <summary>
 /// 服务于枪类

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Solsavik;
 using DG.Tweening;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Solsavik;
 using DG.Tweening;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using PathFinder2D;
 
 public abstract class AIGoal_FireShot : AIGoal_Base
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using PathFinder2D;
 
 public class AIGoal_SingleShot : AIGoal_FireShot
 {

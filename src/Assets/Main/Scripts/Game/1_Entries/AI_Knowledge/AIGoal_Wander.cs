@@ -1,5 +1,4 @@
 using UnityEngine;
-using PathFinder2D;
 
 public class AIGoal_Wander : AIGoal_Composite
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using FSM_GameState;
 
 public class Robot_Analyzer
 {

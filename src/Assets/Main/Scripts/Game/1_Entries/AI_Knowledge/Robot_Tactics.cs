@@ -1,5 +1,4 @@
 using UnityEngine;
-using PathFinder2D;
 
 public class Robot_Tactics
 {

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using PathFinder2D.Unity;
-using PathFinder2D.Core;
 
 public class WeaponFire_Thrower : WeaponFireComponent
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using FSM_GameState;
 
 
 public class ScoreComponent : ControllerComponent
