@@ -433,8 +433,7 @@ public class Muzzle_Melee : Muzzle_Component
             bImpact = WeaponHelper.CalcWeaponFire_UseBox(StartTrace, EndTrace, ref HitImpacts, PunchExtents, MeleeComp.OwnerWeapon.TRACE_BULLET);
         }
 
-        int nCount = HitImpacts.Count;
-        for(int i = 0; i < nCount; ++i)
+        for(int i = 0; i < HitImpacts.Count; ++i)
         {
             WeaponHelper.TImpactInfo inImpact = HitImpacts[i];
 
