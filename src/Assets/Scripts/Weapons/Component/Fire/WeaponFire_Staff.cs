@@ -139,7 +139,7 @@ public class WeaponFire_Staff : WeaponFireComponent {
             float lastDmgFactor = realDmgFactor;
             int activeCount = MuzzleActives.Count;
             if ( ModifierComp.HasSniper ) {
-                float dmgFactor = (float)activeCount;
+                float dmgFactor = activeCount;
                 float offFactor = activeCount * 0.2f;
 
                 int actMuzzle = MuzzleActives[0];

@@ -166,7 +166,7 @@ public class WeaponFire_Bows : WeaponFireComponent
         int MuzzleCount = MuzzleActives.Count;
         if (ModifierComp.HasSniper)
         {
-            float v = (float)MuzzleCount;
+            float v = MuzzleCount;
             float fsp = MuzzleCount * 0.2f;
             int muzzleID = MuzzleActives[0];
             realDmgFactor *= v;

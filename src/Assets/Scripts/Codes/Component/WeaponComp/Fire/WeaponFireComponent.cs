@@ -101,7 +101,7 @@ public abstract class WeaponFireComponent : WeaponComponent
     {
         for (int i = 0; i < MuzzleActives.Count; i++)
         {
-            int muzzleIdx = (int)MuzzleActives[i];
+            int muzzleIdx = MuzzleActives[i];
             if(isActive)
             {
                 MuzzleInfos[muzzleIdx].NotifyActivate();

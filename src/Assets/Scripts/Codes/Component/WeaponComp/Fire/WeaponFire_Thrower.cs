@@ -332,7 +332,7 @@ public class WeaponFire_Thrower : WeaponFireComponent
 
     protected void doFire_SuperBomb(int muzzleCount)
     {
-        int muzzleID = (int)MuzzleActives[0];
+        int muzzleID = MuzzleActives[0];
         Vector3 BulletOrigin_s = GetAimStartTrace(muzzleID);
 
         //  投射物朝向
