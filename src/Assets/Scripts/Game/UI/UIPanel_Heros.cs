@@ -66,16 +66,16 @@ public class UIPanel_Heros : MonoBehaviour {
 
 	public void RefreshAllHeros()
 	{
-		int heroIndex = Singleton<TDataTable_FacadeInfo>.Instance.GetMaxCount();
+		int heroCount = Singleton<TDataTable_FacadeInfo>.Instance.GetMaxCount();
 		int heroMax = heroElems.Length;
-        heroIndex = Mathf.Min(heroIndex, heroMax);
+        heroCount = Mathf.Min(heroCount, heroMax);
 
-		for( int index = 0; index < heroIndex; index++ )
+		for( int index = 0; index < heroCount; index++ )
 		{
 			heroElems[index].GO.SetActive( true );
 			doUpdateHeroCard( index );
 		}
-		for( int index = heroIndex; index < heroMax; index++ )
+		for( int index = heroCount; index < heroMax; index++ )
 		{
 			heroElems[index].GO.SetActive( false );
 		}

@@ -32,8 +32,8 @@ public class WeaponFire_Staff : WeaponFireComponent {
         if ( 0 < ReloadElapsedTime && !IsFiring() && !OwnerWeapon.IsReloading ) {
             ReloadElapsedTime -= deltaTime;
             if ( 0 >= ReloadElapsedTime ) {
-                int iAmmoIndex = 1;
-                OwnerWeapon.AmmosComp.AddAmmo(iAmmoIndex);
+                int addNum = 1;
+                OwnerWeapon.AmmosComp.AddAmmo(addNum);
                 ReloadElapsedTime = 0;
                 if ( 0 < OwnerWeapon.AmmosComp.AmmoUsedCount ) {
                     ReloadElapsedTime = OwnerWeapon.AmmosComp.AmmoReloadTime;

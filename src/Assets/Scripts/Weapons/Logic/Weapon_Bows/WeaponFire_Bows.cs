@@ -107,7 +107,7 @@ public class WeaponFire_Bows : WeaponFireComponent
                 float FireMultipleOffsetTime = 0f;
                 for (int i = 0; i < FireMultipleCount; ++i)
                 {
-                    TPendingArrow subTemp = PendingCaches.New();
+                    TPendingArrow newPending = PendingCaches.New();
                     if (!ModifierComp.HasLongRange)
                     {
                         FireMultipleOffsetTime += i * 0.05f;
@@ -116,12 +116,12 @@ public class WeaponFire_Bows : WeaponFireComponent
                     {
                         FireMultipleOffsetTime -= i * 0.05f;
                     }
-                    subTemp.NextTime = currTime + ((i + 1) * FireMultipleTime - FireMultipleOffsetTime);
-                    subTemp.RealFactor = realFireFactor;
-                    subTemp.RealSpreeds = FireSpread + (i + 1) * 0.3f + (i + 1) * LongRangeOffsetTime;
-                    subTemp.RealPullBow = realPullBow_Vec;
-                    subTemp.RealDmgFactor = 1f - (0.15f + i * 0.2f);
-                    PendingArrows.Add(subTemp);
+                    newPending.NextTime = currTime + ((i + 1) * FireMultipleTime - FireMultipleOffsetTime);
+                    newPending.RealFactor = realFireFactor;
+                    newPending.RealSpreeds = FireSpread + (i + 1) * 0.3f + (i + 1) * LongRangeOffsetTime;
+                    newPending.RealPullBow = realPullBow_Vec;
+                    newPending.RealDmgFactor = 1f - (0.15f + i * 0.2f);
+                    PendingArrows.Add(newPending);
                 }
             }
 
@@ -143,16 +143,16 @@ public class WeaponFire_Bows : WeaponFireComponent
         float currTime = Time.time;
         while (null != PendingArrows && 0 < PendingArrows.Count && currTime >= PendingArrows[0].NextTime)
 		{
-            TPendingArrow subTemp = PendingArrows[0];
+            TPendingArrow pendingArrow = PendingArrows[0];
 
-            realFireFactor = subTemp.RealFactor;
-            realPullBow_Vec = subTemp.RealPullBow;
-            realDmgFactor = subTemp.RealDmgFactor;
-            FireSpread = subTemp.RealSpreeds;
+            realFireFactor = pendingArrow.RealFactor;
+            realPullBow_Vec = pendingArrow.RealPullBow;
+            realDmgFactor = pendingArrow.RealDmgFactor;
+            FireSpread = pendingArrow.RealSpreeds;
 
             FireAmmunition();
 
-            PendingCaches.Store(subTemp);
+            PendingCaches.Store(pendingArrow);
             PendingArrows.RemoveAt(0);
         }
         FireSpread = PrevFireSpread;
@@ -166,11 +166,11 @@ public class WeaponFire_Bows : WeaponFireComponent
         int MuzzleCount = MuzzleActives.Count;
         if (ModifierComp.HasSniper)
         {
-            float v = MuzzleCount;
-            float fsp = MuzzleCount * 0.2f;
+            float dmgFactor = MuzzleCount;
+            float offFactor = MuzzleCount * 0.2f;
             int muzzleID = MuzzleActives[0];
-            realDmgFactor *= v;
-            doFire_Normal(muzzleID, fsp);
+            realDmgFactor *= dmgFactor;
+            doFire_Normal(muzzleID, offFactor);
             for (int i = 0; i < MuzzleCount; ++i)
             {
                 muzzleID = MuzzleActives[i];
@@ -200,8 +200,8 @@ public class WeaponFire_Bows : WeaponFireComponent
         Transform muzTransform = GetMuzzleTransform(idx);
         if (null != muzTransform)
         {
-            Vector3 temp = muzTransform.TransformDirection(PullBow_Vec);
-            return BaseAim + temp;
+            Vector3 pullDir = muzTransform.TransformDirection(PullBow_Vec);
+            return BaseAim + pullDir;
         }
         else
         {
@@ -269,8 +269,8 @@ public class WeaponFire_Bows : WeaponFireComponent
             ProjectileComp.ProcessProjectileFire(muzzleID, bullet, Aim.normalized, orgDist, realFireFactor, realDmgFactor, 0f);
             if (null != bullet.MoveComp)
             {
-                float sqrSpeed = orgDist * 2.5f;
-                bullet.MoveComp.SetMoveSpeed(sqrSpeed, sqrSpeed);
+                float flySpeed = orgDist * 2.5f;
+                bullet.MoveComp.SetMoveSpeed(flySpeed, flySpeed);
             }
         }
     }

@@ -117,7 +117,7 @@ public class WeaponFire_Firearms : WeaponFireComponent
 
     protected void doPendingFire()
     {
-        int tempFireCount = ProjectileComp.IsUse_LaserBeam ? 0 : FireMultipleCount;
+        int multipleCount = ProjectileComp.IsUse_LaserBeam ? 0 : FireMultipleCount;
         float currTime = Time.time;
         if (OwnerWeapon.IsReloading)
         {
@@ -139,7 +139,7 @@ public class WeaponFire_Firearms : WeaponFireComponent
                 return;
             }
             float PrevFireSpread = FireSpread;
-            FireSpread = FireSpread + (tempFireCount - currFireCount + 1) * 0.2f;
+            FireSpread = FireSpread + (multipleCount - currFireCount + 1) * 0.2f;
             FireAmmunition();
             FireSpread = PrevFireSpread;
             --currFireCount;
@@ -151,14 +151,14 @@ public class WeaponFire_Firearms : WeaponFireComponent
                 return;
             }
             FireAmmunition();
-            currFireCount = Mathf.Max(0, tempFireCount);
+            currFireCount = Mathf.Max(0, multipleCount);
         }
         float fireInterval = getCurrFireInterval();
         float offsetTime = 0f;
         nextFireTime = currTime + fireInterval;
         if (0 < currFireCount)
         {
-            for (int i = currFireCount; i <= tempFireCount; ++i)
+            for (int i = currFireCount; i <= multipleCount; ++i)
             {
                 offsetTime += (i - currFireCount) * 0.05f;
             }
@@ -242,19 +242,19 @@ public class WeaponFire_Firearms : WeaponFireComponent
 
             if (NeedParent && !bullet.BaseData.bAntiGravity)
             {
-                Transform temp = GetMuzzleTransform(muzzleID);
-                bullet.transform.SetParent(temp);
+                Transform muzzleTransform = GetMuzzleTransform(muzzleID);
+                bullet.transform.SetParent(muzzleTransform);
             }
         }
     }
 
     protected void doFire_OnceShotgun(int muzzleID, Vector3 StartTrace, float AimOffset)
     {
-        int sub = muzzleID;
+        int pelletMuzzleID = muzzleID;
         for (int i = 0, max = PelletOffset.Count; i < max; ++i)
         {
-            Vector3 sppedDir = PelletOffset[i];
-            Vector3 Aim = GetAdjustedAim(muzzleID, sppedDir, true);
+            Vector3 pelletDir = PelletOffset[i];
+            Vector3 Aim = GetAdjustedAim(muzzleID, pelletDir, true);
             Quaternion newRot = Quaternion.FromToRotation(Vector3.forward, Aim.normalized);
             AProjectile bullet = ProjectileComp.SpawnProjectile(StartTrace, newRot);
             if (null != bullet)
@@ -264,12 +264,12 @@ public class WeaponFire_Firearms : WeaponFireComponent
                 float fire_count_extra_damage_factor = 1f;
                 float orgDist = ProjectileComp.CalcTraceDist(AimOffset, realFactor);
                 fire_count_extra_damage_factor = doGetFireMultipleCountDamageFactor(ref scaleFactor);
-                ProjectileComp.ProcessProjectileFire(sub++, bullet, Aim, orgDist, realFactor, fire_count_extra_damage_factor, scaleFactor);
+                ProjectileComp.ProcessProjectileFire(pelletMuzzleID++, bullet, Aim, orgDist, realFactor, fire_count_extra_damage_factor, scaleFactor);
             }
             if (null != bullet && NeedParent && !bullet.BaseData.bAntiGravity)
             {
-                Transform temp = GetMuzzleTransform(muzzleID);
-                bullet.transform.SetParent(temp);
+                Transform muzzleTransform = GetMuzzleTransform(muzzleID);
+                bullet.transform.SetParent(muzzleTransform);
             }
         }
     }
