@@ -354,8 +354,8 @@ public class WeaponModifierComponent : WeaponComponent
 			modifyBarrageForward(3);
 			break;
 		case EWEAPON_BARRAGE.SIDE_4:
-			Modify_Barrage(3, 1);
-			Modify_Barrage(4, 1);
+			Modify_Barrage((int)EWEAPON_BARRAGE.BACKWARD, 1);
+			Modify_Barrage((int)EWEAPON_BARRAGE.LEFT_RIGHT, 1);
 			break;
 		}
 		FireComp.MuzzleActives.Sort();
