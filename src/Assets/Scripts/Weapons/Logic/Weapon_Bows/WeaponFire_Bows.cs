@@ -261,8 +261,7 @@ public class WeaponFire_Bows : WeaponFireComponent
         AProjectile bullet = ProjectileComp.SpawnProjectile(StartTrace, newRot);
         if (null != bullet)
         {
-            float maxDist = 0f;
-            float orgDist = ProjectileComp.CalcTraceDist(maxDist, realFireFactor);
+            float orgDist = ProjectileComp.CalcTraceDist(0f, realFireFactor);
             Vector3 finalPos = MathUtility.RandomSpreadPoint(LandedPoint, FireSpread, 1.5f);
             Vector3 Aim = finalPos - StartTrace;
             orgDist = Aim.Size2D();

@@ -51,7 +51,6 @@ public class WeaponFire_Firearms : WeaponFireComponent
         }
         if(autoAddAmmo.IsReady(true))
         {
-            int MuzzleCount = MuzzleActives.Count;
             if(!IsFiring() && !OwnerWeapon.IsReloading)
             {
                 int AddCount = 1;
@@ -168,7 +167,6 @@ public class WeaponFire_Firearms : WeaponFireComponent
 
     public override void doFireAmmunition()
     {
-        bool IsSpecialBullet = ProjectileHelper.IsRubber((int)ProjectileComp.ProjData.PrefabBullet);
         doFire_Normal();
     }
 
