@@ -134,7 +134,6 @@ public class WeaponFire_Thrower : WeaponFireComponent
     protected void doThrowBomb()
     {
         float realTime = Time.time;
-        float fireInterval = getCurrFireInterval();
 
         //	realtime speeds and damages
         realDmgFactor = 1.0f;
@@ -170,7 +169,6 @@ public class WeaponFire_Thrower : WeaponFireComponent
     protected void doThrowMissile()
     {
         float realTime = Time.time;
-        float fireInterval = getCurrFireInterval();
 
         //	realtime speeds and damages
         realDmgFactor = 1.0f;
