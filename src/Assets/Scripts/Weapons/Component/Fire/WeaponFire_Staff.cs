@@ -152,7 +152,6 @@ public class WeaponFire_Staff : WeaponFireComponent {
 
             } else {
                 float dmgFactor = 1f + FireMultipleCount * 0.7f;
-                float offFactor = FireMultipleCount * 0.2f;
 
                 realDmgFactor *= dmgFactor;
                 for (int i = 0; i < activeCount; ++i) {
