@@ -134,7 +134,6 @@ public class WeaponFire_Thrower : WeaponFireComponent
     protected void doThrowBomb()
     {
         float realTime = Time.time;
-        float fireInterval = getCurrFireInterval();
 
         //	realtime speeds and damages
         realDmgFactor = 1.0f;
@@ -170,7 +169,6 @@ public class WeaponFire_Thrower : WeaponFireComponent
     protected void doThrowMissile()
     {
         float realTime = Time.time;
-        float fireInterval = getCurrFireInterval();
 
         //	realtime speeds and damages
         realDmgFactor = 1.0f;
@@ -332,7 +330,7 @@ public class WeaponFire_Thrower : WeaponFireComponent
 
     protected void doFire_SuperBomb(int muzzleCount)
     {
-        int muzzleID = (int)MuzzleActives[0];
+        int muzzleID = MuzzleActives[0];
         Vector3 BulletOrigin_s = GetAimStartTrace(muzzleID);
 
         //  投射物朝向

@@ -32,8 +32,8 @@ public class WeaponFire_Staff : WeaponFireComponent {
         if ( 0 < ReloadElapsedTime && !IsFiring() && !OwnerWeapon.IsReloading ) {
             ReloadElapsedTime -= deltaTime;
             if ( 0 >= ReloadElapsedTime ) {
-                int iAmmoIndex = 1;
-                OwnerWeapon.AmmosComp.AddAmmo(iAmmoIndex);
+                int addNum = 1;
+                OwnerWeapon.AmmosComp.AddAmmo(addNum);
                 ReloadElapsedTime = 0;
                 if ( 0 < OwnerWeapon.AmmosComp.AmmoUsedCount ) {
                     ReloadElapsedTime = OwnerWeapon.AmmosComp.AmmoReloadTime;
@@ -139,7 +139,7 @@ public class WeaponFire_Staff : WeaponFireComponent {
             float lastDmgFactor = realDmgFactor;
             int activeCount = MuzzleActives.Count;
             if ( ModifierComp.HasSniper ) {
-                float dmgFactor = (float)activeCount;
+                float dmgFactor = activeCount;
                 float offFactor = activeCount * 0.2f;
 
                 int actMuzzle = MuzzleActives[0];
@@ -152,7 +152,6 @@ public class WeaponFire_Staff : WeaponFireComponent {
 
             } else {
                 float dmgFactor = 1f + FireMultipleCount * 0.7f;
-                float offFactor = FireMultipleCount * 0.2f;
 
                 realDmgFactor *= dmgFactor;
                 for (int i = 0; i < activeCount; ++i) {
