@@ -57,8 +57,8 @@ public class GameMode_Survival : GameMode_Arena
     //! @history       2018-08-21 Create
     protected void doCheckGameOver()
     {
-        bool                                    parWinner = doCheckForWinners();
-        if (parWinner)
+        bool                                    hasWinner = doCheckForWinners();
+        if (hasWinner)
         {
             if (false == bWinnerCD)
             {
@@ -72,18 +72,18 @@ public class GameMode_Survival : GameMode_Arena
             Messenger<float>.Broadcast(MessageTypes.GameTimeElapsed, WinnerCDTime, MessengerMode.DONT_REQUIRE_LISTENER);
             
         }
-        else if (parWinner == false && bWinnerCD)
+        else if (hasWinner == false && bWinnerCD)
         {
             bWinnerCD                       = false;
             WinnerCDTime                    = -1f;
             Messenger<float>.Broadcast(MessageTypes.GameTimeElapsed, WinnerCDTime, MessengerMode.DONT_REQUIRE_LISTENER);
         }
 
-        if (parWinner && bWinnerCD && 0f == WinnerCDTime)
+        if (hasWinner && bWinnerCD && 0f == WinnerCDTime)
         {
             // Let Me Winner?
-            bool                                parDead = doCheckMeForWinner();
-            GameOver(!parDead, false);
+            bool                                isMeWinner = doCheckMeForWinner();
+            GameOver(!isMeWinner, false);
         }
     }
 
@@ -95,17 +95,17 @@ public class GameMode_Survival : GameMode_Arena
     protected bool doCheckForWinners()
     {
         // 现金 >= 100
-        bool                                    parWinner = false;
+        bool                                    hasWinner = false;
         foreach (AIController aPlayer in PlayerList)
         {
             AIPlayer                            aRobot = aPlayer as AIPlayer;
             if (null != aRobot && GEM_WinnerNums <= aRobot.CurrentGems)
             {
-                parWinner                       = true;
+                hasWinner                       = true;
                 break;
             }
         }
-        return parWinner;
+        return hasWinner;
     }
 
 
@@ -116,18 +116,18 @@ public class GameMode_Survival : GameMode_Arena
         // 最高现金为：我
         int                                     aGems = GPlayer.CurrentGems;
         int                                     aPlayerID = GPlayer.PlayerID;
-        bool                                    parWinner = true;
+        bool                                    isMeWinner = true;
         foreach (AIController cPlayer in PlayerList)
         {
             AIPlayer                            cRobot = cPlayer as AIPlayer;
             if (null != cRobot && cRobot.PlayerID != aPlayerID 
                 && aGems <= cRobot.CurrentGems)
             {
-                parWinner                       = false;
+                isMeWinner                      = false;
                 break;
             }
         }
-        return parWinner;
+        return isMeWinner;
     }
 
     //! 游戏结束
@@ -161,22 +161,22 @@ public class GameMode_Survival : GameMode_Arena
         if (null != aPlayer && 0 < aPlayer.CurrentGems)
         {
             // 曼扣100$, 爆出：曼扣1/5（100/5=20）个现金
-            int                                 gemsNums1 = aPlayer.CurrentGems / GlobalConst.GEM_GIVE;
-            int                                 gemsNums2 = Mathf.Min(GlobalConst.GEM_DROPS + 1, gemsNums1);
+            int                                 heldNums = aPlayer.CurrentGems / GlobalConst.GEM_GIVE;
+            int                                 dropNums = Mathf.Min(GlobalConst.GEM_DROPS + 1, heldNums);
             // 强化：级别越高掉落数量越少
-            gemsNums2                           -= Mathf.RoundToInt(aPlayer.ReasearchComp.GEMUP);
-            gemsNums2                           = Mathf.Max(0, gemsNums2);
-            if (0 < gemsNums2)
+            dropNums                            -= Mathf.RoundToInt(aPlayer.ReasearchComp.GEMUP);
+            dropNums                            = Mathf.Max(0, dropNums);
+            if (0 < dropNums)
             {
-                aPlayer.ChangeMoneys(-gemsNums2 * GlobalConst.GEM_GIVE);
+                aPlayer.ChangeMoneys(-dropNums * GlobalConst.GEM_GIVE);
             }
 
-            for (int ix = 0; ix < gemsNums2; ix++)
+            for (int ix = 0; ix < dropNums; ix++)
             {
                 APickup                         aPickup = MonoSingleton<DroppedsBuilder>.Instance.DropGEM(aAgent.Location);
                 if (null != aPickup)
                 {
-                    var                         aDelta = MathUtility.GetCircleSpreadPoint(ix, gemsNums2, 15);
+                    var                         aDelta = MathUtility.GetCircleSpreadPoint(ix, dropNums, 15);
                     aPickup.transform.DOJump(aPickup.Location + aDelta.normalized, 3f, 1, 0.3f);
                 }
             }

@@ -23,10 +23,10 @@ public class AIGoal_Explore : AIGoal_Composite
             currNavPos = WayPoint.FindRandomWayPoint(currNavPos);
         }
 
-        List<Vector3> nnPath = NavigationManager.Instance.FindBestPath(Instigator.Location, currNavPos.transform.position);
-        if ((null != nnPath) && (1 < nnPath.Count))
+        List<Vector3> navPath = NavigationManager.Instance.FindBestPath(Instigator.Location, currNavPos.transform.position);
+        if ((null != navPath) && (1 < navPath.Count))
         {
-            PushSubgoal(new AIGoal_FollowPath(Instigator, nnPath));
+            PushSubgoal(new AIGoal_FollowPath(Instigator, navPath));
         }
         else
         {

@@ -7,10 +7,10 @@ public class AIGoal_MoveToPosition : AIGoal_Composite
 {
     protected Vector3 destPos;
 
-    public AIGoal_MoveToPosition(AIPlayer aCtl, Vector3 dp)
+    public AIGoal_MoveToPosition(AIPlayer aCtl, Vector3 tarPos)
         : base(aCtl, 11)
     {
-        destPos = dp;
+        destPos = tarPos;
     }
 
     public override void Activate()
@@ -19,10 +19,10 @@ public class AIGoal_MoveToPosition : AIGoal_Composite
 
         RemoveAllSubgoals();
 
-        List<Vector3> nnPath = NavigationManager.Instance.FindBestPath(Instigator.Location, destPos);
-        if ((null != nnPath) && (0 < nnPath.Count))
+        List<Vector3> navPath = NavigationManager.Instance.FindBestPath(Instigator.Location, destPos);
+        if ((null != navPath) && (0 < navPath.Count))
         {
-            PushSubgoal(new AIGoal_FollowPath(Instigator, nnPath));
+            PushSubgoal(new AIGoal_FollowPath(Instigator, navPath));
         }
         else
         {
