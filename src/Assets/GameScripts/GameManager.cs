@@ -51,7 +51,7 @@ public class GameManager : MonoSingleton<GameManager>
         }
         else
         {
-            int nResearchIndex = 51 + GMode.UsedRndWeapon;
+            int nResearchIndex = (int)EREASEARCH_UPGRADE.WEAPON_GLOVES + GMode.UsedRndWeapon;
             GPlayer.DOCheatResearch(nResearchIndex);
         }
     }
@@ -74,7 +74,7 @@ public class GameManager : MonoSingleton<GameManager>
         }
         else
         {
-            int nResearchIndex = 51 + GMode.UsedRndWeapon;
+            int nResearchIndex = (int)EREASEARCH_UPGRADE.WEAPON_GLOVES + GMode.UsedRndWeapon;
             GPlayer.DOCheatResearch(nResearchIndex);
         }
     }

@@ -234,7 +234,7 @@ public class HUDHealthBar : MonoBehaviour
             HealthTweenAlpha.enabled   = true;
         }
         isHealthBlink                   = isShow;
-        blinkElapsedTime                = isShow ? Time.time + 1.5f : 0f;
+        blinkElapsedTime                = isShow ? Time.time + GlobalConst.HBLINK_COLOR_TIME : 0f;
     }
     #endregion
 }

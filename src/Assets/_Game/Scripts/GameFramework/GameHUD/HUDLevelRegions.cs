@@ -50,7 +50,7 @@ public class HUDLevelRegions : MonoBehaviour
         if (null != currPlayer && null != lvlText)
         {
             string szText = "Lv " + Value;
-            if(Value == 25)
+            if(Value == GlobalConst.MAX_LEVELS)
             {
                 szText = "MAX";
             }
