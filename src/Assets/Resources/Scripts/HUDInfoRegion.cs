@@ -94,9 +94,7 @@ public class HUDInfoRegion : MonoEnhance
     {
         if (0 < InfoList.Count)
         {
-            var                                 text = InfoList[0];
-
-            infoText.text                       = text;
+            infoText.text                       = InfoList[0];
         }
     }
 
@@ -106,9 +104,7 @@ public class HUDInfoRegion : MonoEnhance
     {
         if (0 < InfoList.Count)
         {
-            var                                 text = InfoList[0];
-
-            infoText.text                       = text;
+            infoText.text                       = InfoList[0];
             InfoList.RemoveAt(0);
 
             // 延迟显示

@@ -84,7 +84,7 @@ public class HUDMagClip_Bomber : HUDMagClip_Charge
             minNums = magSize - ammoNums;
             while(0 < minNums)
             {
-                GameObject gObj = (GameObject)GameObject.Instantiate(AmmoTemplate);
+                GameObject gObj = GameObject.Instantiate(AmmoTemplate);
                 if (gObj != null)
                 {
                     Transform pTran = gObj.transform;
