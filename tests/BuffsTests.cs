@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 7: buffs, companions, pickups and cheats, in an arena whose robots stand still (their AI paused).
+// Buffs, companions, pickups and cheats, in an arena whose robots stand still (their AI paused).
 public class BuffsTests {
     static AIPlayer Me { get { return GameManager.Instance.GPlayer; } }
 

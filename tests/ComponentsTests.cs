@@ -2,7 +2,8 @@ using System.Globalization;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// The scene components of issue 9, each in its sandbox scene, played with the sticks and fire button.
+// The scene components that no match creates (capture point, trigger volume, steering, spring, sniper line,
+// obstacles), each in its sandbox scene, played with the sticks and fire button.
 public class ComponentsTests {
     static HostSession Open(string scene) {
         var game = Play.Session();

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 5: the gem contest (teamed map and solo map), survival and the tutorial, played from their scenes.
+// The gem contest (teamed map and solo map), survival and the tutorial, played from their scenes.
 // Robots are frozen and parked off the field, laid pickups cleared, so only the test's deaths and gems count.
 public class ModesTests {
     HostSession game;

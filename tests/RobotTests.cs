@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Robot AI (issue 8) with the robots the arena's game mode spawns (free-for-all: one very hard, six low): the robots and
+// Robot AI with the robots the arena's game mode spawns (free-for-all: one very hard, six low): the robots and
 // the player are frozen off the map, the pickups cleared; each test brings the robots it plays with back onto the map
 // on one team (the other low robots serve as targets).
 public class RobotTests {
@@ -280,7 +280,7 @@ public class RobotTests {
         Play.NoExceptions();
     }
 
-    // Issue 12: two minutes of a free-for-all, the player invincible: the robots keep moving and killing, none goes into a wall.
+    // Two minutes of a free-for-all, the player invincible: the robots keep moving and killing, none goes into a wall.
     [Fact]
     public void Match_RobotsKeepFightingForTwoMinutes_NoneGoesIntoAWall() {
         var game = Play.Session();

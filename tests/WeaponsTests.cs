@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 6: moving and aiming, the weapons, their projectiles and the research on them. The main menu's random-weapon
+// Moving and aiming, the weapons, their projectiles and the research on them. The main menu's random-weapon
 // option hands the player the weapon; the robots' AI is kept off and they are placed by hand.
 public class WeaponsTests {
     const int Gloves = 0, Throw = 1, Guns = 2, Bows = 3, Staff = 4;
