@@ -306,11 +306,11 @@ public class HostSession {
     }
 
     // Runs through the Loading scene, gives a newly built scene its first frame (Start), and returns to the
-    // previous scene when one was asked for that has no builder yet.
+    // previous scene when one was asked for that has no builder.
     void Settle() {
         for (int i = 0; i < MaxLoadingFrames; i++) {
             if (null != SceneKit.MissingScene) {
-                notes.Add("scene '" + SceneKit.MissingScene + "' is not built yet; back to " + SceneKit.FallbackScene);
+                notes.Add("scene '" + SceneKit.MissingScene + "' does not exist; back to " + SceneKit.FallbackScene);
                 SceneKit.MissingScene = null;
                 Engine.LoadScene(SceneKit.FallbackScene);
             }
