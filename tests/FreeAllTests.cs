@@ -33,7 +33,7 @@ public class FreeAllTests {
         });
         game.Start("Arena_FreeAll");
         Do("wait 1");
-        Do("card " + Array.FindIndex(Player.RMModifier.AllUpMap, id => 53 <= id));
+        Do("card " + Array.FindIndex(Player.RMModifier.AllUpMap, id => (int)WEAPON_GUNS <= id));
         Do("wait 2.5");
         Do("key 1");
     }

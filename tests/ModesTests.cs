@@ -305,7 +305,7 @@ public class ModesTests {
             game.Start("NewGuide");
             me = GameManager.Instance.GPlayer;
             Do("wait 2");
-            card = System.Array.IndexOf(me.RMModifier.AllUpMap, 53);
+            card = System.Array.IndexOf(me.RMModifier.AllUpMap, (int)EREASEARCH_UPGRADE.WEAPON_GUNS);
         }
         Do("card " + card);
         Do("move 0 1 50");                              // north to the bean; the robot lies east

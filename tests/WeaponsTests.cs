@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static EREASEARCH_UPGRADE;
 
 // Moving and aiming, the weapons, their projectiles and the research on them. The main menu's random-weapon
 // option hands the player the weapon; the robots' AI is kept off and they are placed by hand.
@@ -52,9 +53,9 @@ public class WeaponsTests {
         return screen;
     }
 
-    static void Research(params int[] ids) {
-        foreach (int id in ids) {
-            Me.DOCheatResearch(id);
+    static void Research(params EREASEARCH_UPGRADE[] ids) {
+        foreach (var id in ids) {
+            Me.DOCheatResearch((int)id);
         }
     }
 
@@ -114,7 +115,7 @@ public class WeaponsTests {
         Do("wait 0.5");
         Assert.Same(enemy, Player.LockedTarget);
         Assert.True(Facing(enemy.Location - Player.Location) < 5f);
-        Research(183);                                                 // missiles fall where the stick points
+        Research(C_TRACEMISSILE);                                      // missiles fall where the stick points
         var missile = Fire("aim 0 -0.5 10").Single().Path;
         Assert.True(Dist(missile.Last(), Player.Location + Vector3.back * Mathf.Lerp(Player.MinFireRange, Player.FireRange, 0.5f)) < 1.6f);
         Player.TakeDamage(10000, enemy, Player.Location, Vector3.zero);
@@ -132,7 +133,7 @@ public class WeaponsTests {
         Assert.False(Player.IsFiring);                                  // the fists are back
         int hp = r[0].Health;
         r[0].transform.position = new Vector3(-1.8f, 0f, 0f);          // back in reach after the push
-        Research(174, 100);                                            // homing knives cut on contact, then come back
+        Research(C_KNIFE, B_TRACK);                                    // homing knives cut on contact, then come back
         Do("fire down");
         Do("fire up");
         Do("wait 2");
@@ -150,7 +151,7 @@ public class WeaponsTests {
         Do("aim 1 0 1");
         Assert.Equal(2, Flying.Count(p => p.OwnerID == Player.ActorID)); // none left for a fourth
         Assert.Matches("Clip_Bomber \\(Bob\\)\n(  Charger.*\n)?  Ammos: 1/3 lit", Do("wait 1.6"));
-        Research(51 + Bows, 51 + Throw);                               // to the one-round bow and back: the empty slots show
+        Research(WEAPON_BOW, WEAPON_THROW);                            // to the one-round bow and back: the empty slots show
         Assert.Matches("Clip_Bomber \\(Bob\\)\n(  Charger.*\n)?  Ammos: 1/3 lit", Do("frames 1"));
     }
 
@@ -170,7 +171,7 @@ public class WeaponsTests {
         Assert.Equal(6, Lit("Clip_Revolver"));
         Do("fire down");
         Do("fire up");
-        Research(51 + Throw, 51 + Guns);                               // to the three-round throw and back
+        Research(WEAPON_THROW, WEAPON_GUNS);                           // to the three-round throw and back
         Assert.Contains("Clip_Revolver (Bob)\n  Ammos: 5/6 lit", Do("frames 1"));
     }
 
@@ -204,7 +205,7 @@ public class WeaponsTests {
         Assert.True(Hurt(r[0]) && Hurt(r[1]));
         Assert.Equal(1, Effects("FX_FlameTiny"));
         int hp = r[0].Health;
-        Research(160, 305);                                            // anti-gravity, flame burn
+        Research(T_ANTI_GRAVITY, SPEC_FLAMEBURN);                      // anti-gravity, flame burn
         Do("aim 1 0 45");
         Assert.Equal(2, Effects("FX_FlameBurn4"));
         Assert.Equal(2, Ammo);
@@ -215,19 +216,19 @@ public class WeaponsTests {
     [Fact]
     public void Research_Barrages_Sniper_Trajectories() {
         Match(Bows);
-        Research(135, 133, 134);                                       // forward 3, backward, left and right
+        Research(B_FORWARD_3, B_BACKWARD, B_LEFT_RIGHT);               // forward 3, backward, left and right
         var angles = Fire("aim 1 0 40").Select(s => Mathf.Round(Vector3.Angle(s.Path[2] - s.Path[0], Vector3.right)));
         Assert.Equal(new float[] { 0, 0, 0, 90, 90, 180 }, angles.OrderBy(a => a));
-        Research(301);
+        Research(SPEC_SNIPER);
         float damage = Held.FireComp.HitDamage;
         Do("aim 1 0 40");
         Assert.Equal(6 * damage, Mine.BaseData.HitDamage, 1);
         Do("wait 2");
-        var bends = new (int Id, System.Func<List<Vector3>, bool> Path)[] {
-            (153, p => p.Max(v => Mathf.Abs(v.z)) > 1.5f && p.Last().x > 4f),            // curve
-            (154, p => p.Max(v => v.x) > 3f && p.Last().x < -1f),                         // boomerang
-            (155, p => p.Min(v => v.z) < -1f && p.Max(v => v.z) > 1f && p.Last().x > 4f), // polyline
-            (151, p => p.Min(v => v.x) < -5f && p.Min(v => v.z) < -3f && p.Max(v => v.z) > 3f), // around
+        var bends = new (EREASEARCH_UPGRADE Id, System.Func<List<Vector3>, bool> Path)[] {
+            (T_CURVE, p => p.Max(v => Mathf.Abs(v.z)) > 1.5f && p.Last().x > 4f),
+            (T_BOOMERANG, p => p.Max(v => v.x) > 3f && p.Last().x < -1f),
+            (T_POLYLINE, p => p.Min(v => v.z) < -1f && p.Max(v => v.z) > 1f && p.Last().x > 4f),
+            (T_AROUND, p => p.Min(v => v.x) < -5f && p.Min(v => v.z) < -3f && p.Max(v => v.z) > 3f),
         };
         foreach (var b in bends) {
             Research(b.Id);
@@ -238,53 +239,53 @@ public class WeaponsTests {
     [Fact]
     public void Research_Bullets_AddOns_Stats_Specialisations() {
         var r = Match(Guns, 1.5f, 0f)[0];
-        Research(178, 202);                                            // laser beam, shock on hit
+        Research(C_LASERBEAM, ADDIT_SHOCKED);                          // laser beam, shock on hit
         Assert.Null(r.BuffsComp.GetBuff_Shock());
         Assert.Equal("Proj_LASERBEAM", Fire("fire down", 0.5f)[0].Name);
         Do("fire up");
         Assert.NotNull(r.BuffsComp.GetBuff_Shock());
         Do("wait 1");
         TProjectileData data = Held.ProjectileComp.ProjData;
-        Research(108, 102, 103, 100);                                  // stronger, ranges, ammo clip, track
+        Research(B_STRONGER, B_RANGES, B_AMMOCLIP, B_TRACK);           // stronger, ranges, ammo clip, track
         Assert.Equal(30f * (1f + 0.5f - 0.7f - 0.15f), Held.FireComp.HitDamage, 3);
         Assert.Equal((9f, 9f), (Held.FireRange, data.MaxLimitDistance));
         Assert.Equal((5f, 5f), (data.InitialMoveSpeed, data.MaxMoveSpeed)); // 18 - 10 - 5, but 5 at least
         Assert.Equal(21, Lit("Clip_Revolver"));
-        Research(110);                                                 // coffee: damage half at least
+        Research(B_COFFEE);                                            // coffee: damage half at least
         Assert.Equal(15f, Held.FireComp.HitDamage);
         Assert.Equal(0.1f, Held.FireInterval, 3);
-        Research(304);                                                 // shotgun: three pellets a shot
+        Research(SPEC_SHOTGUN);                                        // shotgun: three pellets a shot
         Assert.Equal(4, Held.AmmosComp.AmmoMagSize);
         Assert.Equal(3, Fire("fire down", 0f).Count);
         Do("fire up");
-        Research(135);                                                 // forward 3 (damage x 0.81), then dead
+        Research(B_FORWARD_3);                                         // forward 3 (damage x 0.81), then dead
         Player.TakeDamage(10000, r, Player.Location, Vector3.zero);
         Do("wait 3.5");
         Do("press BtnRetry");
         Do("wait 3");
-        Research(108);                                                 // the new soldier's gun is the old one, reset
+        Research(B_STRONGER);                                          // the new soldier's gun is the old one, reset
         Assert.Equal(30f * 1.5f, Held.FireComp.HitDamage, 3);
     }
 
     [Fact]
     public void Research_SuperBomb_Dynamite_MissileBarrages() {
         var r = Match(Throw, 0.5f, 0f)[0];
-        Research(182);
+        Research(C_SUPERSBOMB);
         Do("fire down");
         Assert.Equal("Proj_SUPERSBOMB", Fire("fire up", 2.2f).Single().Name);
         Assert.True(Hurt(r) && !Hurt(Player));
-        Research(181);
+        Research(C_DYNAMITE);
         var dynamite = Fire("aim 1 0 10").Select(x => x.Name).ToList();
         Assert.Equal("Proj_DYNAMITE", dynamite[0]);
         Assert.InRange(dynamite.Count(n => n == "Proj_SMALL_BOMB"), 2, 3);
 
-        Research(183);
+        Research(C_TRACEMISSILE);
         Assert.Equal("Proj_TRACEMISSILE", Fire("aim 1 0 10").Single().Name);
-        Research(135);                                                 // forward 3: one missile, 2.4 times as hard
+        Research(B_FORWARD_3);                                         // forward 3: one missile, 2.4 times as hard
         Assert.Single(Fire("aim 1 0 10", 0f));
         Assert.Equal(Held.FireComp.HitDamage * 2.4f, Mine.BaseData.HitDamage, 2);
         Do("wait 2");
-        Research(134);                                                 // left and right: two more, two rounds more
+        Research(B_LEFT_RIGHT);                                        // left and right: two more, two rounds more
         Assert.Equal(9, Ammo);
         Assert.Equal(3, Fire("aim 1 0 10", 0f).Count);
         Assert.Equal(6, Ammo);
@@ -293,17 +294,17 @@ public class WeaponsTests {
     [Fact]
     public void Projectiles_Home_BounceOffWalls_Pierce() {
         var r = Match(Bows, 2f, 1.2f, 12f, 0f);
-        Research(100);                                                 // track: turns to an enemy within 1.5
+        Research(B_TRACK);                                             // track: turns to an enemy within 1.5
         Fire("aim 1 0 40", 1f);
         Assert.True(Hurt(r[0]));
-        Research(101);                                                 // bounce: off the wall (z 5.5) at 45 degrees
+        Research(B_BOUNCE);                                            // bounce: off the wall (z 5.5) at 45 degrees
         r[0].transform.position = new Vector3(12f, 0f, 4f);
         Stand(-2f, 2f, new Vector3(1f, 0f, 1f));
         List<Vector3> path = Fire("aim 1 1 40").Single().Path;
         Vector3 turn = path.OrderByDescending(p => p.z).First();
         Assert.InRange(turn.z, 4.8f, 5.5f);
         Assert.True(path.Last().x > turn.x + 1f && path.Last().z < turn.z - 1f);
-        Research(104);                                                 // toothpicks: through every pawn
+        Research(B_TOOTHPICKS);                                        // toothpicks: through every pawn
         r[0].transform.position = new Vector3(0f, 0f, 0f);
         r[1].transform.position = new Vector3(2f, 0f, 0f);
         int[] hp = r.Select(x => x.Health).ToArray();
@@ -318,7 +319,7 @@ public class WeaponsTests {
         Fire("aim 1 0 10", 1f);
         Assert.True(Hurt(r));
         Assert.True(Dist(Object.FindObjectOfType<AExplosion>().transform.position, new Vector3(4f, 0f, 0f)) < 0.2f);
-        Research(51 + Guns, 178);                                      // a laser at the wall (z 5.5)
+        Research(WEAPON_GUNS, C_LASERBEAM);                            // a laser at the wall (z 5.5)
         r.transform.position = new Vector3(-2f, 0f, 7.5f);
         Stand(-2f, 2f, Vector3.forward);
         int hp = r.Health;
@@ -328,7 +329,7 @@ public class WeaponsTests {
         Do("fire up");
         Do("wait 0.5");
         Assert.Equal(hp, r.Health);
-        Research(51 + Gloves, 179);                                    // a light saber cuts every 0.1 s
+        Research(WEAPON_GLOVES, C_LIGHTSABER);                         // a light saber cuts every 0.1 s
         r.transform.position = new Vector3(-0.8f, 0f, 2f);
         Stand(-2f, 2f, Vector3.right);
         int hits = 0;
@@ -344,8 +345,8 @@ public class WeaponsTests {
         var r = Match("Arena_Contend", Throw, 4f, 0f, 12f, 12f, 12f, -12f, 3.5f, -1f);
         ASoldier enemy = r[0], mate = r[3];
         Assert.Equal(Me.TeamID, mate.TeamID);
-        foreach (int bomb in new[] { 0, 180 }) {                       // a bomb spares the team, a gas bomb the thrower too
-            Research(bomb > 0 ? new[] { bomb } : new int[0]);
+        foreach (var bomb in new EREASEARCH_UPGRADE[] { 0, C_GASBOMB }) { // a bomb spares the team, a gas bomb the thrower too
+            Research(bomb > 0 ? new[] { bomb } : new EREASEARCH_UPGRADE[0]);
             Stand(-3f, 0f, Vector3.right);
             enemy.transform.position = new Vector3(4f, 0f, 0f);
             int[] hp = { Player.Health, mate.Health, enemy.Health };
@@ -363,7 +364,7 @@ public class WeaponsTests {
     [Fact]
     public void CurseBombs_DropOnSomeHitsAndSpareTheVictim() {
         var r = Match(Guns, -2f, 0f)[0];
-        ((AIPlayer)r.Controller).DOCheatResearch(70);
+        ((AIPlayer)r.Controller).DOCheatResearch((int)CURSES_BOMB);
         var hurt = new List<(AActor Who, int HitType)>();
         AActor.ENotify_TargetDamage log = (who, by, amount, type, at, push) => hurt.Add((who, type / 100 % 100));
         Player.OnNotify_TakeDamage += log;
