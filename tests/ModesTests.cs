@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 5: the gem contest (teamed map and solo map), survival and the tutorial, played from their scenes.
+// The gem contest (teamed map and solo map), survival and the tutorial, played from their scenes.
 // Robots are frozen and parked off the field, laid pickups cleared, so only the test's deaths and gems count.
 public class ModesTests {
     HostSession game;
@@ -305,7 +305,7 @@ public class ModesTests {
             game.Start("NewGuide");
             me = GameManager.Instance.GPlayer;
             Do("wait 2");
-            card = System.Array.IndexOf(me.RMModifier.AllUpMap, 53);
+            card = System.Array.IndexOf(me.RMModifier.AllUpMap, (int)EREASEARCH_UPGRADE.WEAPON_GUNS);
         }
         Do("card " + card);
         Do("move 0 1 50");                              // north to the bean; the robot lies east
