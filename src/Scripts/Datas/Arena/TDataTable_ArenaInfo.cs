@@ -25,63 +25,63 @@ public class TDataTable_ArenaInfo : Singleton<TDataTable_ArenaInfo>
 			return;
 		}
 		MemoryStream input = new MemoryStream(textAsset.bytes);
-		string[] array;
+		string[] lines;
 		using (StreamReader streamReader = new StreamReader(input))
 		{
 			streamReader.ReadLine();
 			string s = streamReader.ReadToEnd();
-			array = s.Split(new string[]
+			lines = s.Split(new string[]
 			{
 				Environment.NewLine
 			}, StringSplitOptions.None);
 		}
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < lines.Length; i++)
 		{
-			string text = array[i];
-			if (string.IsNullOrEmpty(text))
+			string line = lines[i];
+			if (string.IsNullOrEmpty(line))
 			{
 				continue;
 			}
 			TDataTable_ArenaInfo.TDataElem tDataElem = new TDataTable_ArenaInfo.TDataElem();
-			string[] array2 = text.Split(new char[]
+			string[] cells = line.Split(new char[]
 			{
 				this._separator
 			});
-			int num = 0;
-			tDataElem.ID = Convert.ToInt32(array2[num++]);
-			tDataElem.Name = array2[num++];
-			int num2 = num++;
-			if (0 < array2[num2].Length)
+			int column = 0;
+			tDataElem.ID = Convert.ToInt32(cells[column++]);
+			tDataElem.Name = cells[column++];
+			int listColumn = column++;
+			if (0 < cells[listColumn].Length)
 			{
-				tDataElem.MapSprites = array2[num2].Split(new char[]
+				tDataElem.MapSprites = cells[listColumn].Split(new char[]
 				{
 					this._separator1
 				});
 			}
-			num2 = num++;
-			if (0 < array2[num2].Length)
+			listColumn = column++;
+			if (0 < cells[listColumn].Length)
 			{
-				string[] array3 = array2[num2].Split(new char[]
+				string[] rgbTexts = cells[listColumn].Split(new char[]
 				{
 					this._separator1
 				});
-				byte[] array4 = new byte[array3.Length];
-				for (int j = 0; j < array3.Length; j++)
+				byte[] rgb = new byte[rgbTexts.Length];
+				for (int j = 0; j < rgbTexts.Length; j++)
 				{
-					array4[j] = Convert.ToByte(array3[j]);
+					rgb[j] = Convert.ToByte(rgbTexts[j]);
 				}
-				tDataElem.crBanner = new Color32(array4[0], array4[1], array4[2], 255);
+				tDataElem.crBanner = new Color32(rgb[0], rgb[1], rgb[2], 255);
 			}
-			tDataElem.IsLocked = Convert.ToInt32(array2[num++]);
+			tDataElem.IsLocked = Convert.ToInt32(cells[column++]);
 			tDataElem.RatStars = new int[6];
-			tDataElem.RatStars[0] = Convert.ToInt32(array2[num++]);
-			tDataElem.RatStars[1] = Convert.ToInt32(array2[num++]);
-			tDataElem.RatStars[2] = Convert.ToInt32(array2[num++]);
-			tDataElem.RatStars[3] = Convert.ToInt32(array2[num++]);
-			tDataElem.RatStars[4] = Convert.ToInt32(array2[num++]);
-			tDataElem.RatStars[5] = Convert.ToInt32(array2[num++]);
-			tDataElem.ArenaDescr = array2[num++];
-			tDataElem.UnlockValue = Convert.ToInt32(array2[num++]);
+			tDataElem.RatStars[0] = Convert.ToInt32(cells[column++]);
+			tDataElem.RatStars[1] = Convert.ToInt32(cells[column++]);
+			tDataElem.RatStars[2] = Convert.ToInt32(cells[column++]);
+			tDataElem.RatStars[3] = Convert.ToInt32(cells[column++]);
+			tDataElem.RatStars[4] = Convert.ToInt32(cells[column++]);
+			tDataElem.RatStars[5] = Convert.ToInt32(cells[column++]);
+			tDataElem.ArenaDescr = cells[column++];
+			tDataElem.UnlockValue = Convert.ToInt32(cells[column++]);
 			this.PropsTable.Add(tDataElem.ID, tDataElem);
 			this.ElemLists.Add(tDataElem);
 			this.ElemRndIDs.Add(0);
@@ -113,8 +113,7 @@ public class TDataTable_ArenaInfo : Singleton<TDataTable_ArenaInfo>
 		{
 			if (1 < this.ElemLists[i].MapSprites.Length)
 			{
-				int num = UnityEngine.Random.Range(0, this.ElemLists[i].MapSprites.Length);
-				this.ElemRndIDs[i] = num;
+				this.ElemRndIDs[i] = UnityEngine.Random.Range(0, this.ElemLists[i].MapSprites.Length);
 			}
 		}
 	}
@@ -127,10 +126,9 @@ public class TDataTable_ArenaInfo : Singleton<TDataTable_ArenaInfo>
 			int keyVal = Singleton<PlayerPrefsManager>.Instance.GetKeyVal(name + "_Play", 0);
 			if (1 < this.ElemLists[i].MapSprites.Length)
 			{
-				int num = Mathf.Max(1, keyVal / 2 + 1);
-				num = Mathf.Min(num, this.ElemLists[i].MapSprites.Length);
-				int num2 = UnityEngine.Random.Range(0, num);
-				this.ElemRndIDs[i] = num2;
+				int openMaps = Mathf.Max(1, keyVal / 2 + 1);
+				openMaps = Mathf.Min(openMaps, this.ElemLists[i].MapSprites.Length);
+				this.ElemRndIDs[i] = UnityEngine.Random.Range(0, openMaps);
 			}
 		}
 	}
@@ -143,8 +141,7 @@ public class TDataTable_ArenaInfo : Singleton<TDataTable_ArenaInfo>
 		MapSprite = this.ElemLists[index].MapSprites[0];
 		if (1 <= keyVal && 1 < this.ElemLists[index].MapSprites.Length)
 		{
-			int num = this.ElemRndIDs[index];
-			MapSprite = this.ElemLists[index].MapSprites[num];
+			MapSprite = this.ElemLists[index].MapSprites[this.ElemRndIDs[index]];
 		}
 		crBanner = this.ElemLists[index].crBanner;
 		IsLocked = this.ElemLists[index].IsLocked;
@@ -164,14 +161,14 @@ public class TDataTable_ArenaInfo : Singleton<TDataTable_ArenaInfo>
 				break;
 			}
 		}
-		int num = 0;
+		int stars = 0;
 		if (tDataElem != null)
 		{
 			for (int j = 0; j < 6; j++)
 			{
 				if (currScore >= tDataElem.RatStars[j])
 				{
-					num++;
+					stars++;
 				}
 			}
 		}
@@ -179,30 +176,30 @@ public class TDataTable_ArenaInfo : Singleton<TDataTable_ArenaInfo>
 		{
 			if (currScore >= 10000)
 			{
-				num++;
+				stars++;
 			}
 			if (currScore >= 40000)
 			{
-				num++;
+				stars++;
 			}
 			if (currScore >= 90000)
 			{
-				num++;
+				stars++;
 			}
 			if (currScore >= 160000)
 			{
-				num++;
+				stars++;
 			}
 			if (currScore >= 250000)
 			{
-				num++;
+				stars++;
 			}
 			if (currScore >= 400000)
 			{
-				num++;
+				stars++;
 			}
 		}
-		return num;
+		return stars;
 	}
 
 	public class TDataElem

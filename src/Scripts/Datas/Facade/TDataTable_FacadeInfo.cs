@@ -25,57 +25,57 @@ public class TDataTable_FacadeInfo : Singleton<TDataTable_FacadeInfo>
 			return;
 		}
 		MemoryStream input = new MemoryStream(textAsset.bytes);
-		string[] array;
+		string[] lines;
 		using (StreamReader streamReader = new StreamReader(input))
 		{
 			streamReader.ReadLine();
 			string s = streamReader.ReadToEnd();
-			array = s.Split(new string[]
+			lines = s.Split(new string[]
 			{
 				Environment.NewLine
 			}, StringSplitOptions.None);
 		}
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < lines.Length; i++)
 		{
-			string text = array[i];
-			if (string.IsNullOrEmpty(text))
+			string line = lines[i];
+			if (string.IsNullOrEmpty(line))
 			{
 				continue;
 			}
 			TDataTable_FacadeInfo.TDataElem tDataElem = new TDataTable_FacadeInfo.TDataElem();
-			string[] array2 = text.Split(new char[]
+			string[] cells = line.Split(new char[]
 			{
 				this._separator
 			});
-			int num = 0;
-			tDataElem.ID = Convert.ToInt32(array2[num++]);
-			tDataElem.Quality = Convert.ToInt32(array2[num++]);
-			tDataElem.Name = array2[num++];
-			tDataElem.ScaleVal = Convert.ToSingle(array2[num++]);
-			tDataElem.AttachPosY = Convert.ToSingle(array2[num++]);
-			tDataElem.AttachScale = Convert.ToSingle(array2[num++]);
-			tDataElem.UnlockType = Convert.ToInt32(array2[num++]);
-			tDataElem.UnlockValue = Convert.ToInt32(array2[num++]);
-			tDataElem.Descrs = array2[num++];
-			int num2 = num++;
+			int column = 0;
+			tDataElem.ID = Convert.ToInt32(cells[column++]);
+			tDataElem.Quality = Convert.ToInt32(cells[column++]);
+			tDataElem.Name = cells[column++];
+			tDataElem.ScaleVal = Convert.ToSingle(cells[column++]);
+			tDataElem.AttachPosY = Convert.ToSingle(cells[column++]);
+			tDataElem.AttachScale = Convert.ToSingle(cells[column++]);
+			tDataElem.UnlockType = Convert.ToInt32(cells[column++]);
+			tDataElem.UnlockValue = Convert.ToInt32(cells[column++]);
+			tDataElem.Descrs = cells[column++];
+			int listColumn = column++;
 			tDataElem.ExcludeWeaps = null;
-			if (0 < array2[num2].Length)
+			if (0 < cells[listColumn].Length)
 			{
-				string[] array3 = array2[num2].Split(new char[]
+				string[] weapIDs = cells[listColumn].Split(new char[]
 				{
 					this._separator1
 				});
 				tDataElem.ExcludeWeaps = new List<int>();
-				for (int j = 0; j < array3.Length; j++)
+				for (int j = 0; j < weapIDs.Length; j++)
 				{
-					int item = Convert.ToInt32(array3[j]);
-					tDataElem.ExcludeWeaps.Add(item);
+					int weapID = Convert.ToInt32(weapIDs[j]);
+					tDataElem.ExcludeWeaps.Add(weapID);
 				}
 			}
 			TDataTable_FacadeInfo.PropsTable.Add(tDataElem.ID, tDataElem);
 			TDataTable_FacadeInfo.PropsList.Add(tDataElem);
 			TDataTable_FacadeInfo.PropsQualityList.Add(tDataElem);
-			for (int num3 = 0; num3 < 3; num3++)
+			for (int pass = 0; pass < 3; pass++)
 			{
 				RandomUtility.ShuffleList<TDataTable_FacadeInfo.TDataElem>(ref TDataTable_FacadeInfo.PropsQualityList);
 			}
@@ -112,26 +112,26 @@ public class TDataTable_FacadeInfo : Singleton<TDataTable_FacadeInfo>
 		{
 			currWeap += 51;
 		}
-		TDataTable_FacadeInfo.TDataElem tDataElem = null;
+		TDataTable_FacadeInfo.TDataElem chosen = null;
 		RandomUtility.ShuffleList<TDataTable_FacadeInfo.TDataElem>(ref TDataTable_FacadeInfo.PropsQualityList);
 		for (int i = 0; i < TDataTable_FacadeInfo.PropsQualityList.Count; i++)
 		{
-			TDataTable_FacadeInfo.TDataElem tDataElem2 = TDataTable_FacadeInfo.PropsQualityList[i];
-			if (needQuality <= tDataElem2.Quality)
+			TDataTable_FacadeInfo.TDataElem candidate = TDataTable_FacadeInfo.PropsQualityList[i];
+			if (needQuality <= candidate.Quality)
 			{
-				if (tDataElem2.ExcludeWeaps == null || !tDataElem2.ExcludeWeaps.Contains(currWeap))
+				if (candidate.ExcludeWeaps == null || !candidate.ExcludeWeaps.Contains(currWeap))
 				{
-					tDataElem = tDataElem2;
+					chosen = candidate;
 					break;
 				}
 			}
 		}
-		if (tDataElem != null)
+		if (chosen != null)
 		{
-			TDataTable_FacadeInfo.PropsQualityList.Remove(tDataElem);
-			TDataTable_FacadeInfo.PropsQualityList.Add(tDataElem);
+			TDataTable_FacadeInfo.PropsQualityList.Remove(chosen);
+			TDataTable_FacadeInfo.PropsQualityList.Add(chosen);
 		}
-		return tDataElem;
+		return chosen;
 	}
 
 	public string GetIconPath(int i)

@@ -21,50 +21,50 @@ public class TDataTable_Heros : Singleton<TDataTable_Heros>
 			return;
 		}
 		MemoryStream input = new MemoryStream(textAsset.bytes);
-		string[] array;
+		string[] lines;
 		using (StreamReader streamReader = new StreamReader(input))
 		{
 			streamReader.ReadLine();
 			string s = streamReader.ReadToEnd();
-			array = s.Split(new string[]
+			lines = s.Split(new string[]
 			{
 				Environment.NewLine
 			}, StringSplitOptions.None);
 		}
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < lines.Length; i++)
 		{
-			string text = array[i];
-			if (string.IsNullOrEmpty(text))
+			string line = lines[i];
+			if (string.IsNullOrEmpty(line))
 			{
 				continue;
 			}
 			TDataTable_Heros.TDataElem tDataElem = new TDataTable_Heros.TDataElem();
-			string[] array2 = text.Split(new char[]
+			string[] cells = line.Split(new char[]
 			{
 				this._separator
 			});
-			int num = 0;
-			tDataElem.ID = Convert.ToInt32(array2[num++]);
-			tDataElem.BodyID = Convert.ToInt32(array2[num++]);
-			tDataElem.FacadeID = Convert.ToInt32(array2[num++]);
-			tDataElem.FOV = Convert.ToInt32(array2[num++]);
-			tDataElem.Vision = Convert.ToInt32(array2[num++]);
-			tDataElem.GiveExpers = Convert.ToInt32(array2[num++]);
-			tDataElem.PriorityGoals = Convert.ToInt32(array2[num++]);
-			tDataElem.Health = Convert.ToInt32(array2[num++]);
-			tDataElem.Armor = Convert.ToInt32(array2[num++]);
-			tDataElem.MoveSpeed = Convert.ToSingle(array2[num++]);
-			tDataElem.ArmorMastery = Convert.ToInt32(array2[num++]);
-			tDataElem.WeaponMastery = Convert.ToInt32(array2[num++]);
+			int column = 0;
+			tDataElem.ID = Convert.ToInt32(cells[column++]);
+			tDataElem.BodyID = Convert.ToInt32(cells[column++]);
+			tDataElem.FacadeID = Convert.ToInt32(cells[column++]);
+			tDataElem.FOV = Convert.ToInt32(cells[column++]);
+			tDataElem.Vision = Convert.ToInt32(cells[column++]);
+			tDataElem.GiveExpers = Convert.ToInt32(cells[column++]);
+			tDataElem.PriorityGoals = Convert.ToInt32(cells[column++]);
+			tDataElem.Health = Convert.ToInt32(cells[column++]);
+			tDataElem.Armor = Convert.ToInt32(cells[column++]);
+			tDataElem.MoveSpeed = Convert.ToSingle(cells[column++]);
+			tDataElem.ArmorMastery = Convert.ToInt32(cells[column++]);
+			tDataElem.WeaponMastery = Convert.ToInt32(cells[column++]);
 			if (0 <= tDataElem.WeaponMastery)
 			{
 				tDataElem.WeaponMastery -= 51;
 			}
-			tDataElem.GeniusModif = Convert.ToInt32(array2[num++]);
+			tDataElem.GeniusModif = Convert.ToInt32(cells[column++]);
 			tDataElem.ReaseachModifs = new int[3];
-			tDataElem.ReaseachModifs[0] = Convert.ToInt32(array2[num++]);
-			tDataElem.ReaseachModifs[1] = Convert.ToInt32(array2[num++]);
-			tDataElem.ReaseachModifs[2] = Convert.ToInt32(array2[num++]);
+			tDataElem.ReaseachModifs[0] = Convert.ToInt32(cells[column++]);
+			tDataElem.ReaseachModifs[1] = Convert.ToInt32(cells[column++]);
+			tDataElem.ReaseachModifs[2] = Convert.ToInt32(cells[column++]);
 			TDataTable_Heros.PropsTable.Add(tDataElem.ID, tDataElem);
 		}
 	}

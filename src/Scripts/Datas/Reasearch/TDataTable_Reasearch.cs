@@ -21,80 +21,80 @@ public class TDataTable_Reasearch : Singleton<TDataTable_Reasearch>
 			return;
 		}
 		MemoryStream input = new MemoryStream(textAsset.bytes);
-		string[] array;
+		string[] lines;
 		using (StreamReader streamReader = new StreamReader(input))
 		{
 			streamReader.ReadLine();
 			string s = streamReader.ReadToEnd();
-			array = s.Split(new string[]
+			lines = s.Split(new string[]
 			{
 				Environment.NewLine
 			}, StringSplitOptions.None);
 		}
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < lines.Length; i++)
 		{
-			string text = array[i];
-			if (string.IsNullOrEmpty(text))
+			string line = lines[i];
+			if (string.IsNullOrEmpty(line))
 			{
 				continue;
 			}
-			TReasearch_TPropertys tReasearch_TPropertys = new TReasearch_TPropertys();
-			string[] array2 = text.Split(new char[]
+			TReasearch_TPropertys prop = new TReasearch_TPropertys();
+			string[] cells = line.Split(new char[]
 			{
 				this._separator
 			});
-			tReasearch_TPropertys.ID = Convert.ToInt32(array2[0]);
-			if (string.Empty != array2[1])
+			prop.ID = Convert.ToInt32(cells[0]);
+			if (string.Empty != cells[1])
 			{
-				tReasearch_TPropertys.Type = Convert.ToInt32(array2[1]);
+				prop.Type = Convert.ToInt32(cells[1]);
 			}
-			if (string.Empty != array2[2])
+			if (string.Empty != cells[2])
 			{
-				tReasearch_TPropertys.Count = Convert.ToInt32(array2[2]);
+				prop.Count = Convert.ToInt32(cells[2]);
 			}
-			if (string.Empty != array2[3])
+			if (string.Empty != cells[3])
 			{
-				tReasearch_TPropertys.Firsted = Convert.ToInt32(array2[3]);
+				prop.Firsted = Convert.ToInt32(cells[3]);
 			}
-			if (string.Empty != array2[4])
+			if (string.Empty != cells[4])
 			{
-				tReasearch_TPropertys.ApplyUnit = Convert.ToInt32(array2[4]);
+				prop.ApplyUnit = Convert.ToInt32(cells[4]);
 			}
-			if (string.Empty != array2[5])
+			if (string.Empty != cells[5])
 			{
-				tReasearch_TPropertys.LevelUnlocked = Convert.ToInt32(array2[5]);
+				prop.LevelUnlocked = Convert.ToInt32(cells[5]);
 			}
-			tReasearch_TPropertys.RemoveIDS = null;
-			if (0 < array2[6].Length)
+			prop.RemoveIDS = null;
+			if (0 < cells[6].Length)
 			{
-				string[] array3 = array2[6].Split(new char[]
+				string[] removeIDs = cells[6].Split(new char[]
 				{
 					this._separator1
 				});
-				tReasearch_TPropertys.RemoveIDS = new List<int>();
-				for (int j = 0; j < array3.Length; j++)
+				prop.RemoveIDS = new List<int>();
+				for (int j = 0; j < removeIDs.Length; j++)
 				{
-					int item = Convert.ToInt32(array3[j]);
-					tReasearch_TPropertys.RemoveIDS.Add(item);
+					int removeID = Convert.ToInt32(removeIDs[j]);
+					prop.RemoveIDS.Add(removeID);
 				}
 			}
-			tReasearch_TPropertys.NextUnlocked = null;
-			if (0 < array2[7].Length)
+			prop.NextUnlocked = null;
+			if (0 < cells[7].Length)
 			{
-				string[] array4 = array2[7].Split(new char[]
+				string[] nextIDs = cells[7].Split(new char[]
 				{
 					this._separator1
 				});
-				tReasearch_TPropertys.NextUnlocked = new List<int>();
-				for (int k = 0; k < array4.Length; k++)
+				prop.NextUnlocked = new List<int>();
+				for (int k = 0; k < nextIDs.Length; k++)
 				{
-					int item2 = Convert.ToInt32(array4[k]);
-					tReasearch_TPropertys.NextUnlocked.Add(item2);
+					int nextID = Convert.ToInt32(nextIDs[k]);
+					prop.NextUnlocked.Add(nextID);
 				}
 			}
-			tReasearch_TPropertys.ICON = array2[8];
-			tReasearch_TPropertys.Name = array2[9];
-			PropsTable.Add(tReasearch_TPropertys.ID, tReasearch_TPropertys);
+			prop.ICON = cells[8];
+			prop.Name = cells[9];
+			PropsTable.Add(prop.ID, prop);
 		}
 	}
 
@@ -109,10 +109,10 @@ public class TDataTable_Reasearch : Singleton<TDataTable_Reasearch>
 
 	public string GetIcon(int ID)
 	{
-		TReasearch_TPropertys tReasearch_TPropertys;
-		if (this.PropsTable.TryGetValue(ID, out tReasearch_TPropertys))
+		TReasearch_TPropertys prop;
+		if (this.PropsTable.TryGetValue(ID, out prop))
 		{
-			return tReasearch_TPropertys.ICON;
+			return prop.ICON;
 		}
 		return string.Empty;
 	}
