@@ -33,9 +33,8 @@ public class TReasearch_Modifier
 
 	public void UnlockUseLevel(int Level)
 	{
-		int val = Level;
-		val = Mathf.Min(val, 25);
-		for (int i = 0; i <= val; i++)
+		int maxLevel = Mathf.Min(Level, 25);
+		for (int i = 0; i <= maxLevel; i++)
 		{
 			if (this.AllLvlUnlocked[i] != null)
 			{
@@ -65,13 +64,13 @@ public class TReasearch_Modifier
 	{
 		if (this.AllUpProps.Count > 0 && propID == this.AllUpMap[index])
 		{
-			TReasearch_TPropertys tReasearch_TPropertys = this.AllProps[propID];
-			if (0 < tReasearch_TPropertys.Count)
+			TReasearch_TPropertys prop = this.AllProps[propID];
+			if (0 < prop.Count)
 			{
 				this.used2UpProps(propID);
-				tReasearch_TPropertys.Count--;
+				prop.Count--;
 			}
-			if (tReasearch_TPropertys.Count == 0)
+			if (prop.Count == 0)
 			{
 				this.remove2UpProps(propID);
 			}
@@ -85,13 +84,13 @@ public class TReasearch_Modifier
 			Debug.Log("propID = " + propID);
 			return;
 		}
-		TReasearch_TPropertys tReasearch_TPropertys = this.AllProps[propID];
-		if (0 < tReasearch_TPropertys.Count)
+		TReasearch_TPropertys prop = this.AllProps[propID];
+		if (0 < prop.Count)
 		{
 			this.used2UpProps(propID);
-			tReasearch_TPropertys.Count--;
+			prop.Count--;
 		}
-		if (tReasearch_TPropertys.Count == 0)
+		if (prop.Count == 0)
 		{
 			this.remove2UpProps(propID);
 		}
@@ -133,12 +132,12 @@ public class TReasearch_Modifier
 		int result = -1;
 		for (int i = 0; i < 3; i++)
 		{
-			int num = this.AllUpMap[i];
-			if (num != -1)
+			int propID = this.AllUpMap[i];
+			if (propID != -1)
 			{
-				if (num != ignRID)
+				if (propID != ignRID)
 				{
-					result = num;
+					result = propID;
 					break;
 				}
 			}
@@ -150,18 +149,18 @@ public class TReasearch_Modifier
 	{
 		this.AllUpRndProps.Clear();
 		int count = this.AllSortedProps.Keys.Count;
-		int num = TReasearch_Modifier.RND_MAP / count;
+		int perType = TReasearch_Modifier.RND_MAP / count;
 		if (0 < TReasearch_Modifier.RND_MAP % count)
 		{
-			num++;
+			perType++;
 		}
 		foreach (KeyValuePair<int, List<int>> current in this.AllSortedProps)
 		{
-			List<int> value = current.Value;
-			RandomUtility.ShuffleList<int>(ref value);
-			for (int i = Mathf.Min(num, value.Count), j = 0; j < i; j++)
+			List<int> typeProps = current.Value;
+			RandomUtility.ShuffleList<int>(ref typeProps);
+			for (int i = Mathf.Min(perType, typeProps.Count), j = 0; j < i; j++)
 			{
-				this.AllUpRndProps.Add(value[j]);
+				this.AllUpRndProps.Add(typeProps[j]);
 			}
 		}
 	}
@@ -172,9 +171,9 @@ public class TReasearch_Modifier
 		{
 			this.AllUpMap[i] = -1;
 		}
-		int num = Mathf.Min(this.AllUpRndProps.Count, 3);
+		int cardCount = Mathf.Min(this.AllUpRndProps.Count, 3);
 		RandomUtility.ShuffleList<int>(ref this.AllUpRndProps);
-		for (int j = 0; j < num; j++)
+		for (int j = 0; j < cardCount; j++)
 		{
 			this.AllUpMap[j] = this.AllUpRndProps[j];
 		}
@@ -196,13 +195,13 @@ public class TReasearch_Modifier
 	{
 		if (this.AllProps.ContainsKey(propID) && 0 < this.AllProps[propID].Count)
 		{
-			TReasearch_TPropertys tReasearch_TPropertys = this.AllProps[propID];
+			TReasearch_TPropertys prop = this.AllProps[propID];
 			if (!this.AllUpProps.Contains(propID))
 			{
 				this.AllUpProps.Add(propID);
 			}
 			List<int> list = null;
-			int type = tReasearch_TPropertys.Type;
+			int type = prop.Type;
 			if (!this.AllSortedProps.ContainsKey(type))
 			{
 				list = new List<int>();
@@ -223,13 +222,13 @@ public class TReasearch_Modifier
 	{
 		if (this.AllProps.ContainsKey(propID))
 		{
-			TReasearch_TPropertys tReasearch_TPropertys = this.AllProps[propID];
+			TReasearch_TPropertys prop = this.AllProps[propID];
 			if (this.AllUpProps.Contains(propID))
 			{
 				this.AllUpProps.Remove(propID);
 			}
 			List<int> list = null;
-			int type = tReasearch_TPropertys.Type;
+			int type = prop.Type;
 			if (this.AllSortedProps.ContainsKey(type))
 			{
 				list = this.AllSortedProps[type];
@@ -245,36 +244,36 @@ public class TReasearch_Modifier
 	{
 		if (this.AllProps.ContainsKey(propID))
 		{
-			TReasearch_TPropertys tReasearch_TPropertys = this.AllProps[propID];
-			if (tReasearch_TPropertys.NextUnlocked != null)
+			TReasearch_TPropertys prop = this.AllProps[propID];
+			if (prop.NextUnlocked != null)
 			{
-				for (int i = 0; i < tReasearch_TPropertys.NextUnlocked.Count; i++)
+				for (int i = 0; i < prop.NextUnlocked.Count; i++)
 				{
-					int num = tReasearch_TPropertys.NextUnlocked[i];
-					if (this.AllProps.ContainsKey(num))
+					int nextID = prop.NextUnlocked[i];
+					if (this.AllProps.ContainsKey(nextID))
 					{
-						TReasearch_TPropertys tReasearch_TPropertys2 = this.AllProps[num];
-						if (tReasearch_TPropertys2 != null && 0 > tReasearch_TPropertys2.LevelUnlocked)
+						TReasearch_TPropertys nextProp = this.AllProps[nextID];
+						if (nextProp != null && 0 > nextProp.LevelUnlocked)
 						{
-							int lvl = Mathf.Abs(tReasearch_TPropertys2.LevelUnlocked);
-							this.add2LevelUnlock(lvl, num);
+							int lvl = Mathf.Abs(nextProp.LevelUnlocked);
+							this.add2LevelUnlock(lvl, nextID);
 						}
 						else
 						{
-							this.add2UpProps(num);
+							this.add2UpProps(nextID);
 						}
 					}
 				}
 			}
-			if (tReasearch_TPropertys.RemoveIDS != null)
+			if (prop.RemoveIDS != null)
 			{
-				for (int j = 0; j < tReasearch_TPropertys.RemoveIDS.Count; j++)
+				for (int j = 0; j < prop.RemoveIDS.Count; j++)
 				{
-					int num2 = tReasearch_TPropertys.RemoveIDS[j];
-					if (this.AllProps.ContainsKey(num2))
+					int removeID = prop.RemoveIDS[j];
+					if (this.AllProps.ContainsKey(removeID))
 					{
-						this.remove2UpProps(num2);
-						this.AllProps[num2].Count = 0;
+						this.remove2UpProps(removeID);
+						this.AllProps[removeID].Count = 0;
 					}
 				}
 			}
@@ -293,15 +292,15 @@ public class TReasearch_Modifier
 		this.doCloneAllProps();
 		foreach (KeyValuePair<int, TReasearch_TPropertys> current in this.AllProps)
 		{
-			TReasearch_TPropertys value = current.Value;
-			if (0 < value.Firsted)
+			TReasearch_TPropertys prop = current.Value;
+			if (0 < prop.Firsted)
 			{
-				this.add2UpProps(value.ID);
+				this.add2UpProps(prop.ID);
 			}
-			if (0 < value.LevelUnlocked)
+			if (0 < prop.LevelUnlocked)
 			{
-				int lvl = Mathf.Min(value.LevelUnlocked, 25);
-				this.add2LevelUnlock(lvl, value.ID);
+				int lvl = Mathf.Min(prop.LevelUnlocked, 25);
+				this.add2LevelUnlock(lvl, prop.ID);
 			}
 		}
 		this.ApplyShuffle();
@@ -312,34 +311,34 @@ public class TReasearch_Modifier
 		Dictionary<int, TReasearch_TPropertys> propsTable = Singleton<TDataTable_Reasearch>.Instance.PropsTable;
 		foreach (KeyValuePair<int, TReasearch_TPropertys> current in propsTable)
 		{
-			TReasearch_TPropertys tReasearch_TPropertys = new TReasearch_TPropertys();
-			tReasearch_TPropertys.ID = current.Value.ID;
-			tReasearch_TPropertys.Type = current.Value.Type;
-			tReasearch_TPropertys.Count = current.Value.Count;
-			tReasearch_TPropertys.Firsted = current.Value.Firsted;
-			tReasearch_TPropertys.ApplyUnit = current.Value.ApplyUnit;
-			tReasearch_TPropertys.LevelUnlocked = current.Value.LevelUnlocked;
-			tReasearch_TPropertys.RemoveIDS = null;
+			TReasearch_TPropertys clone = new TReasearch_TPropertys();
+			clone.ID = current.Value.ID;
+			clone.Type = current.Value.Type;
+			clone.Count = current.Value.Count;
+			clone.Firsted = current.Value.Firsted;
+			clone.ApplyUnit = current.Value.ApplyUnit;
+			clone.LevelUnlocked = current.Value.LevelUnlocked;
+			clone.RemoveIDS = null;
 			if (current.Value.RemoveIDS != null)
 			{
-				tReasearch_TPropertys.RemoveIDS = new List<int>();
+				clone.RemoveIDS = new List<int>();
 				for (int i = 0; i < current.Value.RemoveIDS.Count; i++)
 				{
-					tReasearch_TPropertys.RemoveIDS.Add(current.Value.RemoveIDS[i]);
+					clone.RemoveIDS.Add(current.Value.RemoveIDS[i]);
 				}
 			}
-			tReasearch_TPropertys.NextUnlocked = null;
+			clone.NextUnlocked = null;
 			if (current.Value.NextUnlocked != null)
 			{
-				tReasearch_TPropertys.NextUnlocked = new List<int>();
+				clone.NextUnlocked = new List<int>();
 				for (int j = 0; j < current.Value.NextUnlocked.Count; j++)
 				{
-					tReasearch_TPropertys.NextUnlocked.Add(current.Value.NextUnlocked[j]);
+					clone.NextUnlocked.Add(current.Value.NextUnlocked[j]);
 				}
 			}
-			tReasearch_TPropertys.ICON = current.Value.ICON;
-			tReasearch_TPropertys.Name = current.Value.Name;
-			this.AllProps.Add(tReasearch_TPropertys.ID, tReasearch_TPropertys);
+			clone.ICON = current.Value.ICON;
+			clone.Name = current.Value.Name;
+			this.AllProps.Add(clone.ID, clone);
 		}
 	}
 }
