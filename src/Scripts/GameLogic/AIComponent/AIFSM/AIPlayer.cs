@@ -435,17 +435,17 @@ public class AIPlayer : AIController
                     ReasearchComp.ModifyReasearch(EREASEARCH_UPGRADE.B_FORWARD, 1.0f);
                     ReasearchComp.ModifyReasearch(EREASEARCH_UPGRADE.HP_UP, 1.0f);
 
-                    asSoldier.ApplyReasearch(11);
+                    asSoldier.ApplyReasearch((int)EREASEARCH_UPGRADE.HP_UP);
 
                     asSoldier.ChangeHealth(asSoldier.MaxHealth);
-                    RMModifier.ModifyCount(130, -1);    // remove B_FORWARD
-                    RMModifier.ModifyCount(134, 1);     // unlock B_FORWARD_2
+                    RMModifier.ModifyCount((int)EREASEARCH_UPGRADE.B_FORWARD, -1);    // remove B_FORWARD
+                    RMModifier.ModifyCount((int)EREASEARCH_UPGRADE.B_LEFT_RIGHT, 1);
                 }
                 else if (eRU == EREASEARCH_UPGRADE.WEAPON_THROW)
                 {
                     ReasearchComp.ModifyReasearch(EREASEARCH_UPGRADE.ADD_MOVESPEED, 1.0f);
 
-                    asSoldier.ApplyReasearch(22);
+                    asSoldier.ApplyReasearch((int)EREASEARCH_UPGRADE.ADD_MOVESPEED);
                 }
                 
                 // HeroData's
@@ -462,7 +462,7 @@ public class AIPlayer : AIController
                     // weapon mastery : P0000_01 == 0, P0001_02 == 1    , P0002_03 == 2 ...
                     if(0 > TDE.WeaponMastery ||
                         TDE.WeaponMastery == asSoldier.CurrWeapon.WeaponID ||
-                        (ID_Reseach != 176 && ID_Reseach != 301)  // 特異功能 - 多彈頭  176
+                        (ID_Reseach != (int)EREASEARCH_UPGRADE.C_GLODENS && ID_Reseach != (int)EREASEARCH_UPGRADE.SPEC_SNIPER)  // 特異功能 - 多彈頭  176
                         // 特異功能 - 大狗    301
                         )
                     {

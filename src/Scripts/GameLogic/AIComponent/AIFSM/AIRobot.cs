@@ -42,10 +42,10 @@ public class AIRobot : AIPlayer
 
         if (null != triggerVision)
         {
-            float val = ((int)AIType - 2);
-            val = 6 + val;
+            float visionRadius = ((int)AIType - 2);
+            visionRadius = 6 + visionRadius;
 
-            triggerVision.ModifyRadius(val);
+            triggerVision.ModifyRadius(visionRadius);
         }
     }
     //---------------------------------------------------------------
@@ -85,7 +85,7 @@ public class AIRobot : AIPlayer
         }
         else
         {
-            reaseachID = RMModifier.GetUpRandV1(1);
+            reaseachID = RMModifier.GetUpRandV1((int)EREASEARCH_UPGRADE.EYE);
         }
 
         if (-1 < reaseachID)
