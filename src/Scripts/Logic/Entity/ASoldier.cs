@@ -205,7 +205,7 @@ public class ASoldier : AAgent
             WeaponModifierComponent WMC = CurrWeapon.ModifierComp;
             if (0 < ReasearchComp.Genius_Affluent)
             {
-                WMC.Modify_Genius(806);
+                WMC.Modify_Genius((int)EREASEARCH_UPGRADE.GENIUS_AFFLUENT);
             }
         }
     }
@@ -331,14 +331,14 @@ public class ASoldier : AAgent
         }
 
         int nDamageAddit = 0;
-        int nDamageType = 0;
-        int nHitType = WeaponHelper.SplitDamageType(dmgType, ref nDamageType, ref nDamageAddit);
+        int nWeapType = 0;
+        int nHitType = WeaponHelper.SplitDamageType(dmgType, ref nWeapType, ref nDamageAddit);
 
         doGiveHitType(dmgCauser, nHitType, nDamageAddit);
         if ((0 < dmgAmount) && (0 <= dmgType))
         {
             doGiveHitEffect(dmgAmount);
-            doGiveHitRevised(dmgAmount, nHitType, nDamageType);
+            doGiveHitRevised(dmgAmount, nHitType, nWeapType);
         }
     }
 
@@ -466,7 +466,7 @@ public class ASoldier : AAgent
                     Vector3 dropLocation = Location + Vector3.up;
 
                     Vector3 dropDirection = MathUtility.RotateRound(Vector3.forward, Vector3.zero, Vector3.up, fBaseAngle);
-                    dropDirection = dropDirection.SafeNormal2D() * (float)UnityEngine.Random.Range(1, 3);
+                    dropDirection = dropDirection.SafeNormal2D() * UnityEngine.Random.Range(1, 3);
 
                     GameObject objProj = MonoSingleton<FactoryProjectiles>.Instance.Proj_DROP_BOMB;
                     var aProj = Singleton<ProjectileManager>.Instance.Spawn(objProj, dropLocation, Quaternion.identity);
@@ -609,17 +609,17 @@ public class ASoldier : AAgent
         float fReductionPercent = 0.0f;
         if (null != ReasearchComp)
         {
-            int nMeleeDamage = 0;
-            int nDamageType = 0;
-            int nHitType = WeaponHelper.SplitDamageType(dmgType, ref nDamageType, ref nMeleeDamage);
+            int nDamageAddit = 0;
+            int nWeapType = 0;
+            int nHitType = WeaponHelper.SplitDamageType(dmgType, ref nWeapType, ref nDamageAddit);
 
-            if ((0.0f < ReasearchComp.Reduction_Melees) && (0 == nDamageType))
+            if ((0.0f < ReasearchComp.Reduction_Melees) && (0 == nWeapType))
             {
                 fReductionPercent = 0.35f;
             }
             else if (0.0f < ReasearchComp.Reduction_Projectile)
             {
-                if (2 == nDamageType || 3 == nDamageType)
+                if (2 == nWeapType || 3 == nWeapType)
                 {
                     fReductionPercent = 0.35f;
                 }
@@ -955,8 +955,8 @@ public class ASoldier : AAgent
 
                     if ((EREASEARCH_UPGRADE.B_FORWARD == eRU) || (EREASEARCH_UPGRADE.B_FORWARD_3 == eRU) || (EREASEARCH_UPGRADE.B_SCATTERING == eRU))
                     {
-                        int fModifyScale = EREASEARCH_UPGRADE.B_FORWARD == eRU ? 1 : 2;
-                        WMC.Modify_Weapons(EWEAPON_ATTRIB.ZOOM_SCALE, -0.025f * fModifyScale);
+                        int nModifyScale = EREASEARCH_UPGRADE.B_FORWARD == eRU ? 1 : 2;
+                        WMC.Modify_Weapons(EWEAPON_ATTRIB.ZOOM_SCALE, -0.025f * nModifyScale);
                     }
                 }
                 break;
@@ -1181,7 +1181,7 @@ public class ASoldier : AAgent
                     {
                         ReasearchComp.ModifyReasearch(EREASEARCH_UPGRADE.B_SCATTERING, aOpp);
                         int nFireScattering = (int)ReasearchComp.Value(EREASEARCH_UPGRADE.B_SCATTERING);
-                        WMC.Modify_Barrage(1, nFireScattering);
+                        WMC.Modify_Barrage((int)EWEAPON_BARRAGE.SCATTERING, nFireScattering);
                     }
                     if (0 < aOpp)
                     {
