@@ -28,7 +28,7 @@ public class FactoryDroppedPickup : MonoSingleton<FactoryDroppedPickup> {
 	}
 
     //-----------------------------------
-  public void DropDestroy(GameObject thisProj) {
-		thisPool.Despawn(thisProj.transform);
+  public void DropDestroy(GameObject DropGO) {
+		thisPool.Despawn(DropGO.transform);
 	}
 }

@@ -152,12 +152,12 @@ public class Muzzle_Melee : Muzzle_Component
 			float fTime = t * 100.0f;
 			float pp = Mathf.PingPong(fTime * 3.0f, 100.0f);
 
-			Vector3 v = OrigScale * (1.0f + ScaleFactor);
-			Vector3 to = OrigScale * (1.0f + ScaleFactor + toScale);
-			Vector3 f = Vector3.Lerp(v, to, pp * 0.01f);
+			Vector3 baseScale = OrigScale * (1.0f + ScaleFactor);
+			Vector3 peakScale = OrigScale * (1.0f + ScaleFactor + toScale);
+			Vector3 newScale = Vector3.Lerp(baseScale, peakScale, pp * 0.01f);
 
-			f.x = v.x; f.y = v.y;
-			RootComp.localScale = f;
+			newScale.x = baseScale.x; newScale.y = baseScale.y;
+			RootComp.localScale = newScale;
 		}
 	}
 
@@ -464,8 +464,8 @@ public class Muzzle_Melee : Muzzle_Component
 
 	protected void OnTriggerStay(Collider collider)
 	{
-		var isT = IsMelee_Ranged;
-		if(!isT)
+		var isMeleeRanged = IsMelee_Ranged;
+		if(!isMeleeRanged)
 		{//only for M_ranged
 			return;
 		}
@@ -476,7 +476,7 @@ public class Muzzle_Melee : Muzzle_Component
         }
         hitedTime = Time.time + 0.25f;
 
-        doProcessHit(collider.GetComponentInParent<AActor>(), isT);
+        doProcessHit(collider.GetComponentInParent<AActor>(), isMeleeRanged);
 	}
 
     protected void doProcessHit(AActor HitTarget, bool isMelee_Ranged)
@@ -508,8 +508,8 @@ public class Muzzle_Melee : Muzzle_Component
         Vector3 HitNor = HitDir.normalized;
         Vector3 HitRayDir = HitNor;
         RaycastHit HitInfo;
-        bool bFlag = (Physics.Raycast(PunchPos, HitNor, out HitInfo, 2.0f, (int)MeleeComp.OwnerWeapon.TRACE_BULLET));
-        if(bFlag)
+        bool bHit = (Physics.Raycast(PunchPos, HitNor, out HitInfo, 2.0f, (int)MeleeComp.OwnerWeapon.TRACE_BULLET));
+        if(bHit)
         {
             HitNor = HitInfo.normal;
             HitPos = HitInfo.point;

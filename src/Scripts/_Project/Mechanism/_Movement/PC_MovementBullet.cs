@@ -92,7 +92,7 @@ public class PC_MovementBullet : PC_Movement
 
     public override void MoveTowards(Vector3 inForce)
     {
-        var player = IsMoving;
+        var wasMoving = IsMoving;
         IsMoving = true;
         currVelocity = bDoNotMove ? Vector3.zero : inForce;
         doUpdateRotation(0.0f);
@@ -155,7 +155,7 @@ public class PC_MovementBullet : PC_Movement
         }
         if (!bDoNotMove)
         {
-            if (player != IsMoving)
+            if (wasMoving != IsMoving)
             {
                 if (null != OnNotify_MoveStart)
                     OnNotify_MoveStart(this);
@@ -296,10 +296,10 @@ public class PC_MovementBullet : PC_Movement
         if (0.0f < TimeElapse)
         {
             float Factor = 1.0f - (TimeElapse / TimeDuration);
-            Vector3 Direction = TrajectoryUtility.Linear(Mathf.Min(1.0f, Factor / 0.2f), LineStartPos, LineLastPos);
+            Vector3 Position = TrajectoryUtility.Linear(Mathf.Min(1.0f, Factor / 0.2f), LineStartPos, LineLastPos);
             int LR = 0 == (BaseData.MuzzleID % 2) ? 1 : -1;
-            Direction = TrajectoryUtility.Around(ref Factor, Direction, LineStartPos, LR);
-            Velocity = Direction - Location;
+            Position = TrajectoryUtility.Around(ref Factor, Position, LineStartPos, LR);
+            Velocity = Position - Location;
             Velocity.y = 0.0f;
             TimeElapse = Mathf.Max(0.0f, TimeElapse - deltaTime);
             if (0.0f >= TimeElapse)
@@ -315,9 +315,9 @@ public class PC_MovementBullet : PC_Movement
         if (0.0f < TimeElapse)
         {
             float Factor = 1.0f - (TimeElapse / TimeDuration);
-            Vector3 Direction = Vector3.zero;
-            TrajectoryUtility.BezierCurve(Factor, out Direction, LineStartPos, LineMidPos_1, LineMidPos_2, LineLastPos);
-            Velocity = Direction - Location;
+            Vector3 Position = Vector3.zero;
+            TrajectoryUtility.BezierCurve(Factor, out Position, LineStartPos, LineMidPos_1, LineMidPos_2, LineLastPos);
+            Velocity = Position - Location;
             Velocity.y = 0.0f;
             TimeElapse = Mathf.Max(0.0f, TimeElapse - deltaTime);
             if (0.0f >= TimeElapse)
@@ -341,16 +341,16 @@ public class PC_MovementBullet : PC_Movement
         if (0.0f < TimeElapse)
         {
             float Factor = 1.0f - (TimeElapse / TimeDuration);
-            Vector3 Direction = Vector3.zero;
+            Vector3 Position = Vector3.zero;
             if (0.167f >= Factor) 
-                Direction = TrajectoryUtility.Linear(Factor/0.167f, LineStartPos, LineMidPos_1);
+                Position = TrajectoryUtility.Linear(Factor/0.167f, LineStartPos, LineMidPos_1);
             else if (0.5f >= Factor)
-                Direction = TrajectoryUtility.Linear((Factor - 0.167f) / 0.334f, LineMidPos_1, LineMidPos);
+                Position = TrajectoryUtility.Linear((Factor - 0.167f) / 0.334f, LineMidPos_1, LineMidPos);
             else if (0.83f >= Factor)
-                Direction = TrajectoryUtility.Linear((Factor - 0.5f) / 0.334f, LineMidPos, LineMidPos_2);
+                Position = TrajectoryUtility.Linear((Factor - 0.5f) / 0.334f, LineMidPos, LineMidPos_2);
             else
-                Direction = TrajectoryUtility.Linear((Factor - 0.83f) / 0.167f, LineMidPos_2, LineLastPos);
-            Velocity = Direction - Location;
+                Position = TrajectoryUtility.Linear((Factor - 0.83f) / 0.167f, LineMidPos_2, LineLastPos);
+            Velocity = Position - Location;
             Velocity.y = 0.0f;
             TimeElapse = Mathf.Max(0.0f, TimeElapse - deltaTime);
             if (0.0f >= TimeElapse)

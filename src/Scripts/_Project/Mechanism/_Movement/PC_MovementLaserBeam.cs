@@ -52,7 +52,7 @@ public class PC_MovementLaserBeam : PC_Movement
 
     public override void MoveTowards(Vector3 inForce)
     {
-        var player = IsMoving;
+        var wasMoving = IsMoving;
         IsMoving = true;
         PrevTestPos = Location;
         currVelocity = inForce;
@@ -61,7 +61,7 @@ public class PC_MovementLaserBeam : PC_Movement
         {
             Owner.PlayAudio(SFX_Moving, 1.0f, true);
         }
-        if (player != IsMoving)
+        if (wasMoving != IsMoving)
         {
             if (null != OnNotify_MoveStart)
                 OnNotify_MoveStart(this);
@@ -105,15 +105,15 @@ public class PC_MovementLaserBeam : PC_Movement
         {
             var delta = currVelocity * deltaTime;
             var dist = delta.Size2D();
-            var later = CurrentDist - dist;
-            if(later < StopDist)
+            var remainDist = CurrentDist - dist;
+            if(remainDist < StopDist)
             {
                 delta = delta.normalized * (CurrentDist - StopDist);
                 CurrentDist = StopDist;
             }
             else
             {
-                CurrentDist = later;
+                CurrentDist = remainDist;
             }
         }
     }
