@@ -148,8 +148,7 @@ public class Muzzle_Melee : Muzzle_Component
 	{
 		if(0.0f < toScale)
 		{
-			float t = Time.time;
-			float fTime = t * 100.0f;
+			float fTime = Time.time * 100.0f;
 			float pp = Mathf.PingPong(fTime * 3.0f, 100.0f);
 
 			Vector3 baseScale = OrigScale * (1.0f + ScaleFactor);
@@ -199,8 +198,7 @@ public class Muzzle_Melee : Muzzle_Component
 	{
 		if(IsPunched && !IsBackingOut)
 		{
-			Vector3 vPos = RootComp.position;
-			PunchPos = vPos;
+			PunchPos = RootComp.position;
 
 			if(bAutoRot)
 			{
@@ -223,8 +221,7 @@ public class Muzzle_Melee : Muzzle_Component
 
 			if(!IsHited && !bUsedTrigger)
 			{
-				bool isFist = bIsMeleeFist;
-                doCalcWeaponFireHit(PunchWorldPos, RootComp.position, isFist);
+                doCalcWeaponFireHit(PunchWorldPos, RootComp.position, bIsMeleeFist);
 			}
 		}
 	}
@@ -241,8 +238,7 @@ public class Muzzle_Melee : Muzzle_Component
 
         if(null == LockedTarget || !LockedTarget.IsAlive)
         {
-			float fRadius = TRACK_RADIUS;
-			LockedTarget = WeaponHelper.FindNearestTarget(MeleeComp.OwnerWeapon.Instigator.TeamID, RootComp.position, fRadius, MeleeComp.OwnerWeapon.TRACE_BULLET);
+			LockedTarget = WeaponHelper.FindNearestTarget(MeleeComp.OwnerWeapon.Instigator.TeamID, RootComp.position, TRACK_RADIUS, MeleeComp.OwnerWeapon.TRACE_BULLET);
 			if(null != LockedTarget && LockedTarget.IsAlive)
 			{
 				LockedStartPos = RootComp.position;
@@ -259,9 +255,8 @@ public class Muzzle_Melee : Muzzle_Component
 				Vector3 vPos = RootComp.position;
 
 				// 范围判断计算有没有超出散射圆
-				float fMax = TRACK_RADIUS;
 				float fDist = (vPos - LockedStartPos).Size2D();
-				if(fMax <= fDist)
+				if(TRACK_RADIUS <= fDist)
 				{
 					PlayOut();
 					return;

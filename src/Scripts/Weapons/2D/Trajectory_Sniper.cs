@@ -88,8 +88,7 @@ namespace Weapons
         {
             if(needLerp)
             {
-                float t = Time.time;
-                if(t >= lerpEndTime)
+                if(Time.time >= lerpEndTime)
                 {
                     PlayStop((lerpStartW > lerpEndW));
                     return;

@@ -201,8 +201,7 @@ public class PC_MovementBullet : PC_Movement
         {
             return;
         }
-        bool bisBoomerang = IsBoomerang; // 돌아오는 부메랑인가
-        if (!bisBoomerang)
+        if (!IsBoomerang) // 돌아오는 부메랑인가
         {
             if (null == LockedTarget || !LockedTarget.IsAlive)
             {
@@ -217,8 +216,7 @@ public class PC_MovementBullet : PC_Movement
         {
             return;
         }
-        bool bStop = CurrentDist <= StopDist;
-        if (bStop)
+        if (CurrentDist <= StopDist)
         {
             StopMove();
             Owner.ProcessOutOfRange();

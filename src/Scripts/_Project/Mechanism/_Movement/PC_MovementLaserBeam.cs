@@ -120,13 +120,12 @@ public class PC_MovementLaserBeam : PC_Movement
 
     protected void doUpdateLaserLength(float deltaTime)
     {
-        bool lineLength = false;
         var rayLength = MaxDist - CurrentDist;
         if (!IsRotateARound)// 회전오비탈 레이저는 Ray에 관계없이 원래 길이대로만 출력해야 합니다.
         {
             doRayHitPos(ref rayLength, rayLength);
         }
-        laserBeam.SetLength(rayLength, !lineLength);
+        laserBeam.SetLength(rayLength, true);
     }
     protected bool doRayHitPos(ref float rayLength, float inLength)
     {

@@ -56,7 +56,7 @@ public class PC_TimingImpact : PC_Timing
             Vector3 kExtents = Owner.GetCollisionExtents();
 
             collImpacts.Clear();
-            var hMiss = WeaponHelper.CalcWeaponFire_UseBox(source, target, ref collImpacts, kExtents, BaseData.TRACE_BULLET);
+            WeaponHelper.CalcWeaponFire_UseBox(source, target, ref collImpacts, kExtents, BaseData.TRACE_BULLET);
             var cntHit = collImpacts.Count;
             for (int i = 0; i < cntHit; i++)
             {

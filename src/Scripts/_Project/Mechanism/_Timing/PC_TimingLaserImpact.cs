@@ -26,7 +26,7 @@ public class PC_TimingLaserImpact : PC_TimingImpact
         {
             source = beamTransform.TransformPoint(collPos[i-1]);
             target = beamTransform.TransformPoint(collPos[i]);
-            var hMiss = WeaponHelper.CalcWeaponFire(source, target, ref collImpacts, kExtents, BaseData.TRACE_BULLET);
+            WeaponHelper.CalcWeaponFire(source, target, ref collImpacts, kExtents, BaseData.TRACE_BULLET);
         }
         var cntHit = collImpacts.Count;
         for (int i = 0; i < cntHit; i++)
