@@ -503,7 +503,7 @@ public class Muzzle_Melee : Muzzle_Component
         Vector3 HitNor = HitDir.normalized;
         Vector3 HitRayDir = HitNor;
         RaycastHit HitInfo;
-        bool bHit = (Physics.Raycast(PunchPos, HitNor, out HitInfo, 2.0f, (int)MeleeComp.OwnerWeapon.TRACE_BULLET));
+        bool bHit = (Physics.Raycast(PunchPos, HitNor, out HitInfo, 2.0f, MeleeComp.OwnerWeapon.TRACE_BULLET));
         if(bHit)
         {
             HitNor = HitInfo.normal;
