@@ -148,16 +148,15 @@ public class Muzzle_Melee : Muzzle_Component
 	{
 		if(0.0f < toScale)
 		{
-			float t = Time.time;
-			float fTime = t * 100.0f;
+			float fTime = Time.time * 100.0f;
 			float pp = Mathf.PingPong(fTime * 3.0f, 100.0f);
 
-			Vector3 v = OrigScale * (1.0f + ScaleFactor);
-			Vector3 to = OrigScale * (1.0f + ScaleFactor + toScale);
-			Vector3 f = Vector3.Lerp(v, to, pp * 0.01f);
+			Vector3 baseScale = OrigScale * (1.0f + ScaleFactor);
+			Vector3 peakScale = OrigScale * (1.0f + ScaleFactor + toScale);
+			Vector3 newScale = Vector3.Lerp(baseScale, peakScale, pp * 0.01f);
 
-			f.x = v.x; f.y = v.y;
-			RootComp.localScale = f;
+			newScale.x = baseScale.x; newScale.y = baseScale.y;
+			RootComp.localScale = newScale;
 		}
 	}
 
@@ -199,8 +198,7 @@ public class Muzzle_Melee : Muzzle_Component
 	{
 		if(IsPunched && !IsBackingOut)
 		{
-			Vector3 vPos = RootComp.position;
-			PunchPos = vPos;
+			PunchPos = RootComp.position;
 
 			if(bAutoRot)
 			{
@@ -223,8 +221,7 @@ public class Muzzle_Melee : Muzzle_Component
 
 			if(!IsHited && !bUsedTrigger)
 			{
-				bool isFist = bIsMeleeFist;
-                doCalcWeaponFireHit(PunchWorldPos, RootComp.position, isFist);
+                doCalcWeaponFireHit(PunchWorldPos, RootComp.position, bIsMeleeFist);
 			}
 		}
 	}
@@ -241,8 +238,7 @@ public class Muzzle_Melee : Muzzle_Component
 
         if(null == LockedTarget || !LockedTarget.IsAlive)
         {
-			float fRadius = TRACK_RADIUS;
-			LockedTarget = WeaponHelper.FindNearestTarget(MeleeComp.OwnerWeapon.Instigator.TeamID, RootComp.position, fRadius, MeleeComp.OwnerWeapon.TRACE_BULLET);
+			LockedTarget = WeaponHelper.FindNearestTarget(MeleeComp.OwnerWeapon.Instigator.TeamID, RootComp.position, TRACK_RADIUS, MeleeComp.OwnerWeapon.TRACE_BULLET);
 			if(null != LockedTarget && LockedTarget.IsAlive)
 			{
 				LockedStartPos = RootComp.position;
@@ -259,9 +255,8 @@ public class Muzzle_Melee : Muzzle_Component
 				Vector3 vPos = RootComp.position;
 
 				// 范围判断计算有没有超出散射圆
-				float fMax = TRACK_RADIUS;
 				float fDist = (vPos - LockedStartPos).Size2D();
-				if(fMax <= fDist)
+				if(TRACK_RADIUS <= fDist)
 				{
 					PlayOut();
 					return;
@@ -464,8 +459,8 @@ public class Muzzle_Melee : Muzzle_Component
 
 	protected void OnTriggerStay(Collider collider)
 	{
-		var isT = IsMelee_Ranged;
-		if(!isT)
+		var isMeleeRanged = IsMelee_Ranged;
+		if(!isMeleeRanged)
 		{//only for M_ranged
 			return;
 		}
@@ -476,7 +471,7 @@ public class Muzzle_Melee : Muzzle_Component
         }
         hitedTime = Time.time + 0.25f;
 
-        doProcessHit(collider.GetComponentInParent<AActor>(), isT);
+        doProcessHit(collider.GetComponentInParent<AActor>(), isMeleeRanged);
 	}
 
     protected void doProcessHit(AActor HitTarget, bool isMelee_Ranged)
@@ -508,8 +503,8 @@ public class Muzzle_Melee : Muzzle_Component
         Vector3 HitNor = HitDir.normalized;
         Vector3 HitRayDir = HitNor;
         RaycastHit HitInfo;
-        bool bFlag = (Physics.Raycast(PunchPos, HitNor, out HitInfo, 2.0f, (int)MeleeComp.OwnerWeapon.TRACE_BULLET));
-        if(bFlag)
+        bool bHit = (Physics.Raycast(PunchPos, HitNor, out HitInfo, 2.0f, MeleeComp.OwnerWeapon.TRACE_BULLET));
+        if(bHit)
         {
             HitNor = HitInfo.normal;
             HitPos = HitInfo.point;

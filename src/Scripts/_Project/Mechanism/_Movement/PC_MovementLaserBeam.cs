@@ -52,7 +52,7 @@ public class PC_MovementLaserBeam : PC_Movement
 
     public override void MoveTowards(Vector3 inForce)
     {
-        var player = IsMoving;
+        var wasMoving = IsMoving;
         IsMoving = true;
         PrevTestPos = Location;
         currVelocity = inForce;
@@ -61,7 +61,7 @@ public class PC_MovementLaserBeam : PC_Movement
         {
             Owner.PlayAudio(SFX_Moving, 1.0f, true);
         }
-        if (player != IsMoving)
+        if (wasMoving != IsMoving)
         {
             if (null != OnNotify_MoveStart)
                 OnNotify_MoveStart(this);
@@ -105,28 +105,27 @@ public class PC_MovementLaserBeam : PC_Movement
         {
             var delta = currVelocity * deltaTime;
             var dist = delta.Size2D();
-            var later = CurrentDist - dist;
-            if(later < StopDist)
+            var remainDist = CurrentDist - dist;
+            if(remainDist < StopDist)
             {
                 delta = delta.normalized * (CurrentDist - StopDist);
                 CurrentDist = StopDist;
             }
             else
             {
-                CurrentDist = later;
+                CurrentDist = remainDist;
             }
         }
     }
 
     protected void doUpdateLaserLength(float deltaTime)
     {
-        bool lineLength = false;
         var rayLength = MaxDist - CurrentDist;
         if (!IsRotateARound)// 회전오비탈 레이저는 Ray에 관계없이 원래 길이대로만 출력해야 합니다.
         {
             doRayHitPos(ref rayLength, rayLength);
         }
-        laserBeam.SetLength(rayLength, !lineLength);
+        laserBeam.SetLength(rayLength, true);
     }
     protected bool doRayHitPos(ref float rayLength, float inLength)
     {
