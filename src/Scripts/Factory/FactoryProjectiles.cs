@@ -116,9 +116,9 @@ public class FactoryProjectiles : MonoSingleton<FactoryProjectiles>
 	/// Runs the callback after a delay.
 	/// </summary>
 	/// <param name="dTime">D time.</param>
-	protected IEnumerator doDelayAction(float dTime, System.Action cb2)
+	protected IEnumerator doDelayAction(float dTime, System.Action callback)
 	{
 		yield return new WaitForSeconds(dTime);
-		cb2();
+		callback();
 	}
 }

@@ -434,12 +434,12 @@ public abstract class AAgent : AActor
     {
         if (null != this.MoveComp)
         {
-            float speedModifier2 = this.SpeedModifier;
+            float speedModifier = this.SpeedModifier;
             if (this.IsFiring)
             {
-                speedModifier2 *= this.SpeedFireModifier;
+                speedModifier *= this.SpeedFireModifier;
             }
-            this.MoveComp.SpeedModifier = speedModifier2;
+            this.MoveComp.SpeedModifier = speedModifier;
         }
     }
 
@@ -533,24 +533,24 @@ public abstract class AAgent : AActor
     {
         if (0 < facadeID)
         {
-            TDataTable_FacadeInfo.TDataElem dB = Singleton<TDataTable_FacadeInfo>.Instance.GetDB(facadeID);
-            if (dB != null)
+            TDataTable_FacadeInfo.TDataElem facadeInfo = Singleton<TDataTable_FacadeInfo>.Instance.GetDB(facadeID);
+            if (facadeInfo != null)
             {
-                string prefabPath = Singleton<TDataTable_FacadeInfo>.Instance.GetPrefabPath(dB.ID);
-                this.SetFacade(prefabPath, dB.ScaleVal, dB.AttachPosY, dB.AttachScale);
+                string prefabPath = Singleton<TDataTable_FacadeInfo>.Instance.GetPrefabPath(facadeInfo.ID);
+                this.SetFacade(prefabPath, facadeInfo.ScaleVal, facadeInfo.AttachPosY, facadeInfo.AttachScale);
             }
         }
     }
 
     public void SetFacade(string aFacade, float ScaleVal, float AttachPosY, float AttachScale)
     {
-        GameObject gameObject = Resources.Load<GameObject>(aFacade);
-        if (null != gameObject)
+        GameObject facadePrefab = Resources.Load<GameObject>(aFacade);
+        if (null != facadePrefab)
         {
-            GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(gameObject);
-            if (null != gameObject2)
+            GameObject facadeObject = UnityEngine.Object.Instantiate<GameObject>(facadePrefab);
+            if (null != facadeObject)
             {
-                this.ChangeFacade(gameObject2, AttachPosY, AttachScale);
+                this.ChangeFacade(facadeObject, AttachPosY, AttachScale);
             }
         }
     }
@@ -642,9 +642,9 @@ public abstract class AAgent : AActor
         {
             return;
         }
-        AAgent.EAIM_MODE aimMode2 = this.AimMode;
+        AAgent.EAIM_MODE oldAimMode = this.AimMode;
         this.AimMode = aimMode;
-        if (aimMode2 != this.AimMode)
+        if (oldAimMode != this.AimMode)
         {
             this.Lock2Target(null);
         }
@@ -660,20 +660,20 @@ public abstract class AAgent : AActor
         {
             return;
         }
-        Vector3 a = AimingPos - this.CurrWeapon.GetAimStartTrace(0);
-        a.y = 0f;
+        Vector3 aimDir = AimingPos - this.CurrWeapon.GetAimStartTrace(0);
+        aimDir.y = 0f;
         if (this.IsAlive && null != this.RotationComp)
         {
-            this.RotationComp.RotateLocalTo(a, false);
+            this.RotationComp.RotateLocalTo(aimDir, false);
         }
     }
 
     public Vector3 PredictFuturePositionOfTarget(Vector3 aimingPos, Vector3 TargetVel, float MaxSpeed, float ProjectileSpeed)
     {
-        Vector3 a = aimingPos - base.Location;
-        float num = a.Size2D();
-        num /= ProjectileSpeed + MaxSpeed;
-        return aimingPos + TargetVel * num;
+        Vector3 toTarget = aimingPos - base.Location;
+        float flightTime = toTarget.Size2D();
+        flightTime /= ProjectileSpeed + MaxSpeed;
+        return aimingPos + TargetVel * flightTime;
     }
 
     public bool CheckFOVAimTarget(AActor Other)
@@ -683,14 +683,14 @@ public abstract class AAgent : AActor
 
     public bool CheckWeaponAimTarget(AActor Other, bool isTestCollider)
     {
-        bool flag = WeaponHelper.CheckWeaponAimTarget(this.CurrWeapon, this.Location, Other);
-        return flag && (!isTestCollider || WeaponHelper.CheckLineOfSight(this.Location, Other.Location, this.CurrWeapon.TRACE_BULLET));
+        bool inRange = WeaponHelper.CheckWeaponAimTarget(this.CurrWeapon, this.Location, Other);
+        return inRange && (!isTestCollider || WeaponHelper.CheckLineOfSight(this.Location, Other.Location, this.CurrWeapon.TRACE_BULLET));
     }
 
     public bool CheckVisionAimTarget(AActor Other, bool isTestCollider)
     {
-        bool flag = WeaponHelper.CheckVisionAimTarget(this.CurrWeapon, this.Location, Other, this.Vision);
-        return flag && (!isTestCollider || WeaponHelper.CheckLineOfSight(this.Location, Other.Location, MonoSingleton<FactoryProjectiles>.Instance.TRACE_FLOOR));
+        bool inVision = WeaponHelper.CheckVisionAimTarget(this.CurrWeapon, this.Location, Other, this.Vision);
+        return inVision && (!isTestCollider || WeaponHelper.CheckLineOfSight(this.Location, Other.Location, MonoSingleton<FactoryProjectiles>.Instance.TRACE_FLOOR));
     }
 
     protected void doDestroyWeapon()
@@ -713,11 +713,10 @@ public abstract class AAgent : AActor
     {
         if (null != this.CurrWeapon && null != this.LockedTarget && this.LockedTarget.IsAlive)
         {
-            Vector3 a = this.LockedTarget.Location - this.Location;
-            float num = a.Size2D();
-            float num2 = this.CurrWeapon.MinFireRange;
-            float num3 = num2 + this.LockedTarget.GetCollisionExtents().x;
-            if (num >= num3)
+            Vector3 toTarget = this.LockedTarget.Location - this.Location;
+            float dist = toTarget.Size2D();
+            float minAimDist = this.CurrWeapon.MinFireRange + this.LockedTarget.GetCollisionExtents().x;
+            if (dist >= minAimDist)
             {
                 return true;
             }
@@ -762,10 +761,10 @@ public abstract class AAgent : AActor
             {
                 if (null != this.Controller && this.Controller.IsLocalControll)
                 {
-                    LockedComponent component = this.LockedTarget.GetComponent<LockedComponent>();
-                    if (null != component)
+                    LockedComponent lockedMark = this.LockedTarget.GetComponent<LockedComponent>();
+                    if (null != lockedMark)
                     {
-                        component.Unselect();
+                        lockedMark.Unselect();
                     }
                 }
                 this.LockedTarget.OnNotify_EvtDied -= new AActor.ENotify_TargetEvent(this.doLockedTarget_Died);
@@ -774,10 +773,10 @@ public abstract class AAgent : AActor
             {
                 if (null != this.Controller && this.Controller.IsLocalControll)
                 {
-                    LockedComponent component2 = aTarget.GetComponent<LockedComponent>();
-                    if (null != component2)
+                    LockedComponent lockedMark = aTarget.GetComponent<LockedComponent>();
+                    if (null != lockedMark)
                     {
-                        component2.Select();
+                        lockedMark.Select();
                     }
                 }
                 aTarget.OnNotify_EvtDied += new AActor.ENotify_TargetEvent(this.doLockedTarget_Died);
@@ -818,10 +817,10 @@ public abstract class AAgent : AActor
         this.IsHitted = true;
         if (0f < upVal)
         {
-            Rigidbody com = base.GetComponent<Rigidbody>();
-            if (null != com)
+            Rigidbody body = base.GetComponent<Rigidbody>();
+            if (null != body)
             {
-                com.useGravity = false;
+                body.useGravity = false;
             }
         }
         float prevY = 0f;
@@ -840,10 +839,10 @@ public abstract class AAgent : AActor
         }
         if (0f < upVal)
         {
-            Rigidbody com2 = base.GetComponent<Rigidbody>();
-            if (null != com2)
+            Rigidbody body = base.GetComponent<Rigidbody>();
+            if (null != body)
             {
-                com2.useGravity = true;
+                body.useGravity = true;
             }
         }
         this.IsHitted = false;
@@ -874,27 +873,27 @@ public abstract class AAgent : AActor
         int typeMajor = 0;
         int typeMinor = 0;
         WeaponHelper.SplitDamageType(dmgType, ref typeMinor, ref typeMajor);
-        float d = hitMomentum.Size2D();
-        Vector3 b = hitMomentum.SafeNormal2D(0.001f);
+        float strength = hitMomentum.Size2D();
+        Vector3 hitDir = hitMomentum.SafeNormal2D(0.001f);
         switch (typeMinor)
         {
             case 0:
-                base.StartCoroutine(this.doTakeHitBack(b * 0.01f * d, 0f));
+                base.StartCoroutine(this.doTakeHitBack(hitDir * 0.01f * strength, 0f));
                 break;
             case 1:
                 {
-                    float upVal = d * 0.1f;
-                    base.StartCoroutine(this.doTakeHitBack(b * 0.01f * d, upVal));
+                    float upVal = strength * 0.1f;
+                    base.StartCoroutine(this.doTakeHitBack(hitDir * 0.01f * strength, upVal));
                     break;
                 }
             case 2:
-                base.StartCoroutine(this.doTakeHitBack(b * 0.01f * d, 0f));
+                base.StartCoroutine(this.doTakeHitBack(hitDir * 0.01f * strength, 0f));
                 break;
             case 3:
-                base.StartCoroutine(this.doTakeHitBack(b * 0.01f * d, 0f));
+                base.StartCoroutine(this.doTakeHitBack(hitDir * 0.01f * strength, 0f));
                 break;
             case 4:
-                base.StartCoroutine(this.doTakeHitBack(b * 0.01f * d, 0f));
+                base.StartCoroutine(this.doTakeHitBack(hitDir * 0.01f * strength, 0f));
                 break;
         }
     }
@@ -919,10 +918,10 @@ public abstract class AAgent : AActor
     protected override void doDying(AActor dmgCauser, Vector3 hitLoc, Vector3 hitMomentum)
     {
         base.doDying(dmgCauser, hitLoc, hitMomentum);
-        Rigidbody component = base.GetComponent<Rigidbody>();
-        if (null != component)
+        Rigidbody body = base.GetComponent<Rigidbody>();
+        if (null != body)
         {
-            component.useGravity = true;
+            body.useGravity = true;
         }
         if (null != this.BuffsComp)
         {
@@ -957,32 +956,32 @@ public abstract class AAgent : AActor
 
     protected bool doCanStep(ref Vector3 PositionOfStep, Vector3 stepVec, float stepDist)
     {
-        Vector3 vector = this.Location + stepVec * (this.GetCollisionExtents().x + 0.1f);
-        Vector3 vector2 = vector + stepVec * stepDist;
+        Vector3 traceStart = this.Location + stepVec * (this.GetCollisionExtents().x + 0.1f);
+        Vector3 stepPos = traceStart + stepVec * stepDist;
         RaycastHit raycastHit;
-        bool flag = true;
-        int num = 3;
-        while (0 < num)
+        bool canStep = true;
+        int tracesLeft = 3;
+        while (0 < tracesLeft)
         {
-            if (!CollisionUtility.CheckLineOfSight(out raycastHit, vector, vector2, (int)this.CurrWeapon.TRACE_BULLET))
+            if (!CollisionUtility.CheckLineOfSight(out raycastHit, traceStart, stepPos, (int)this.CurrWeapon.TRACE_BULLET))
             {
                 break;
             }
             if (!raycastHit.transform.IsParent(base.transform))
             {
-                flag = false;
+                canStep = false;
                 break;
             }
             else
             {
-                vector = raycastHit.point;
-                num--;
+                traceStart = raycastHit.point;
+                tracesLeft--;
             }
         }
-        if (flag)
+        if (canStep)
         {
-            PositionOfStep = vector2;
+            PositionOfStep = stepPos;
         }
-        return flag;
+        return canStep;
     }
 }

@@ -142,8 +142,8 @@ public class GameMode_Arena : GameMode
 	{
 		if(0 <= ArenaType)
 		{
-			int retryOldIndex = Singleton<PlayerPrefsManager>.Instance.KilledCount;
-			Singleton<PlayerPrefsManager>.Instance.SetKilledCount(retryOldIndex + KillNums);
+			int oldKilledCount = Singleton<PlayerPrefsManager>.Instance.KilledCount;
+			Singleton<PlayerPrefsManager>.Instance.SetKilledCount(oldKilledCount + KillNums);
 		}
 		base.doGameOver(isFailed, isNewRecord, KillNums, CurrStars, CurrScore, CurrGems, CurrSurTime, hasRetry);
 	}
