@@ -198,7 +198,7 @@ public abstract class AAgent : AActor
     {
         get
         {
-            return 0.0174532924f * (float)this.BaseInfo.FOV;
+            return Mathf.Deg2Rad * this.BaseInfo.FOV;
         }
     }
 
@@ -559,7 +559,7 @@ public abstract class AAgent : AActor
     {
         get
         {
-            return this.IsAlive && !(null == this.CurrWeapon) && this.CurrWeapon.IsFiring;
+            return this.IsAlive && null != this.CurrWeapon && this.CurrWeapon.IsFiring;
         }
     }
 
@@ -567,7 +567,7 @@ public abstract class AAgent : AActor
     {
         get
         {
-            return (this.IsAlive && !(null == this.CurrWeapon)) ? this.CurrWeapon.FireRange : -1f;
+            return (this.IsAlive && null != this.CurrWeapon) ? this.CurrWeapon.FireRange : -1f;
         }
     }
 
@@ -575,7 +575,7 @@ public abstract class AAgent : AActor
     {
         get
         {
-            return (this.IsAlive && !(null == this.CurrWeapon)) ? this.CurrWeapon.MinFireRange : -1f;
+            return (this.IsAlive && null != this.CurrWeapon) ? this.CurrWeapon.MinFireRange : -1f;
         }
     }
 
@@ -583,7 +583,7 @@ public abstract class AAgent : AActor
     {
         get
         {
-            return (this.IsAlive && !(null == this.CurrWeapon)) ? this.CurrWeapon.FireInterval : -1f;
+            return (this.IsAlive && null != this.CurrWeapon) ? this.CurrWeapon.FireInterval : -1f;
         }
     }
 
@@ -652,7 +652,7 @@ public abstract class AAgent : AActor
 
     public void AdjustWeaponAiming(Vector3 AimingPos)
     {
-        if (!(null != this.CurrWeapon))
+        if (null == this.CurrWeapon)
         {
             return;
         }

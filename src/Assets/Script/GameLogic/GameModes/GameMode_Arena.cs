@@ -281,7 +281,7 @@ public class GameMode_Arena : GameMode
 				int addHP = aPlayer.ReasearchComp.LVUP_AddHP;
 				if(0 < addHP)
 				{
-					aPawn.ChangeHealth(addHP*(int)100);
+					aPawn.ChangeHealth(addHP*100);
 				}
 			}
 		}

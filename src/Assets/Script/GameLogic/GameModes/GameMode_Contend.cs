@@ -287,7 +287,7 @@ public class GameMode_Contend : GameMode_Arena
 			aPlayer.Possess(aAgent);
 		}
 
-		Messenger<AIController>.Broadcast(MessageTypes.PlayerRestart, (AIController)aPlayer, MessengerMode.DONT_REQUIRE_LISTENER);
+		Messenger<AIController>.Broadcast(MessageTypes.PlayerRestart, aPlayer, MessengerMode.DONT_REQUIRE_LISTENER);
 
 	}
 	protected void doRelivePlayer(AIPlayer aPlayer,
