@@ -125,9 +125,9 @@ public class DroppedsBuilder : MonoSingleton<DroppedsBuilder> {
 
         for (int index = 0; index < DroppedElems.Length; index++) {
             if (DroppedElems[index].NumberOfUnits < DroppedElems[index].TotalUnits) {
-                var elem = AllSpawnTiles[SpawnOffset++];
+                var tile = AllSpawnTiles[SpawnOffset++];
                 SpawnOffset %= AllSpawnTiles.Count;
-                this.spawnOneUnit(DroppedElems[index], elem.x, elem.y);
+                this.spawnOneUnit(DroppedElems[index], tile.x, tile.y);
             }
         }
         return;

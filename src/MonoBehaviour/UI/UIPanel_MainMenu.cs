@@ -142,30 +142,30 @@ public class UIPanel_MainMenu : MonoEnhance {
     }
 
     public void UpdateBegunPlayInfo() {
-        int nums = Singleton<PlayerPrefsManager>.Instance.TotalBegunPlayCount;
-        PanelMoney.SetActive((1 <= nums));
+        int begunPlayCount = Singleton<PlayerPrefsManager>.Instance.TotalBegunPlayCount;
+        PanelMoney.SetActive((1 <= begunPlayCount));
 
-        if (1 <= nums) {
+        if (1 <= begunPlayCount) {
             SkinBtn.gameObject.SetActive(true);
             SkinBtn.onClick.AddListener(this.OnSkinBtn);
         }
 
-        if (3 <= nums) {
-            int val1 = Singleton<PlayerPrefsManager>.Instance.GetKeyVal("UsedRndWeapon", -1);
+        if (3 <= begunPlayCount) {
+            int rndWeaponOn = Singleton<PlayerPrefsManager>.Instance.GetKeyVal("UsedRndWeapon", -1);
             UsedRndWeapon.gameObject.SetActive(true);
-            UsedRndWeapon.isOn = ((0 <= val1) ? true : false);
+            UsedRndWeapon.isOn = ((0 <= rndWeaponOn) ? true : false);
             UsedRndWeapon.onValueChanged.AddListener(this.OnToggleRndWeapon);
         }
 
-        if (5 <= nums) {
+        if (5 <= begunPlayCount) {
             BtnRating.gameObject.SetActive(true);
             BtnRating.onClick.AddListener(this.OnBtnRating);
         }
     }
 
     public void UpdateRewardADS() {
-        int nums = Singleton<PlayerPrefsManager>.Instance.TotalBegunPlayCount;
-        if (3 <= nums) {
+        int begunPlayCount = Singleton<PlayerPrefsManager>.Instance.TotalBegunPlayCount;
+        if (3 <= begunPlayCount) {
             var ret = Singleton<ADSManager>.Instance.CanShowADS_Reward(EADS_POS.BUYGEMS);
             GemBtnPlus.gameObject.SetActive(ret);
             GemBtnPlus.onClick.RemoveListener(this.OnGemBtnPlus);
@@ -206,16 +206,16 @@ public class UIPanel_MainMenu : MonoEnhance {
         if (!isLocked) {
             string key = CurrArenaName;
             key = key + "_BestScore";
-            int KillCount = Singleton<PlayerPrefsManager>.Instance.GetKeyVal(key, 0);
-            bool isKill = (0 < KillCount);
-            BestScore.gameObject.SetActive(isKill);
+            int bestScore = Singleton<PlayerPrefsManager>.Instance.GetKeyVal(key, 0);
+            bool hasBestScore = (0 < bestScore);
+            BestScore.gameObject.SetActive(hasBestScore);
 
-            if (isKill) {
-                BestScore.text = KillCount.ToString();
+            if (hasBestScore) {
+                BestScore.text = bestScore.ToString();
             }
 
             string mapName = CurrArenaName;
-            int starNum = Singleton<TDataTable_ArenaInfo>.Instance.GetGameStar(mapName, KillCount);
+            int starNum = Singleton<TDataTable_ArenaInfo>.Instance.GetGameStar(mapName, bestScore);
 
             int minIdx = (3 < starNum) ? 3 : 0;
             for (int i = minIdx; i < BestStars.Length; i++) {

@@ -167,12 +167,12 @@ public static class WeaponHelper
             int iCount = results.Length;
             for (int i = 0; i < iCount; ++i)
             {
-                RaycastHit hH = results[i];
-                Collider cH = hH.collider;
-                if (null == cH)
+                RaycastHit hitInfo = results[i];
+                Collider hitCollider = hitInfo.collider;
+                if (null == hitCollider)
                     continue;
 
-                AActor hit = cH.GetComponentInParent<AActor>();
+                AActor hit = hitCollider.GetComponentInParent<AActor>();
                 if (null == hit || !hit.bCanBeDamaged || !hit.IsProjectileTarget)
                     continue;
 
@@ -190,9 +190,9 @@ public static class WeaponHelper
                     TImpactInfo cImpact = new TImpactInfo()
                     {
                         StartTrace = StartTrace,
-                        HitComponent = cH,
-                        HitLocation = hH.point,
-                        HitNormal = hH.normal,
+                        HitComponent = hitCollider,
+                        HitLocation = hitInfo.point,
+                        HitNormal = hitInfo.normal,
                         HitRayDir = vRayDir,
                         HitTarget = hit,
                         HitCount = 1,
@@ -220,12 +220,12 @@ public static class WeaponHelper
             int iCount = results.Length;
             for (int i = 0; i < iCount; ++i)
             {
-                RaycastHit hH = results[i];
-                Collider cH = hH.collider;
-                if (null == cH)
+                RaycastHit hitInfo = results[i];
+                Collider hitCollider = hitInfo.collider;
+                if (null == hitCollider)
                     continue;
 
-                AActor hit = cH.GetComponentInParent<AActor>();
+                AActor hit = hitCollider.GetComponentInParent<AActor>();
                 if (null == hit || !hit.bCanBeDamaged || !hit.IsProjectileTarget)
                     continue;
 
@@ -243,9 +243,9 @@ public static class WeaponHelper
                     TImpactInfo cImpact = new TImpactInfo()
                     {
                         StartTrace = StartTrace,
-                        HitComponent = cH,
-                        HitLocation = hH.point,
-                        HitNormal = hH.normal,
+                        HitComponent = hitCollider,
+                        HitLocation = hitInfo.point,
+                        HitNormal = hitInfo.normal,
                         HitRayDir = vRayDir,
                         HitTarget = hit,
                         HitCount = 1,
@@ -269,8 +269,8 @@ public static class WeaponHelper
             int iCount = results.Length;
             for (int i = 0; i < iCount; ++i)
             {
-                Collider cH = results[i];
-                AActor hit = cH.GetComponentInParent<AActor>();
+                Collider hitCollider = results[i];
+                AActor hit = hitCollider.GetComponentInParent<AActor>();
                 if (null == hit || !hit.IsAlive || hit.IsInvincible || hit.IsInvisible || !hit.IsProjectileTarget || hit.IsWorldGeometry)
                     continue;
 
@@ -298,8 +298,8 @@ public static class WeaponHelper
             int iCount = results.Length;
             for (int i = 0; i < iCount; ++i)
             {
-                Collider cH = results[i];
-                AProjectile hit = cH.GetComponentInParent<AProjectile>();
+                Collider hitCollider = results[i];
+                AProjectile hit = hitCollider.GetComponentInParent<AProjectile>();
                 if (null == hit || !hit.IsActive || hit.TeamID == TeamID)
                     continue;
 

@@ -80,7 +80,7 @@ public abstract class GameMode : MonoEnhance
     {
         float aDeltaTime = Time.fixedDeltaTime;
 
-        for (int i = 0, value = PlayerList.Count; i < value; ++i)
+        for (int i = 0, count = PlayerList.Count; i < count; ++i)
         {
             AIController aCtrl = PlayerList[i];
             if (null != aCtrl)
@@ -114,11 +114,11 @@ public abstract class GameMode : MonoEnhance
 
             UsedRndWeapon = -1;
 
-            int aKeyPos = PlayerPrefsManager.Instance.GetKeyVal("UsedRndWeapon", -1);
-            if (0 <= aKeyPos)
+            int aRndWeaponOn = PlayerPrefsManager.Instance.GetKeyVal("UsedRndWeapon", -1);
+            if (0 <= aRndWeaponOn)
             {
-                int aUserOrder = PlayerPrefsManager.Instance.GetKeyVal("RndWeapon", -1);
-                UsedRndWeapon = (aUserOrder + 1) % 5;
+                int aLastRndWeapon = PlayerPrefsManager.Instance.GetKeyVal("RndWeapon", -1);
+                UsedRndWeapon = (aLastRndWeapon + 1) % 5;
                 PlayerPrefsManager.Instance.SetKeyVal("RndWeapon", UsedRndWeapon);
             }
         }
@@ -342,8 +342,8 @@ public abstract class GameMode : MonoEnhance
 
     protected void doSpawnPlayer(AIController aCtl, int TeamID, int TeamFaction)
     {
-        Transform obj = null == PrefabContainer ? transform : PrefabContainer;
-        aCtl.transform.SetParent(obj, false);
+        Transform aParent = null == PrefabContainer ? transform : PrefabContainer;
+        aCtl.transform.SetParent(aParent, false);
         aCtl.TeamID = TeamID;
         aCtl.TeamFaction = TeamFaction;
         aCtl.PlayerID = PlayerGUID++;
@@ -368,11 +368,11 @@ public abstract class GameMode : MonoEnhance
     public AIController SpawnPlayer(int TeamID, int TeamFaction)
     {
         GameObject aPrefab = getPrefabPlayers(TeamID, (EG_FACTION)TeamFaction);
-        GameObject obj = Instantiate(aPrefab, Vector3.zero, Quaternion.identity) as GameObject;
-        if (null != obj)
+        GameObject aPlayerObj = Instantiate(aPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+        if (null != aPlayerObj)
         {
-            obj.SetActive(true);
-            AIController aCtl = obj.GetComponent<AIController>();
+            aPlayerObj.SetActive(true);
+            AIController aCtl = aPlayerObj.GetComponent<AIController>();
             if (null != aCtl)
             {
                 doSpawnPlayer(aCtl, TeamID, TeamFaction);
@@ -420,13 +420,13 @@ public abstract class GameMode : MonoEnhance
         int prefabID = getPrefabPawns(aCtrl);
         TDataTable_Heros.TDataElem aElem = TDataTable_Heros.Instance.GetDB(prefabID);
 
-        AAgent AAAA = Singleton<PawnManager>.Instance.Spawn(prefabID, aElem.BodyID, aCtrl.Location, aCtrl.Rotation) as AAgent;
-        if (null != AAAA)
+        AAgent aPawn = Singleton<PawnManager>.Instance.Spawn(prefabID, aElem.BodyID, aCtrl.Location, aCtrl.Rotation) as AAgent;
+        if (null != aPawn)
         {
-            AAAA.Respawn();
-            aCtrl.Possess(AAAA);
+            aPawn.Respawn();
+            aCtrl.Possess(aPawn);
         }
-        return AAAA;
+        return aPawn;
     }
 
     protected virtual void doRestartPlayer(AIController aCtrl)
@@ -470,9 +470,9 @@ public abstract class GameMode : MonoEnhance
     {
         if (null != aCtrl)
         {
-            string text = XLocalization.Get("PlayerLosted");
-            text = "<b>[ <color=#" + ColorExtensions.ToHex(aCtrl.PlayerColor) + ">" + aCtrl.PlayerName + "</color> ]</b> " + text;
-            Messenger<string, bool>.Broadcast(MessageTypes.InfoText, text, false);
+            string aMessage = XLocalization.Get("PlayerLosted");
+            aMessage = "<b>[ <color=#" + ColorExtensions.ToHex(aCtrl.PlayerColor) + ">" + aCtrl.PlayerName + "</color> ]</b> " + aMessage;
+            Messenger<string, bool>.Broadcast(MessageTypes.InfoText, aMessage, false);
         }
     }
 

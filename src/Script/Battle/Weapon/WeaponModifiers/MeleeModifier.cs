@@ -30,13 +30,13 @@ public class WeaponMC_Melee : WeaponModifierComponent
                 break;
             case EWEAPON_ATTRIB.ZOOM_SCALE:
                 {
-                    float nBaseValue = (aOpp * fFactor);
+                    float fAddScale = (aOpp * fFactor);
                     for (int i = 0; i < FireComp.MuzzleCount; ++i)
                     {
                         Muzzle_Melee mm = FireComp.MuzzleInfos[i] as Muzzle_Melee;
                         if (null != mm)
                         {
-                            float nScale = mm.ScaleFactor + nBaseValue;
+                            float nScale = mm.ScaleFactor + fAddScale;
                             mm.SetScaleFactor(nScale);
                         }
                     }
@@ -136,8 +136,8 @@ public class WeaponMC_Melee : WeaponModifierComponent
             int nCount = FireComp.MuzzleActives.Count;
             for (int i = 0; i < actives.Count; ++i)
             {
-                int wpn = actives[i] + MuzzleOff;
-                if (!FireComp.MuzzleActives.Contains(wpn))
+                int muzzle = actives[i] + MuzzleOff;
+                if (!FireComp.MuzzleActives.Contains(muzzle))
                 {
                     doActiveMuzzle(actives[i], false);
                 }
