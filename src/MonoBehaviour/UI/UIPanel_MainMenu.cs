@@ -106,7 +106,7 @@ public class UIPanel_MainMenu : MonoEnhance {
 
         isFirstQuit = true;
         bWaitVideoComplete = false;
-        GameVers.text = "1.0.8";
+        GameVers.text = GlobalConst.GameVers;
 
         UpdateBegunPlayInfo();
         UpdateRewardADS();

@@ -260,7 +260,7 @@ public abstract class GameMode : MonoEnhance
 
     protected virtual Color getSkinColor(int PlayerID, int TeamID)
     {
-        if (16 == TeamID) return AllSkinColors[AllSkinColors.Count - 1];
+        if (GlobalConst.TEAM_NEUTRAL == TeamID) return AllSkinColors[AllSkinColors.Count - 1];
         if ((int)EG_FACTION.PLAYER == TeamID) return AllSkinColors[0];
 
         int index = PlayerID % (AllSkinColors.Count - 1);
@@ -551,7 +551,7 @@ public abstract class GameMode : MonoEnhance
         MonoSingleton<GameManager>.Instance.SetInputEnable(true);
         setCameraGray(false);
         setCameraFollow(true);
-        Camera.main.DOOrthoSize(6.0f, 0.5f);
+        Camera.main.DOOrthoSize(GlobalConst.CAMERA_SIZE, 0.5f);
     }
 
     protected void doSetDeathCamera()

@@ -35,40 +35,40 @@ public class ReasearchComponent : ControllerComponent
     {
         //--------------------被动技能--------------------
         allCachedValue[50] = 0;
-        allCachedValue[1] = 0;
-        allCachedValue[11] = 0;
-        allCachedValue[12] = 0;
-        allCachedValue[13] = 0;
-        allCachedValue[14] = 0;
-        allCachedValue[16] = 0;
-        allCachedValue[17] = 0;
-        allCachedValue[20] = 0;
-        allCachedValue[21] = 0;
-        allCachedValue[22] = 0;
-        allCachedValue[80] = 0;
-        allCachedValue[81] = 0;
-        allCachedValue[82] = 0;
-        allCachedValue[60] = 0;
-        allCachedValue[61] = 0;
-        allCachedValue[62] = 0;
-        allCachedValue[70] = 0;
-        allCachedValue[71] = 0;
-        allCachedValue[116] = 0;
-        allCachedValue[130] = 1;
-        allCachedValue[132] = 0;
-        allCachedValue[131] = 0;
-        allCachedValue[133] = 0;
-        allCachedValue[134] = 0;
-        allCachedValue[135] = 0;
-        allCachedValue[136] = 0;
-        allCachedValue[204] = 0;
-        allCachedValue[200] = 0;
-        allCachedValue[201] = 0;
-        allCachedValue[202] = 0;
-        allCachedValue[301] = 0;
-        allCachedValue[302] = 0;
-        allCachedValue[303] = 0;
-        allCachedValue[304] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.EYE] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.HP_UP] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.GEM_UP] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.EXPR_UP] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.ARMOR_UP] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.LVUP_ADDHP] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.GIVEHP_ADDUP] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.HEADSHOT] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.ANTI_DAMAGE] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.ADD_MOVESPEED] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.TWINING_MAXS] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.TWINING_SPEED] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.TWINING_ZOOMSCALE] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.DMG_ARSON] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.DMG_MELEES] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.DMG_PROJECTILE] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.CURSES_BOMB] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.CURSES_ARROW] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.B_INTERVAL] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.B_FORWARD] = 1;
+        allCachedValue[(int)EREASEARCH_UPGRADE.B_CONTINUE] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.B_SCATTERING] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.B_BACKWARD] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.B_LEFT_RIGHT] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.B_FORWARD_3] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.B_SIDE_4] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.ADDIT_BSS_UP] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.ADDIT_BURN] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.ADDIT_SLOWED] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.ADDIT_SHOCKED] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.SPEC_SNIPER] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.SPEC_LONGRANGE] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.SPEC_GATLIN] = 0;
+        allCachedValue[(int)EREASEARCH_UPGRADE.SPEC_SHOTGUN] = 0;
         //--------------------技能--------------------
         for (int i = (int)EREASEARCH_UPGRADE.GENIUS_USE_BEGIN; i < 899; ++i)
         {
@@ -89,7 +89,7 @@ public class ReasearchComponent : ControllerComponent
     //记录
     public void AddRecord(EREASEARCH_UPGRADE eRU)
     {
-        if (aRecordValue.Count > 0 && (int)eRU >= 51 && (int)eRU <= 54) aRecordValue.Add((int)eRU);
+        if (aRecordValue.Count > 0 && eRU >= EREASEARCH_UPGRADE.WEAPON_GLOVES && eRU <= EREASEARCH_UPGRADE.WEAPON_BOW) aRecordValue.Add((int)eRU);
         aRecordValue.Add((int)eRU);
     }
 
@@ -116,7 +116,7 @@ public class ReasearchComponent : ControllerComponent
                 break;
             case EREASEARCH_UPGRADE.ARMOR_UP:              //护甲
                 {
-                    const int i = 14;
+                    const int i = (int)EREASEARCH_UPGRADE.ARMOR_UP;
                     allCachedValue[i] += 1.0f * aOpp;
                 }
                 break;
@@ -178,11 +178,11 @@ public class ReasearchComponent : ControllerComponent
                 allCachedValue[(int)eRU] += 1.0f * aOpp;
                 break;
             case EREASEARCH_UPGRADE.B_FORWARD_3:           //三方增多
-                allCachedValue[130] = 3.0f;
+                allCachedValue[(int)EREASEARCH_UPGRADE.B_FORWARD] = 3.0f;
                 break;
             case EREASEARCH_UPGRADE.B_SIDE_4:              //四方增多
-                allCachedValue[133] = 1.0f;
-                allCachedValue[134] = 1.0f;
+                allCachedValue[(int)EREASEARCH_UPGRADE.B_BACKWARD] = 1.0f;
+                allCachedValue[(int)EREASEARCH_UPGRADE.B_LEFT_RIGHT] = 1.0f;
                 break;
             case EREASEARCH_UPGRADE.ADDIT_BSS_UP:          //穿透增加额外伤害
                 allCachedValue[(int)eRU] += 1.0f * aOpp;

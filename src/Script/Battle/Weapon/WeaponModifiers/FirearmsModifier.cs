@@ -38,8 +38,8 @@ public class WeaponMC_Firearms : WeaponModifierComponent
 
     protected int getBaseMagSize()
     {
-        int nWeaponType = 6;
-        int nBaseValue = (int)allBackValue[nWeaponType];
+        int nID = (int)EWEAPON_ATTRIB.AMMO_SIZE;
+        int nBaseValue = (int)allBackValue[nID];
         if (FirearmsComp.HasShotgun)
             nBaseValue -= 2;
         return nBaseValue;
@@ -69,7 +69,7 @@ public class WeaponMC_Firearms : WeaponModifierComponent
     public override void Modify_Genius(int aID)
     {
         base.Modify_Genius(aID);
-        if (aID == 806)
+        if (aID == (int)EREASEARCH_UPGRADE.GENIUS_AFFLUENT)
         {
             FirearmsComp.HasGenius_Affluent = true;
         }

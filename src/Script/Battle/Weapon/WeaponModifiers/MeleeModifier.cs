@@ -18,10 +18,10 @@ public class WeaponMC_Melee : WeaponModifierComponent
         {
             case EWEAPON_ATTRIB.FIRE_RANGE:
                 {
-                    int nWeaponType = 10;
-                    float nBaseValue = (float)allBackValue[nWeaponType];
-                    allCachedValue[nWeaponType] += (aOpp * fFactor);
-                    FireComp.MaxFireRange = nBaseValue + allCachedValue[nWeaponType] * 0.5f;
+                    int nID = (int)EWEAPON_ATTRIB.FIRE_RANGE;
+                    float nBaseValue = (float)allBackValue[nID];
+                    allCachedValue[nID] += (aOpp * fFactor);
+                    FireComp.MaxFireRange = nBaseValue + allCachedValue[nID] * 0.5f;
                     if (null != ProjectileComp)
                     {
                         ProjectileComp.ProjData.MaxLimitDistance = FireComp.MaxFireRange;
@@ -51,7 +51,7 @@ public class WeaponMC_Melee : WeaponModifierComponent
         EWEAPON_BULLET eNow = ProjectileComp.ProjData.PrefabBullet;
         if (ProjectileHelper.IsGlodens((int)eNow))
             doModifyGlodens_Barrage(aID, aLV);
-        else if (aID != 5)
+        else if ((EWEAPON_BARRAGE)aID != EWEAPON_BARRAGE.FORWARD_3)
             base.Modify_Barrage(aID, aLV);
 
         if (MeleeComp.HasSameTime == false)
@@ -75,7 +75,7 @@ public class WeaponMC_Melee : WeaponModifierComponent
         List<int> collect = new List<int>();
         if (eNow != EWEAPON_BULLET.GLODENS)
         {
-            if ((int)eNow == 0)
+            if (eNow == EWEAPON_BULLET.FIST)
             {
                 collect.Add(0);
                 collect.Add(1);
@@ -155,7 +155,7 @@ public class WeaponMC_Melee : WeaponModifierComponent
 
         bool bSaber = false;
         int nPrevOff = MuzzleOff;
-        if ((int)eID == 0)
+        if (eID == EWEAPON_BULLET.FIST)
             MuzzleOff = 0;
         else if (eID == EWEAPON_BULLET.KNIFE)
             MuzzleOff = 2;
