@@ -218,7 +218,6 @@ public abstract class GameMode : MonoEnhance
         doSetDeathCamera();
 
         int KillAgents = getKilledAgentCount((int)EG_FACTION.PLAYER);
-        ScoreComponent aScoreComp = GPlayer.ScoreComp;
 
         bool isNewRecord = false;
         int CurrentScore = GetGameScore(isFailed, ref isNewRecord);
@@ -389,8 +388,7 @@ public abstract class GameMode : MonoEnhance
 
     public void RestartPlayer(AIController aCtrl)
     {
-        SpawnPoint spawn = null;
-        spawn = getSpawnPoint(aCtrl);
+        SpawnPoint spawn = getSpawnPoint(aCtrl);
 
         if (null != spawn)
         {

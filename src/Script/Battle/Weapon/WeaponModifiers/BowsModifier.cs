@@ -18,7 +18,6 @@ public class WeaponMC_Bows : WeaponModifierComponent
 
         if (null != ProjectileComp)
         {
-            bool bStraight = ProjectileComp.ProjData.Trajectory == EWEAPON_TRAJECTORY.LINEAR;
             float fDamageNow = doGetDamageAtten(0);
             if (fDamageNow != fDamageAtten)
             {

@@ -19,7 +19,7 @@ public class WeaponMC_Melee : WeaponModifierComponent
             case EWEAPON_ATTRIB.FIRE_RANGE:
                 {
                     int nID = (int)EWEAPON_ATTRIB.FIRE_RANGE;
-                    float nBaseValue = (float)allBackValue[nID];
+                    float nBaseValue = allBackValue[nID];
                     allCachedValue[nID] += (aOpp * fFactor);
                     FireComp.MaxFireRange = nBaseValue + allCachedValue[nID] * 0.5f;
                     if (null != ProjectileComp)
@@ -133,7 +133,6 @@ public class WeaponMC_Melee : WeaponModifierComponent
         List<int> actives = getPendingMuzzles();
         if (0 < actives.Count)
         {
-            int nCount = FireComp.MuzzleActives.Count;
             for (int i = 0; i < actives.Count; ++i)
             {
                 int muzzle = actives[i] + MuzzleOff;
