@@ -1,4 +1,5 @@
 using UnityEngine;
+using DG.Tweening;
 
 public class WeaponMA_LeftRight : WeaponComponent
 {
@@ -44,13 +45,13 @@ public class WeaponMA_Tremble : WeaponComponent
     protected void OnNotify_MoveStart(MovementComponent aMoveComp)
     {
         Transform t = MoveComp.RootComp;
-        DG.Tweening.DOTween.Kill(t, false);
-        DG.Tweening.TweenSettingsExtensions.SetLoops<DG.Tweening.Tweener>(DG.Tweening.TweenSettingsExtensions.SetEase<DG.Tweening.Tweener>(DG.Tweening.ShortcutExtensions.DOScaleY(t, 1.2f, 0.3f), DG.Tweening.Ease.InOutExpo), -1, DG.Tweening.LoopType.Yoyo);
+        DOTween.Kill(t, false);
+        t.DOScaleY(1.2f, 0.3f).SetEase(Ease.InOutExpo).SetLoops(-1, LoopType.Yoyo);
     }
     protected void OnNotify_MoveEnd(MovementComponent aMoveComp)
     {
         Transform t = MoveComp.RootComp;
-        DG.Tweening.DOTween.Kill(t, false);
-        DG.Tweening.ShortcutExtensions.DOScaleY(t, 1f, 0.1f);
+        DOTween.Kill(t, false);
+        t.DOScaleY(1f, 0.1f);
     }
 }
