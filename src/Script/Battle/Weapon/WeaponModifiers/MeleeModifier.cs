@@ -18,10 +18,10 @@ public class WeaponMC_Melee : WeaponModifierComponent
         {
             case EWEAPON_ATTRIB.FIRE_RANGE:
                 {
-                    int nWeaponType = 10;
-                    float nBaseValue = (float)allBackValue[nWeaponType];
-                    allCachedValue[nWeaponType] += (aOpp * fFactor);
-                    FireComp.MaxFireRange = nBaseValue + allCachedValue[nWeaponType] * 0.5f;
+                    int nID = (int)EWEAPON_ATTRIB.FIRE_RANGE;
+                    float nBaseValue = allBackValue[nID];
+                    allCachedValue[nID] += (aOpp * fFactor);
+                    FireComp.MaxFireRange = nBaseValue + allCachedValue[nID] * 0.5f;
                     if (null != ProjectileComp)
                     {
                         ProjectileComp.ProjData.MaxLimitDistance = FireComp.MaxFireRange;
@@ -30,13 +30,13 @@ public class WeaponMC_Melee : WeaponModifierComponent
                 break;
             case EWEAPON_ATTRIB.ZOOM_SCALE:
                 {
-                    float nBaseValue = (aOpp * fFactor);
+                    float fAddScale = (aOpp * fFactor);
                     for (int i = 0; i < FireComp.MuzzleCount; ++i)
                     {
                         Muzzle_Melee mm = FireComp.MuzzleInfos[i] as Muzzle_Melee;
                         if (null != mm)
                         {
-                            float nScale = mm.ScaleFactor + nBaseValue;
+                            float nScale = mm.ScaleFactor + fAddScale;
                             mm.SetScaleFactor(nScale);
                         }
                     }
@@ -51,7 +51,7 @@ public class WeaponMC_Melee : WeaponModifierComponent
         EWEAPON_BULLET eNow = ProjectileComp.ProjData.PrefabBullet;
         if (ProjectileHelper.IsGlodens((int)eNow))
             doModifyGlodens_Barrage(aID, aLV);
-        else if (aID != 5)
+        else if ((EWEAPON_BARRAGE)aID != EWEAPON_BARRAGE.FORWARD_3)
             base.Modify_Barrage(aID, aLV);
 
         if (MeleeComp.HasSameTime == false)
@@ -75,7 +75,7 @@ public class WeaponMC_Melee : WeaponModifierComponent
         List<int> collect = new List<int>();
         if (eNow != EWEAPON_BULLET.GLODENS)
         {
-            if ((int)eNow == 0)
+            if (eNow == EWEAPON_BULLET.FIST)
             {
                 collect.Add(0);
                 collect.Add(1);
@@ -133,11 +133,10 @@ public class WeaponMC_Melee : WeaponModifierComponent
         List<int> actives = getPendingMuzzles();
         if (0 < actives.Count)
         {
-            int nCount = FireComp.MuzzleActives.Count;
             for (int i = 0; i < actives.Count; ++i)
             {
-                int wpn = actives[i] + MuzzleOff;
-                if (!FireComp.MuzzleActives.Contains(wpn))
+                int muzzle = actives[i] + MuzzleOff;
+                if (!FireComp.MuzzleActives.Contains(muzzle))
                 {
                     doActiveMuzzle(actives[i], false);
                 }
@@ -155,7 +154,7 @@ public class WeaponMC_Melee : WeaponModifierComponent
 
         bool bSaber = false;
         int nPrevOff = MuzzleOff;
-        if ((int)eID == 0)
+        if (eID == EWEAPON_BULLET.FIST)
             MuzzleOff = 0;
         else if (eID == EWEAPON_BULLET.KNIFE)
             MuzzleOff = 2;
