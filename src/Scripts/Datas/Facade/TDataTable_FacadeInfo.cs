@@ -110,7 +110,7 @@ public class TDataTable_FacadeInfo : Singleton<TDataTable_FacadeInfo>
 	{
 		if (0 < currWeap)
 		{
-			currWeap += 51;
+			currWeap += (int)EREASEARCH_UPGRADE.WEAPON_GLOVES;
 		}
 		TDataTable_FacadeInfo.TDataElem chosen = null;
 		RandomUtility.ShuffleList<TDataTable_FacadeInfo.TDataElem>(ref TDataTable_FacadeInfo.PropsQualityList);

@@ -58,7 +58,7 @@ public class TDataTable_Heros : Singleton<TDataTable_Heros>
 			tDataElem.WeaponMastery = Convert.ToInt32(cells[column++]);
 			if (0 <= tDataElem.WeaponMastery)
 			{
-				tDataElem.WeaponMastery -= 51;
+				tDataElem.WeaponMastery -= (int)EREASEARCH_UPGRADE.WEAPON_GLOVES;
 			}
 			tDataElem.GeniusModif = Convert.ToInt32(cells[column++]);
 			tDataElem.ReaseachModifs = new int[3];

@@ -33,7 +33,7 @@ public class TReasearch_Modifier
 
 	public void UnlockUseLevel(int Level)
 	{
-		int maxLevel = Mathf.Min(Level, 25);
+		int maxLevel = Mathf.Min(Level, GlobalConst.MAX_LEVELS);
 		for (int i = 0; i <= maxLevel; i++)
 		{
 			if (this.AllLvlUnlocked[i] != null)
@@ -299,7 +299,7 @@ public class TReasearch_Modifier
 			}
 			if (0 < prop.LevelUnlocked)
 			{
-				int lvl = Mathf.Min(prop.LevelUnlocked, 25);
+				int lvl = Mathf.Min(prop.LevelUnlocked, GlobalConst.MAX_LEVELS);
 				this.add2LevelUnlock(lvl, prop.ID);
 			}
 		}

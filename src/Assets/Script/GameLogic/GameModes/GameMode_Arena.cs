@@ -240,7 +240,7 @@ public class GameMode_Arena : GameMode
 		AIPlayer aPlayer = aCtrl as AIPlayer;
 		if(null != aPlayer)
 		{
-			aPlayer.UpgradeComp.MaxLevel = 25;
+			aPlayer.UpgradeComp.MaxLevel = GlobalConst.MAX_LEVELS;
             TDataTable_Heros.TDataElem aInfoHero = Singleton<TDataTable_Heros>.Instance.GetDB(aPlayer.Pawn.PawnID);
             if(0 < aInfoHero.GeniusModif)
             {
@@ -486,7 +486,7 @@ public class GameMode_Arena : GameMode
 	{
 		//1.add Level
 		int adjLevel = doBots_CalcAdjustLevel(aRobot);
-		adjLevel = Mathf.Min(adjLevel, 25);
+		adjLevel = Mathf.Min(adjLevel, GlobalConst.MAX_LEVELS);
 		aRobot.ChangeLevels(adjLevel - aRobot.CurrentLevel, true);
 	}
 
@@ -555,7 +555,7 @@ public class GameMode_Arena : GameMode
 		int ratio = (currLevel <= 3) ? 1 : (currLevel / 5) + 1;
 		int adjLevel = currLevel;
 		adjLevel = doBots_CalcAreanLevel(aRobot.AIType, ArenaType, ratio, currLevel);
-		adjLevel = Mathf.Min(adjLevel, 25);
+		adjLevel = Mathf.Min(adjLevel, GlobalConst.MAX_LEVELS);
 		return adjLevel;
 	}
 	//调整AI_HighCount

@@ -182,7 +182,7 @@ public class AIPlayer : AIController
             UpgradeComp.AttachTo(this);
             UpgradeComp.Initialize();
 
-            UpgradeComp.MaxLevel = 25;
+            UpgradeComp.MaxLevel = GlobalConst.MAX_LEVELS;
             UpgradeComp.OnNotify_UpgradeLevel += NotifyUpgradeLevel;
         }
         
